@@ -1,0 +1,13 @@
+/*
+ * Contract for a gearbox that reports its driveshaft count, per-shaft RPM and torque, and throttle
+ * position.
+ */
+using UnityEngine;
+
+public interface GearBoxInterface {
+    float getNumberOfDriveshafts();
+    float getDrifeshaftRPM(float shaftIdNumber, float rMI, float appliedTorque, float fdt);
+    float getDrifeshaftRPM (float shaftIdNumber);
+    float getTorque(float shaftIdNumber);
+    float getThrotPos() ;
+}
