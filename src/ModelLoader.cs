@@ -153,7 +153,12 @@ public class ModelLoader
 
                         FastZip fastZip = new FastZip();
                         fastZip.CreateEmptyDirectories = true ;
-                        retFile = fastZip.ExtractZip(zipFile, outFolder, null);
+                        using (ZipFile zf = new ZipFile(zipFile))
+                        {
+                            retFile = new string[zf.Count];
+                            for (int i = 0; i < zf.Count; i++) retFile[i] = zf[i].Name;
+                        }
+                        fastZip.ExtractZip(zipFile, outFolder, null);
        
                return retFile;
           }

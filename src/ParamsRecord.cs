@@ -30,6 +30,8 @@ public class ParamsRecord
 	public readonly float T_DUMMYSURFACE = 5;
 	public readonly float T_DUMMYPROP = 6;
 
+	public readonly float PI = Mathf.PI;
+
 	public static float P_ERR = -99999.0f;
 	public static Vector3 vErr = new Vector3(P_ERR, P_ERR, P_ERR);
 

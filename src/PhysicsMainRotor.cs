@@ -229,7 +229,7 @@ void FixedUpdate()
 
   #region adjustPropTorque
   
-  public float adjustPropTorque(float t)
+  public override float adjustPropTorque(float t)
   {
     return t*(1 + cyclicDragForce);
   }

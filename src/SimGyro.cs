@@ -55,7 +55,7 @@ public class SimGyro : SimPart {
 
 
 
-	public float getNumberOfChannels() {
+	public override float getNumberOfChannels() {
 		return 1;
 	}
 
@@ -98,7 +98,7 @@ public class SimGyro : SimPart {
 	}
 
 
-	public void FixedUpdate (float dt) {
+	public override void FixedUpdate (float dt) {
 	
 		if(controllingPart1 != null) {
 			// Only input 1 feeds the axis gyro; input 2 is read but not passed on.
@@ -151,7 +151,7 @@ public class SimGyro : SimPart {
 
 
 
-	public void Start () {
+	public override void Start () {
 		base.Start ();
 
 			// Each parameter keeps its field default when the config has no entry for it.

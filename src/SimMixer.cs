@@ -164,12 +164,12 @@ public class SimMixer : SimPart {
 		set{ controlledPart_ = value; }
 	}
 	
-	public void Awake () {
+	public override void Awake () {
 		
 	}
 
 	// Use this for initialization
-	public void Start () {
+	public override void Start () {
 		base.Start();
 
 		if(debug == 1) {
@@ -276,12 +276,12 @@ public class SimMixer : SimPart {
 	}
 
 	// Update is called once per frame
-	public void Update (float dt) {
+	public override void Update (float dt) {
 		
 
 	}
 
-	public void FixedUpdate (float fdt) {
+	public override void FixedUpdate (float fdt) {
 		if(controllingPart1 != null) {
 			controlData1 = controllingPart1.getControlData(input1Chanel);
 		}
@@ -668,7 +668,7 @@ public class SimMixer : SimPart {
 		}
 	}
 	
-	public new void Close () {
+	public override void Close () {
 		
 	}
 

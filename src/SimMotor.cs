@@ -44,7 +44,7 @@ public class SimMotor : SimPart, GearBoxInterface
     {
     }
 
-    public void Start()
+    public override void Start()
     {
         base.Start();
         timeWorking = 0f;
@@ -105,7 +105,7 @@ public class SimMotor : SimPart, GearBoxInterface
         maxRPM = pr.getParamNum(maxRPM, "maxRPM");
         motorRotatingMass = pr.getParamNum(motorRotatingMass, "motorRotatingMass");
         motorRotatingMassDiam = pr.getParamNum(motorRotatingMassDiam, "motorRotatingMassDiam");
-        powerCurveWatts = readArray(pr, "powerCurveWatts");
+        powerCurveWatts = readArray(pr, "powerCurveWatts") ?? powerCurveWatts;
 
         // These are set after base.Start, so the throttle-specific settings override the generic
         // inputName and inputType read there.
@@ -123,7 +123,7 @@ public class SimMotor : SimPart, GearBoxInterface
         return curThrot;
     }
 
-    public void FixedUpdate(float fdt)
+    public override void FixedUpdate(float fdt)
     {
         timeWorking += fdt;
         if (timeWorking > startDelay)
@@ -278,15 +278,15 @@ public class SimMotor : SimPart, GearBoxInterface
     }
 
     /// <summary>
-    /// Counts values under s until the first P_ERR past index 0, then reads them again into an
-    /// array of that length. It returns null if no end is found within 100 entries. An error at
-    /// index 0 does not end the count.
+    /// Counts values under s until the first P_ERR, then reads them again into an array of that
+    /// length. It returns null if index 0 is missing or no end is found within 100 entries.
     /// </summary>
     private float[] readArray(ParamsRecord pr, string s)
     {
         for (int i = 0; i < 100; i++)
         {
             float f = pr.getParamNum(s, i);
+            if (f == ParamsRecord.P_ERR && i == 0) return null;
             if (f == ParamsRecord.P_ERR && i > 0)
             {
                 float[] a = new float[i];

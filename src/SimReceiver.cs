@@ -124,7 +124,7 @@ public class SimReceiver : SimPart {
 	float f1 = 0;
 
 	public SimReceiver(string t,string n) : base(t,n) {}
-	public void Start() {
+	public override void Start() {
 		base.Start();
 		if(debug == 1) Debug.Log("start receiver name="+name);
 		
@@ -272,7 +272,7 @@ public class SimReceiver : SimPart {
 	/// controlType starts at 0, which equals HELI_CONTROL, so the helicopter path runs until
 	/// setPlaneAP is called.
 	/// </summary>
-	public void FixedUpdate(float fdt ) {
+	public override void FixedUpdate(float fdt ) {
 		if(controlType == HELI_CONTROL) HeliController(fdt);
 		if(controlType == PLANE_CONTROL) PlaneController(fdt);
 	}

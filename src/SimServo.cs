@@ -58,11 +58,11 @@ public class SimServo : SimPart
 
 	#endregion
 
-	public void Awake ()
+	public override void Awake ()
 	{
 	}
 
-	public void Start ()
+	public override void Start ()
 	{
 		base.Start ();
 
@@ -89,7 +89,7 @@ public class SimServo : SimPart
 		signal = startValue;
 	}
 
-	public void Update (float dt)
+	public override void Update (float dt)
 	{
 		if (controlledPart_ == null) return;
 
@@ -181,7 +181,7 @@ public class SimServo : SimPart
 		}
 	}
 
-	public void FixedUpdate (float fdt)
+	public override void FixedUpdate (float fdt)
 	{
 		if(controllingPart == null) return;
 
@@ -217,7 +217,7 @@ public class SimServo : SimPart
 
 	}
 
-	public void Close ()
+	public override void Close ()
 	{
 
 	}

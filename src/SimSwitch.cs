@@ -45,11 +45,11 @@ public class SimSwitch : SimPart
 
 	#endregion
 
-	public void Awake ()
+	public override void Awake ()
 	{
 	}
 
-	public void Start ()
+	public override void Start ()
 	{
 		base.Start ();
 
@@ -81,12 +81,12 @@ public class SimSwitch : SimPart
 		else return startValue;
 	}
 	
-	public void Update (float dt)
+	public override void Update (float dt)
 	{
 
 	}
 	
-	public void FixedUpdate (float fdt)
+	public override void FixedUpdate (float fdt)
 	{
 		if(controllingPart == null) return;
 		// Always reads channel 2 of the controlling part, which is the unclipped output when that
@@ -130,7 +130,7 @@ public class SimSwitch : SimPart
 
 	}
 	
-	public void Close ()
+	public override void Close ()
 	{
 
 	}

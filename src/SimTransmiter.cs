@@ -78,7 +78,7 @@ public class SimTransmiter : SimPart
 	{
 	}
 
-	public void Start ()
+	public override void Start ()
 	{
 		base.Start ();
 
@@ -125,7 +125,7 @@ public class SimTransmiter : SimPart
 		txmodel = pr.getParamNum(txmodel, "txmodel");
 	}
 
-	public float getNumberOfChannels()
+	public override float getNumberOfChannels()
 	{
 		return 8.0f;
 	}
@@ -587,6 +587,7 @@ public class SimTransmiter : SimPart
 		for(int i=0;i<100;i++)
 		{
 			float f = pr.getParamNum(s,i);
+			if(f==ParamsRecord.P_ERR && i==0) return fa;
 			if(f==ParamsRecord.P_ERR && i>0)
 			{
 				float[] iia = new float[i];

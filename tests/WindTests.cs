@@ -1,0 +1,38 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class WindTests
+{
+	[Fact]
+	public void SteadyWindBlowsAlongItsDirection ()
+	{
+		string data = Path.Combine (Path.GetTempPath (), "windtest-" + Path.GetRandomFileName ());
+		string dir = Path.Combine (data, "Resources", "wind");
+		Directory.CreateDirectory (dir);
+		File.WriteAllLines (Path.Combine (dir, "Breeze.sc.txt"), new[] { ">script", ">name Breeze", ">desc", "steady breeze", "<desc", ">windef", "steady", "<windef" });
+		File.WriteAllLines (Path.Combine (dir, "steady.df.txt"), new[] { ">rotation 0 0 0", ">position 0 0 0", ">windGen 4", "flat 1 1 10 1 1", "<windGen" });
+		File.WriteAllLines (Path.Combine (dir, "flat.txt"), new[] { "0", "0 1", "1 1" });
+		Application.dataPath = data;
+
+		WindScript ws = WindCurve.loadScript ("wind", "Breeze");
+		Assert.Equal ("Breeze", ws.name);
+		Assert.Single (ws.winDef);
+
+		Wind wind = new Wind (null);
+		wind.windPath = "wind";
+		wind.windScriptName = "Breeze";
+		wind.loadFlag = 1;
+		wind.calcWind (0.02f);
+
+		Vector3 east = wind.getWindVect (new Vector3 (0, 1, 0));
+		Assert.True (east.x > 0.1f);
+		Assert.Equal (0, east.y, 3);
+		Assert.Equal (0, east.z, 3);
+
+		wind.windDir = 90;
+		Vector3 turned = wind.getWindVect (new Vector3 (0, 1, 0));
+		Assert.Equal (0, turned.x, 3);
+		Assert.Equal (-east.x, turned.z, 3);
+	}
+}
