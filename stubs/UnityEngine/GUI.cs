@@ -8,6 +8,12 @@ namespace UnityEngine
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextClipping { Overflow, Clip }
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+
+	public class RectOffset
+	{
+		public int left, right, top, bottom;
+	}
 
 	public class GUIStyleState
 	{
@@ -27,6 +33,8 @@ namespace UnityEngine
 		public float fixedHeight, fixedWidth;
 		public bool wordWrap;
 		public Vector2 contentOffset;
+		public RectOffset border = new RectOffset (), overflow = new RectOffset (), padding = new RectOffset ();
+		public ImagePosition imagePosition;
 		public GUIStyle () { }
 		public GUIStyle (GUIStyle other)
 		{
