@@ -19,8 +19,11 @@ namespace UnityEngine
 		static float fixedAccumulator;
 		public static bool quitRequested;
 
-		// The time one frame advances, unscaled.
+		// The time one frame advances, unscaled; with realTime a frame also takes that long on the clock,
+		// so that work the game leaves to other threads keeps pace with the frames.
 		public static float frameTime = 1f / 50f;
+		public static bool realTime;
+		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew ();
 
 		public static void RegisterLevel (int level, Action build) { levels [level] = build; }
 
@@ -41,6 +44,16 @@ namespace UnityEngine
 			Application.loadedLevel = 0;
 		}
 
+		// The components of type T on active objects, for the start program's commands.
+		public static T[] Active<T> ()
+		{
+			var l = new List<T> ();
+			foreach (Component c in AllComponents ())
+				if (c is T && !c.destroyed && c.gameObject.activeInHierarchy)
+					l.Add ((T)(object)c);
+			return l.ToArray ();
+		}
+
 		public static void LoadLevelNow (int level)
 		{
 			foreach (GameObject go in objects.ToArray ())
@@ -58,6 +71,12 @@ namespace UnityEngine
 
 		public static void Frame ()
 		{
+			if (realTime) {
+				int wait = (int)(frameTime * 1000 - clock.ElapsedMilliseconds);
+				if (wait > 0)
+					System.Threading.Thread.Sleep (wait);
+				clock.Restart ();
+			}
 			Time.unscaledDeltaTime = frameTime;
 			Time.deltaTime = frameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
