@@ -2384,7 +2384,7 @@ public class Context : MonoBehaviour
 			cd = new ControlerData ();
 			cd.initCtlChans ();
 			string ctlData = PlayerPrefs.GetString (ctx.cd.getKey ());
-			if (ctlData != null) {
+			if (ctlData.Length > 0) {
 				controllerDataExist = 1;
 				cd.fromString (ctlData);
 			}

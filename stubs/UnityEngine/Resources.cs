@@ -252,7 +252,8 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds (20) };
+		static HttpClient client;
+		static string clientProxy;
 		public readonly string url;
 		public byte[] bytes = new byte[0];
 		public string error;
@@ -270,6 +271,11 @@ namespace UnityEngine
 				else if (string.IsNullOrEmpty (Environment.GetEnvironmentVariable ("http_proxy")))
 					error = "Cannot resolve destination host";
 				else {
+					string proxy = Environment.GetEnvironmentVariable ("http_proxy");
+					if (client == null || clientProxy != proxy) {
+						client = new HttpClient (new HttpClientHandler { Proxy = new System.Net.WebProxy (proxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds (20) };
+						clientProxy = proxy;
+					}
 					HttpResponseMessage r = form == null ? client.GetAsync (url).Result
 						: client.PostAsync (url, new FormUrlEncodedContent (form.fields)).Result;
 					bytes = r.Content.ReadAsByteArrayAsync ().Result;
