@@ -22,22 +22,6 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		float? fixedAspect;
 
-		// The first enabled camera tagged "MainCamera", else the first camera.
-		public static Camera main {
-			get {
-				Camera first = null;
-				foreach (GameObject go in PlayerLoop.objects)
-					if (go.activeInHierarchy)
-						foreach (Camera c in go.GetComponents<Camera> ()) {
-							if (c.enabled && go.tag == "MainCamera")
-								return c;
-							if (first == null)
-								first = c;
-						}
-				return first;
-			}
-		}
-
 		public float aspect {
 			get { return fixedAspect ?? (float)pixelWidth / pixelHeight; }
 			set { fixedAspect = value; }
