@@ -235,14 +235,16 @@ namespace UnityEngine
 
 		internal override void DestroyNow ()
 		{
+			if (destroyed)
+				return;
+			destroyed = true;
 			foreach (Transform ch in transform.children.ToArray ())
 				ch.gameObject.DestroyNow ();
 			foreach (Component c in components.ToArray ())
 				c.DestroyNow ();
-			if (transform.parent != null)
-				transform.parent.children.Remove (transform);
+			if (!(transform.parentT is null))
+				transform.parentT.children.Remove (transform);
 			PlayerLoop.objects.Remove (this);
-			destroyed = true;
 		}
 
 		public static GameObject Find (string name)
@@ -286,6 +288,7 @@ namespace UnityEngine
 		internal override void DestroyNow ()
 		{
 			if (this is Transform) {
+				destroyed = true;
 				gameObject.DestroyNow ();
 				return;
 			}
