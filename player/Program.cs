@@ -51,8 +51,11 @@ public static class Program
 		case "click":
 			GUI.QueueClick (rest);
 			PlayerLoop.Frame ();
-			if (GUI.clickTaken)
+			if (GUI.clickTaken) {
+				// the page the click leads to is drawn in the next frame
+				PlayerLoop.Frame ();
 				return "clicked " + rest;
+			}
 			foreach (Button b in PlayerLoop.Active<Button> ())
 				if (Label (b) == rest) {
 					b.onClick.Invoke ();
@@ -62,6 +65,8 @@ public static class Program
 			return "no control " + rest;
 		case "key":
 			Input.PressKey (rest);
+			PlayerLoop.Frame ();
+			// a level the key loads is drawn in the next frame
 			PlayerLoop.Frame ();
 			return "ok";
 		case "axis":

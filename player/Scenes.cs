@@ -32,7 +32,8 @@ public static class Scenes
 		PlayerLoop.RegisterLevel (Context.LEVEL_PLAY, Play);
 		PlayerLoop.RegisterLevel (Context.LEVEL_PURCHASE, () => {
 			Make ("Camera", typeof(Camera), typeof(PurchaseMenu));
-			Make ("Cube");
+			// a cube primitive: mesh, renderer and its default material, which shows the item's image
+			Make ("Cube", typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer> ().material = new Material (Shader.Find ("Standard"));
 		});
 		PlayerLoop.RegisterLevel (Context.LEVEL_HOME, () => Make ("Camera", typeof(Camera), typeof(HomeMenu)));
 		PlayerLoop.RegisterLevel (Context.LEVEL_CONTROLLER_SETUP, () => {

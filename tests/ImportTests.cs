@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class ImportTests
+{
+	[Fact]
+	public void ImportedZipIsListedAsAFileModelOfItsType ()
+	{
+		PlayerLoop.Reset ();
+		string root = Path.Combine (Path.GetTempPath (), "import-test-" + Guid.NewGuid ().ToString ("N"));
+		string data = Path.Combine (root, "data");
+		Directory.CreateDirectory (data);
+		string oldData = Application.persistentDataPath;
+		Application.persistentDataPath = data;
+		try {
+			// One model folder, as a user zips it: params (a heli), the store picture, a model file.
+			string zip = Path.Combine (root, "TestHeli.zip");
+			using (ZipArchive z = ZipFile.Open (zip, ZipArchiveMode.Create)) {
+				z.CreateEntry ("TestHeli/");
+				Put (z, "TestHeli/params.txt", "#begin params\nmodelType 0\n#end params\n");
+				Put (z, "TestHeli/image.jpg", "\xff\xd8\xff\xd9");
+				Put (z, "TestHeli/body.ac", "AC3Db\nOBJECT world\nkids 0\n");
+			}
+
+			Context ctx = new Context ();
+			Context.setContext (ctx);
+			ctx.modelItems = new GameItem[0];
+
+			// As ImportMenu's Import button starts it, then polls Finish each frame.
+			Job job = new Job ();
+			job.setURL ("file://" + zip);
+			job.Start ();
+			for (int i = 0; i < 500 && !job.Finish (); i++)
+				Thread.Sleep (10);
+
+			Assert.Equal (0f, job.retCode);
+			Assert.True (File.Exists (Path.Combine (data, "TestHeli", "params.txt")));
+			Assert.False (File.Exists (Path.Combine (data, "TestHeli.zip")));
+			GameItem gi = Assert.Single (ctx.modelItems);
+			Assert.Equal ("TestHeli", gi.title);
+			Assert.Equal ("Imported model", gi.description);
+			Assert.Equal (1f, gi.loadMethod);
+			Assert.Equal (Context.M_HELI, gi.mType);
+		} finally {
+			Context.setContext (null);
+			Application.persistentDataPath = oldData;
+			Directory.Delete (root, true);
+		}
+	}
+
+	static void Put (ZipArchive z, string name, string text)
+	{
+		using (Stream s = z.CreateEntry (name).Open ()) {
+			byte[] b = Encoding.Latin1.GetBytes (text);
+			s.Write (b, 0, b.Length);
+		}
+	}
+}
