@@ -5,7 +5,7 @@ using Xunit;
 public class WindTests
 {
 	[Fact]
-	public void SteadyWindBlowsAlongItsDirection ()
+	public void SteadyWindTurnsWithItsDirection ()
 	{
 		string data = Path.Combine (Path.GetTempPath (), "windtest-" + Path.GetRandomFileName ());
 		string dir = Path.Combine (data, "Resources", "wind");
