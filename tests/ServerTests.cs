@@ -1,0 +1,261 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The jobs the content/sign-in server stand-in makes reachable, each through the game's own classes:
+// the game starts with http_proxy pointing at a server started here on a free loopback port, which
+// serves a content folder made here.
+public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
+{
+	// The content folder, laid out as the game asks for it (see README, "Content server"), and the server.
+	public class Site : IDisposable
+	{
+		public readonly string dir = Path.Combine (Path.GetTempPath (), "servertest-" + Path.GetRandomFileName ());
+		public readonly StringWriter log = new StringWriter ();
+		public readonly ContentServer server;
+		public string Base { get { return Path.Combine (dir, "content.test", "rc", "common-v5"); } }
+
+		public Site ()
+		{
+			Put ("s3.amazonaws.com/zalsabex.mobile1/mobile/contentAndroidServerURL.txt", "http://content.test/rc");
+			Put ("content.test/rc/common-v5/options.txt", "showSpecialOffers 1", "showANDPrices 1", "enableFreeModels 1");
+			Put ("content.test/rc/common-v5/absoluteSimServerEndPoint.txt", "http://sim.test/endpoint");
+			Put ("content.test/rc/common-v5/V299modelsBoatsANDR-V1.txt", "boat.bell47 ModelHelis/Bell47", "heli.racer ModelHelis/Racer");
+			Put ("content.test/rc/common-v5/landscapesBoatsANDR-V1.txt", "land.lake Landscapes/Lake");
+			Item ("ModelHelis/Bell47", "Bell 47", "A free classic helicopter.", "Free");
+			Item ("ModelHelis/Racer", "Racer", "A fast 3D helicopter.", "$2.99");
+			Item ("Landscapes/Lake", "Lake", "A lake with a pier.", "$0.99");
+			server = new ContentServer (dir, log);
+			server.Start (0);
+		}
+
+		void Item (string loc, string title, string desc, string price)
+		{
+			string p = "content.test/rc/common-v5/" + loc + "/";
+			Put (p + "desc.txt", title, desc, price);
+			Put (p + "image.jpg", "jpeg");
+			Put (p + "params.txt", "modelType 0");
+			Put (p + "model.unity3d", "bundle " + title);
+		}
+
+		public void Put (string path, params string[] lines)
+		{
+			string f = Path.Combine (dir, path);
+			Directory.CreateDirectory (Path.GetDirectoryName (f));
+			File.WriteAllLines (f, lines);
+		}
+
+		public void Dispose ()
+		{
+			server.Stop ();
+		}
+	}
+
+	readonly Site site;
+	readonly string oldProxy = Environment.GetEnvironmentVariable ("http_proxy");
+	readonly IWebProxy oldWebProxy = WebRequest.DefaultWebProxy;
+
+	public ServerTests (Site site)
+	{
+		this.site = site;
+		string proxy = "http://127.0.0.1:" + site.server.Port;
+		Environment.SetEnvironmentVariable ("http_proxy", proxy);
+		// WebClient takes the process's proxy once; a player started with http_proxy set gets it from there.
+		WebRequest.DefaultWebProxy = new WebProxy (proxy);
+	}
+
+	public void Dispose ()
+	{
+		Environment.SetEnvironmentVariable ("http_proxy", oldProxy);
+		WebRequest.DefaultWebProxy = oldWebProxy;
+	}
+
+	// The store lists the server's items beside the local one, with titles and prices from desc.txt,
+	// and options.txt takes effect ("Special Offers" in the menu).
+	[Fact]
+	public void StoreListsServerItemsBesideLocalOnes ()
+	{
+		Context ctx = StartToMenu ();
+		Assert.True (Drawn ("Button", "Special Offers"));
+		Assert.Equal ("Racer", Item (ctx.modelItems, "heli.racer").title);
+		Assert.Equal ("$2.99", Item (ctx.modelItems, "heli.racer").formattedPrice);
+		Assert.Equal ("Lake", Item (ctx.landItems, "land.lake").title);
+
+		Click ("Model: Trainer Heli");
+		Assert.Equal (Context.LEVEL_PURCHASE, Application.loadedLevel);
+		string seen = "";
+		for (int i = 0; i < 3; i++) {
+			seen += " |" + Label (0.06f);
+			Click ("Next");
+		}
+		Assert.Contains ("|Trainer Heli", seen);
+		Assert.Contains ("|Bell 47", seen);
+		Assert.Contains ("|Racer", seen);
+		ShowItem ("Racer");
+		Assert.True (Drawn ("Label", "Status: In Store $2.99"));
+		Click ("Previous");
+		Assert.NotEqual ("Racer", Label (0.06f));
+	}
+
+	// "Buy" on a locked server item goes to the billing stand-in, which answers unpaid: the item stays locked.
+	[Fact]
+	public void UnpaidPurchaseLeavesTheItemLocked ()
+	{
+		Context ctx = StartToMenu ();
+		Click ("Model: Trainer Heli");
+		ShowItem ("Racer");
+		Click ("Buy");
+		GameItem racer = Item (ctx.modelItems, "heli.racer");
+		Assert.Equal (0, racer.state);
+		Assert.Equal (0, racer.orderState);
+		Assert.Equal (0, racer.purchasedState);
+		Assert.True (Drawn ("Label", "Status: In Store $2.99"));
+		Assert.True (Drawn ("Button", "Buy"));
+	}
+
+	// A free server item (options.txt: enableFreeModels 1) is downloaded with its image and parameters,
+	// cached under the data folder, and reaches state 8 (ready).
+	[Fact]
+	public void FreeServerItemIsDownloadedAndCached ()
+	{
+		Context ctx = StartToMenu ();
+		GameItem bell = Item (ctx.modelItems, "boat.bell47");
+		Frames (() => bell.state == 8);
+		Assert.Equal (8, bell.state);
+		Assert.Equal ("bundle Bell 47", File.ReadAllText (Path.Combine (Application.persistentDataPath, "cvboatsver296.boat.bell47.model.unity3d")).Trim ());
+		Assert.True (File.Exists (Path.Combine (Application.persistentDataPath, "cvboatsver296.boat.bell47.image.jpg")));
+		Assert.Equal (new[] { "modelType 0" }, bell.paramLines);
+		Assert.Equal (0, Item (ctx.modelItems, "heli.racer").state);
+		Assert.False (File.Exists (Path.Combine (Application.persistentDataPath, "cvboatsver296.heli.racer.model.unity3d")));
+
+		Click ("Model: Trainer Heli");
+		ShowItem ("Bell 47");
+		Assert.True (Drawn ("Label", "Status: Ready"));
+	}
+
+	// Sign-in with any name and password is refused by the server and the sign-in screen says so.
+	[Fact]
+	public void SignInIsRefused ()
+	{
+		Context ctx = StartToMenu ();
+		Application.LoadLevel (Context.LEVEL_SIGNIN);
+		Frames (() => Drawn ("Button", "Sign In"));
+		GUI.QueueText ("pilot1");
+		GUI.QueueText ("secret");
+		Click ("Sign In");
+		Assert.True (Drawn ("Label", "Sign-in refused: unknown user id or password"));
+		Assert.Equal (0, ctx.membersLogin);
+		Assert.Equal ("", PlayerPrefs.GetString ("user", ""));
+		Assert.Contains ("sign-in http://sim.test/endpoint user=pilot1 -> refused", site.log.ToString ());
+	}
+
+	// The review prompt's feedback reaches the server.
+	[Fact]
+	public void ReviewFeedbackReachesTheServer ()
+	{
+		string options = Path.Combine (site.Base, "options.txt");
+		string[] old = File.ReadAllLines (options);
+		File.AppendAllLines (options, new[] { "reviewParams 1 -10 3600" });
+		try {
+			Scenes.Start (NewData ());
+			Frames (() => UIButton ("No") != null);
+			UIClick ("No");
+			Frames (() => UIButton ("Submit") != null);
+			PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
+			UIClick ("Submit");
+			Assert.Contains ("feedback http://sim.test/endpoint os=iOS data=too hard to hover", site.log.ToString ());
+		} finally {
+			File.WriteAllLines (options, old);
+		}
+	}
+
+	static string NewData ()
+	{
+		return Path.Combine (Path.GetTempPath (), "servertest-data-" + Path.GetRandomFileName ());
+	}
+
+	static Context StartToMenu ()
+	{
+		Scenes.Start (NewData ());
+		Frames (() => Application.loadedLevel == Context.LEVEL_MENU && Drawn ("Button", "Start"));
+		Assert.True (Drawn ("Button", "Start"));
+		return Context.getContext ();
+	}
+
+	// Frames until done holds, at most 20 seconds.
+	static void Frames (Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew ();
+		while (!done () && clock.Elapsed.TotalSeconds < 20) {
+			PlayerLoop.Frame ();
+			Thread.Sleep (5);
+		}
+	}
+
+	static void Click (string text)
+	{
+		GUI.QueueClick (text);
+		PlayerLoop.Frame ();
+		PlayerLoop.Frame ();
+	}
+
+	static Button UIButton (string text)
+	{
+		foreach (Button b in PlayerLoop.Active<Button> ()) {
+			Text t = b.GetComponentInChildren<Text> ();
+			if (t != null && t.text == text)
+				return b;
+		}
+		return null;
+	}
+
+	// Clicks a uGUI button; the frame before lets the panel's Start attach its listeners.
+	static void UIClick (string text)
+	{
+		PlayerLoop.Frame ();
+		UIButton (text).onClick.Invoke ();
+		PlayerLoop.Frame ();
+	}
+
+	// Steps the store with Next until the item titled title is shown (the store lists only items
+	// whose image has arrived).
+	static void ShowItem (string title)
+	{
+		Frames (() => {
+			if (Label (0.06f) == title)
+				return true;
+			Click ("Next");
+			return false;
+		});
+		Assert.Equal (title, Label (0.06f));
+	}
+
+	// The text of the label drawn at the height y (a fraction of the design height).
+	static string Label (float y)
+	{
+		foreach (GUI.Control c in GUI.controls)
+			if (c.kind == "Label" && Math.Abs (c.rect.y - Context.getDesignHeight () * y) < 0.5f)
+				return c.text;
+		return null;
+	}
+
+	static bool Drawn (string kind, string text)
+	{
+		foreach (GUI.Control c in GUI.controls)
+			if (c.kind == kind && c.text == text)
+				return true;
+		return false;
+	}
+
+	static GameItem Item (GameItem[] items, string id)
+	{
+		GameItem gi = GameItem.getItemById (items, id);
+		Assert.NotNull (gi);
+		return gi;
+	}
+}
