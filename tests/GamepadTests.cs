@@ -1,48 +1,54 @@
-using System.Diagnostics;
+using System;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class GamepadTests
+public class GamepadTests : IDisposable
 {
+	public void Dispose ()
+	{
+		TestGame.DeleteData ();
+	}
+
 	// The calibration job: a new gamepad is sent to the calibration level, its four stages record the
 	// axes held, Save stores the mapping, the next start reads it back, and getAxis maps raw axes.
 	[Fact]
 	public void CalibratedMappingIsSavedReadBackAndUsed ()
 	{
-		string data = Path.Combine (Path.GetTempPath (), "gamepadtest-" + Path.GetRandomFileName ());
-		StartToMenu (data);
+		string data = TestGame.NewData ();
+		TestGame.StartToMenu (data);
+		Assert.True (TestGame.Drawn ("Button", "Controls Setup"));
 		Assert.Equal (0, Context.getContext ().controllerDataExist);
-		Click ("Controls Setup");
-		Click ("Controls: Touch");
-		Click ("GamePad");
+		TestGame.Click ("Controls Setup");
+		TestGame.Click ("Controls: Touch");
+		TestGame.Click ("GamePad");
 		Assert.Equal (Context.LEVEL_CONTROLLER_SETUP, Application.loadedLevel);
 
-		Click ("Start");
-		Hold ("X3", 1, "2. Hold LEFT stick full RIGHT");	// left forward: throttle
-		Hold ("X4", -1, "3. Hold RIGHT stick full FORWARD");	// left right: rudder, inverted
-		Hold ("X2", -0.8f, "4. Hold RIGHT stick full RIGHT");	// right forward: elevator, inverted
-		Hold ("X1", 1, "Save");	// right right: aileron
-		Click ("Save");
+		TestGame.Click ("Start");
+		Hold ("X3", 1, "Label", "2. Hold LEFT stick full RIGHT");	// left forward: throttle
+		Hold ("X4", -1, "Label", "3. Hold RIGHT stick full FORWARD");	// left right: rudder, inverted
+		Hold ("X2", -0.8f, "Label", "4. Hold RIGHT stick full RIGHT");	// right forward: elevator, inverted
+		Hold ("X1", 1, "Button", "Save");	// right right: aileron
+		TestGame.Click ("Save");
 		Assert.Equal (Context.LEVEL_MENU, Application.loadedLevel);
 
 		// The next start, from a fresh folder holding only the saved preferences.
-		string data2 = data + "-2";
+		string data2 = TestGame.NewData ();
 		Directory.CreateDirectory (data2);
 		File.Copy (Path.Combine (data, "PlayerPrefs.txt"), Path.Combine (data2, "PlayerPrefs.txt"));
-		StartToMenu (data2);
+		TestGame.StartToMenu (data2);
+		Assert.True (TestGame.Drawn ("Button", "Controls Setup"));
 		Context ctx = Context.getContext ();
 		Assert.Equal (1, ctx.controllerDataExist);
 		Assert.Equal (new[] { "X1", "X2", "X3", "X4" }, ctx.cd.ctlChanName);
 		Assert.Equal (new[] { 1f, -1f, 1f, -1f }, ctx.cd.ctlChanDir);
 
-		Click ("Controls Setup");
-		Click ("Controls: Touch");
-		Click ("GamePad");
-		Click ("Use Saved Controls");
-		Click ("Accept");
-		Click ("Start");
+		TestGame.Click ("Controls Setup");
+		TestGame.Click ("Controls: Touch");
+		TestGame.Click ("GamePad");
+		TestGame.Click ("Use Saved Controls");
+		TestGame.Click ("Accept");
+		TestGame.Click ("Start");
 		Assert.Equal (Context.LEVEL_PLAY, Application.loadedLevel);
 
 		Input.SetAxis ("X3", 0.5f);
@@ -53,40 +59,13 @@ public class GamepadTests
 		Assert.Equal (-1f, ctx.ctl.getAxis (4), 3);
 	}
 
-	static void StartToMenu (string data)
-	{
-		Scenes.Start (data);
-		Stopwatch clock = Stopwatch.StartNew ();
-		while (!(Application.loadedLevel == Context.LEVEL_MENU && Drawn ("Start")) && clock.Elapsed.TotalSeconds < 20) {
-			PlayerLoop.Frame ();
-			Thread.Sleep (5);
-		}
-		Assert.True (Drawn ("Controls Setup"));
-	}
-
 	// Holds one axis until the wizard moves on to the next stage, then centres it.
-	static void Hold (string axis, float v, string next)
+	static void Hold (string axis, float v, string kind, string next)
 	{
 		Input.SetAxis (axis, v);
-		for (int i = 0; i < 200 && !Drawn (next); i++)
+		for (int i = 0; i < 200 && !TestGame.Drawn (kind, next); i++)
 			PlayerLoop.Frame ();
-		Assert.True (Drawn (next));
+		Assert.True (TestGame.Drawn (kind, next));
 		Input.SetAxis (axis, 0);
-	}
-
-	static void Click (string text)
-	{
-		GUI.QueueClick (text);
-		PlayerLoop.Frame ();
-		Assert.True (GUI.clickTaken, text);
-		PlayerLoop.Frame ();
-	}
-
-	static bool Drawn (string text)
-	{
-		foreach (GUI.Control c in GUI.controls)
-			if (c.text == text)
-				return true;
-		return false;
 	}
 }

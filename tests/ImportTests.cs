@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -12,7 +11,7 @@ public class ImportTests
 	public void ImportedZipIsListedAsAFileModelOfItsType ()
 	{
 		PlayerLoop.Reset ();
-		string root = Path.Combine (Path.GetTempPath (), "import-test-" + Guid.NewGuid ().ToString ("N"));
+		string root = TestGame.NewData ();
 		string data = Path.Combine (root, "data");
 		Directory.CreateDirectory (data);
 		string oldData = Application.persistentDataPath;
@@ -49,7 +48,7 @@ public class ImportTests
 		} finally {
 			Context.setContext (null);
 			Application.persistentDataPath = oldData;
-			Directory.Delete (root, true);
+			TestGame.DeleteData ();
 		}
 	}
 

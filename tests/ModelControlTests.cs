@@ -9,67 +9,14 @@
  * are compared after the rotor or prop has spun up, and against a run with the throttle low.
  */
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class ModelControlTests : IDisposable
 {
-	readonly List<string> dataDirs = new List<string> ();
-
 	public void Dispose ()
 	{
-		foreach (string d in dataDirs)
-			Directory.Delete (d, true);
-	}
-
-	ModelControl Fly (string model)
-	{
-		string data = Path.Combine (Path.GetTempPath (), "modeltest-" + Path.GetRandomFileName ());
-		dataDirs.Add (data);
-		string dir = Path.Combine (data, model);
-		Directory.CreateDirectory (dir);
-		foreach (string f in Directory.GetFiles (Path.Combine (AppContext.BaseDirectory, "models", model)))
-			File.Copy (f, Path.Combine (dir, Path.GetFileName (f)));
-		// Context.loadDownloadedModels lists an imported folder only when it has a picture.
-		File.WriteAllBytes (Path.Combine (dir, "image.jpg"), new byte[0]);
-		// The main menu saves this choice: 2 reads the gamepad/keyboard axes "Aileron1", "Throttle1" ...
-		Application.persistentDataPath = data;
-		PlayerPrefs.SetFloat ("controllerType", 2);
-		PlayerPrefs.Save ();
-
-		Scenes.Start (data);
-		Context ctx = Context.getContext ();
-		// The content loads on a thread; then the start scene goes on to the menu.
-		Stopwatch sw = Stopwatch.StartNew ();
-		while (Application.loadedLevel != Context.LEVEL_MENU && sw.Elapsed.TotalSeconds < 30) {
-			PlayerLoop.Frame ();
-			Thread.Sleep (1);
-		}
-		Assert.Equal (Context.LEVEL_MENU, Application.loadedLevel);
-		Assert.Equal (2, ctx.controllerType);
-
-		// The menu's choice of model, then its "Start".
-		int found = -1;
-		for (int i = 0; i < ctx.modelItems.Length; i++)
-			if (ctx.modelItems [i].loadMethod == 1 && ctx.modelItems [i].modelDirName == model)
-				found = i;
-		Assert.True (found >= 0, model + " is not in the model list");
-		ctx.curModel = found;
-		GameObject menuModel = ctx.model;
-		Application.LoadLevel (Context.LEVEL_PLAY);
-		for (int i = 0; i < 50 && (Application.loadedLevel != Context.LEVEL_PLAY || ctx.model == null || ctx.model == menuModel); i++)
-			PlayerLoop.Frame ();
-		Assert.Equal (Context.LEVEL_PLAY, Application.loadedLevel);
-		Assert.NotNull (ctx.ctl);
-		ModelControl mc = ctx.model.GetComponent<ModelControl> ();
-		Assert.NotNull (mc);
-		Assert.Equal (model, mc.modelDirName);
-		Assert.False (mc.body.isKinematic);
-		return mc;
+		TestGame.DeleteData ();
 	}
 
 	// The Controller reads the throttle from "Throttle1NG" in stick modes 2 and 4, from "Throttle1"
@@ -91,7 +38,7 @@ public class ModelControlTests : IDisposable
 	[Fact]
 	public void HeliThrottleSpinsTheRotorAndLifts ()
 	{
-		ModelControl mc = Fly ("TestHeli");
+		ModelControl mc = TestGame.FlyImported ("TestHeli", null);
 		Assert.Equal (0, mc.modelType);
 		Assert.Equal (Context.M_HELI, mc.ctx.mType);
 		Sticks (1, 0);
@@ -103,7 +50,7 @@ public class ModelControlTests : IDisposable
 		Assert.True (mc.body.velocity.y > 1, "climb " + mc.body.velocity.y);
 		Assert.True (high > y2 + 2, "height " + y2 + " -> " + high);
 
-		mc = Fly ("TestHeli");
+		mc = TestGame.FlyImported ("TestHeli", null);
 		Sticks (-1, 0);
 		Run (2);
 		y2 = mc.transform.position.y;
@@ -119,7 +66,7 @@ public class ModelControlTests : IDisposable
 	public void PlaneThrottleDrivesItForwardAndAileronRollsIt ()
 	{
 		// Forward: the speed over the ground along the heading the model started with.
-		ModelControl mc = Fly ("TestPlane");
+		ModelControl mc = TestGame.FlyImported ("TestPlane", null);
 		Assert.Equal (1, mc.modelType);
 		Assert.Equal (Context.M_PLANE, mc.ctx.mType);
 		Vector3 heading = Vector3.Scale (mc.transform.forward, new Vector3 (1, 0, 1)).normalized;
@@ -129,7 +76,7 @@ public class ModelControlTests : IDisposable
 		Assert.True (mc.rpm > 0.9f, "prop rpm " + mc.rpm);
 		Assert.True (fast > 5, "forward speed " + fast);
 
-		mc = Fly ("TestPlane");
+		mc = TestGame.FlyImported ("TestPlane", null);
 		heading = Vector3.Scale (mc.transform.forward, new Vector3 (1, 0, 1)).normalized;
 		Sticks (-1, 0);
 		Run (2);
@@ -140,7 +87,7 @@ public class ModelControlTests : IDisposable
 		// Unity turns a positive angle about the forward axis from right towards up: a roll to the
 		// left. The stick to the right must roll the model right (right wing down), and back.
 		foreach (float aileron in new float[] { 1, -1 }) {
-			mc = Fly ("TestPlane");
+			mc = TestGame.FlyImported ("TestPlane", null);
 			Sticks (1, aileron);
 			Run (2);
 			Assert.True (-aileron * mc.localAngularVelocity.z > 1, "aileron " + aileron + ": roll rate " + mc.localAngularVelocity.z);

@@ -7,55 +7,14 @@
  * rpm tells whether the motor drives it.
  */
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class PlayLevelTests : IDisposable
 {
-	readonly List<string> dataDirs = new List<string> ();
-
 	public void Dispose ()
 	{
-		foreach (string d in dataDirs)
-			Directory.Delete (d, true);
-	}
-
-	// paramsAdd goes into the transmitter block of params.txt.
-	ModelControl Fly (string model, string paramsAdd)
-	{
-		string data = Path.Combine (Path.GetTempPath (), "playtest-" + Path.GetRandomFileName ());
-		dataDirs.Add (data);
-		string dir = Path.Combine (data, model);
-		Directory.CreateDirectory (dir);
-		foreach (string f in Directory.GetFiles (Path.Combine (AppContext.BaseDirectory, "models", model)))
-			File.Copy (f, Path.Combine (dir, Path.GetFileName (f)));
-		File.WriteAllBytes (Path.Combine (dir, "image.jpg"), new byte[0]);
-		if (paramsAdd != null) {
-			string p = Path.Combine (dir, "params.txt");
-			File.WriteAllText (p, File.ReadAllText (p).Replace ("#begin transmitter.tx", "#begin transmitter.tx\n" + paramsAdd));
-		}
-		Application.persistentDataPath = data;
-		PlayerPrefs.SetFloat ("controllerType", 2);
-		PlayerPrefs.Save ();
-
-		Scenes.Start (data);
-		Context ctx = Context.getContext ();
-		Stopwatch sw = Stopwatch.StartNew ();
-		while (Application.loadedLevel != Context.LEVEL_MENU && sw.Elapsed.TotalSeconds < 30) {
-			PlayerLoop.Frame ();
-			Thread.Sleep (1);
-		}
-		for (int i = 0; i < ctx.modelItems.Length; i++)
-			if (ctx.modelItems [i].loadMethod == 1 && ctx.modelItems [i].modelDirName == model)
-				ctx.curModel = i;
-		Assert.Equal ("clicked Start", Program.Run ("click Start"));
-		Program.Run ("frames 5");
-		Assert.Equal (Context.LEVEL_PLAY, Application.loadedLevel);
-		return ctx.model.GetComponent<ModelControl> ();
+		TestGame.DeleteData ();
 	}
 
 	static void Throttle (float v)
@@ -67,7 +26,7 @@ public class PlayLevelTests : IDisposable
 	[Fact]
 	public void AutopilotPresetFromTheOverlayReachesTheReceiver ()
 	{
-		ModelControl mc = Fly ("TestHeli", null);
+		ModelControl mc = TestGame.FlyImported ("TestHeli", null);
 		SimReceiver rx = mc.getReceivers () [0];
 		Throttle (-1);
 		Program.Run ("frames 50");
@@ -90,7 +49,7 @@ public class PlayLevelTests : IDisposable
 	[Fact]
 	public void ThrottleHoldThroughTheTransmitterStopsTheRotor ()
 	{
-		ModelControl mc = Fly ("TestHeli", "throttleCurveThrottleHold -1 -1 -1 -1 -1");
+		ModelControl mc = TestGame.FlyImported ("TestHeli", "throttleCurveThrottleHold -1 -1 -1 -1 -1");
 		SimPart tx = mc.getReceivers () [0].controllingPart;
 		Throttle (1);
 		Program.Run ("frames 100");

@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -73,6 +71,7 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	{
 		Environment.SetEnvironmentVariable ("http_proxy", oldProxy);
 		WebRequest.DefaultWebProxy = oldWebProxy;
+		TestGame.DeleteData ();
 	}
 
 	// The store lists the server's items beside the local one, with titles and prices from desc.txt,
@@ -80,25 +79,25 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	[Fact]
 	public void StoreListsServerItemsBesideLocalOnes ()
 	{
-		Context ctx = StartToMenu ();
-		Assert.True (Drawn ("Button", "Special Offers"));
+		Context ctx = TestGame.StartToMenu (TestGame.NewData ());
+		Assert.True (TestGame.Drawn ("Button", "Special Offers"));
 		Assert.Equal ("Racer", Item (ctx.modelItems, "heli.racer").title);
 		Assert.Equal ("$2.99", Item (ctx.modelItems, "heli.racer").formattedPrice);
 		Assert.Equal ("Lake", Item (ctx.landItems, "land.lake").title);
 
-		Click ("Model: Trainer Heli");
+		TestGame.Click ("Model: Trainer Heli");
 		Assert.Equal (Context.LEVEL_PURCHASE, Application.loadedLevel);
 		string seen = "";
 		for (int i = 0; i < 3; i++) {
 			seen += " |" + Label (0.06f);
-			Click ("Next");
+			TestGame.Click ("Next");
 		}
 		Assert.Contains ("|Trainer Heli", seen);
 		Assert.Contains ("|Bell 47", seen);
 		Assert.Contains ("|Racer", seen);
 		ShowItem ("Racer");
-		Assert.True (Drawn ("Label", "Status: In Store $2.99"));
-		Click ("Previous");
+		Assert.True (TestGame.Drawn ("Label", "Status: In Store $2.99"));
+		TestGame.Click ("Previous");
 		Assert.NotEqual ("Racer", Label (0.06f));
 	}
 
@@ -106,16 +105,16 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	[Fact]
 	public void UnpaidPurchaseLeavesTheItemLocked ()
 	{
-		Context ctx = StartToMenu ();
-		Click ("Model: Trainer Heli");
+		Context ctx = TestGame.StartToMenu (TestGame.NewData ());
+		TestGame.Click ("Model: Trainer Heli");
 		ShowItem ("Racer");
-		Click ("Buy");
+		TestGame.Click ("Buy");
 		GameItem racer = Item (ctx.modelItems, "heli.racer");
 		Assert.Equal (0, racer.state);
 		Assert.Equal (0, racer.orderState);
 		Assert.Equal (0, racer.purchasedState);
-		Assert.True (Drawn ("Label", "Status: In Store $2.99"));
-		Assert.True (Drawn ("Button", "Buy"));
+		Assert.True (TestGame.Drawn ("Label", "Status: In Store $2.99"));
+		Assert.True (TestGame.Drawn ("Button", "Buy"));
 	}
 
 	// A free server item (options.txt: enableFreeModels 1) is downloaded with its image and parameters,
@@ -123,9 +122,9 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	[Fact]
 	public void FreeServerItemIsDownloadedAndCached ()
 	{
-		Context ctx = StartToMenu ();
+		Context ctx = TestGame.StartToMenu (TestGame.NewData ());
 		GameItem bell = Item (ctx.modelItems, "boat.bell47");
-		Frames (() => bell.state == 8);
+		TestGame.Frames (() => bell.state == 8);
 		Assert.Equal (8, bell.state);
 		Assert.Equal ("bundle Bell 47", File.ReadAllText (Path.Combine (Application.persistentDataPath, "cvboatsver296.boat.bell47.model.unity3d")).Trim ());
 		Assert.True (File.Exists (Path.Combine (Application.persistentDataPath, "cvboatsver296.boat.bell47.image.jpg")));
@@ -133,22 +132,22 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		Assert.Equal (0, Item (ctx.modelItems, "heli.racer").state);
 		Assert.False (File.Exists (Path.Combine (Application.persistentDataPath, "cvboatsver296.heli.racer.model.unity3d")));
 
-		Click ("Model: Trainer Heli");
+		TestGame.Click ("Model: Trainer Heli");
 		ShowItem ("Bell 47");
-		Assert.True (Drawn ("Label", "Status: Ready"));
+		Assert.True (TestGame.Drawn ("Label", "Status: Ready"));
 	}
 
 	// Sign-in with any name and password is refused by the server and the sign-in screen says so.
 	[Fact]
 	public void SignInIsRefused ()
 	{
-		Context ctx = StartToMenu ();
+		Context ctx = TestGame.StartToMenu (TestGame.NewData ());
 		Application.LoadLevel (Context.LEVEL_SIGNIN);
-		Frames (() => Drawn ("Button", "Sign In"));
+		TestGame.Frames (() => TestGame.Drawn ("Button", "Sign In"));
 		GUI.QueueText ("pilot1");
 		GUI.QueueText ("secret");
-		Click ("Sign In");
-		Assert.True (Drawn ("Label", "Sign-in refused: unknown user id or password"));
+		TestGame.Click ("Sign In");
+		Assert.True (TestGame.Drawn ("Label", "Sign-in refused: unknown user id or password"));
 		Assert.Equal (0, ctx.membersLogin);
 		Assert.Equal ("", PlayerPrefs.GetString ("user", ""));
 		Assert.Contains ("sign-in http://sim.test/endpoint user=pilot1 -> refused", site.log.ToString ());
@@ -162,46 +161,16 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		string[] old = File.ReadAllLines (options);
 		File.AppendAllLines (options, new[] { "reviewParams 1 -10 3600" });
 		try {
-			Scenes.Start (NewData ());
-			Frames (() => UIButton ("No") != null);
+			Scenes.Start (TestGame.NewData ());
+			TestGame.Frames (() => UIButton ("No") != null);
 			UIClick ("No");
-			Frames (() => UIButton ("Submit") != null);
+			TestGame.Frames (() => UIButton ("Submit") != null);
 			PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
 			UIClick ("Submit");
 			Assert.Contains ("feedback http://sim.test/endpoint os=iOS data=too hard to hover", site.log.ToString ());
 		} finally {
 			File.WriteAllLines (options, old);
 		}
-	}
-
-	static string NewData ()
-	{
-		return Path.Combine (Path.GetTempPath (), "servertest-data-" + Path.GetRandomFileName ());
-	}
-
-	static Context StartToMenu ()
-	{
-		Scenes.Start (NewData ());
-		Frames (() => Application.loadedLevel == Context.LEVEL_MENU && Drawn ("Button", "Start"));
-		Assert.True (Drawn ("Button", "Start"));
-		return Context.getContext ();
-	}
-
-	// Frames until done holds, at most 20 seconds.
-	static void Frames (Func<bool> done)
-	{
-		Stopwatch clock = Stopwatch.StartNew ();
-		while (!done () && clock.Elapsed.TotalSeconds < 20) {
-			PlayerLoop.Frame ();
-			Thread.Sleep (5);
-		}
-	}
-
-	static void Click (string text)
-	{
-		GUI.QueueClick (text);
-		PlayerLoop.Frame ();
-		PlayerLoop.Frame ();
 	}
 
 	static Button UIButton (string text)
@@ -226,10 +195,10 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	// whose image has arrived).
 	static void ShowItem (string title)
 	{
-		Frames (() => {
+		TestGame.Frames (() => {
 			if (Label (0.06f) == title)
 				return true;
-			Click ("Next");
+			TestGame.Click ("Next");
 			return false;
 		});
 		Assert.Equal (title, Label (0.06f));
@@ -242,14 +211,6 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 			if (c.kind == "Label" && Math.Abs (c.rect.y - Context.getDesignHeight () * y) < 0.5f)
 				return c.text;
 		return null;
-	}
-
-	static bool Drawn (string kind, string text)
-	{
-		foreach (GUI.Control c in GUI.controls)
-			if (c.kind == kind && c.text == text)
-				return true;
-		return false;
 	}
 
 	static GameItem Item (GameItem[] items, string id)
