@@ -26,16 +26,8 @@ public class ImportTests
 				Put (z, "TestHeli/body.ac", "AC3Db\nOBJECT world\nkids 0\n");
 			}
 
-			Context ctx = new Context ();
-			Context.setContext (ctx);
-			ctx.modelItems = new GameItem[0];
-
-			// As ImportMenu's Import button starts it, then polls Finish each frame.
-			Job job = new Job ();
-			job.setURL ("file://" + zip);
-			job.Start ();
-			for (int i = 0; i < 500 && !job.Finish (); i++)
-				Thread.Sleep (10);
+			Context ctx = NewContext ();
+			Job job = Import ("file://" + zip);
 
 			Assert.Equal (0f, job.retCode);
 			Assert.True (File.Exists (Path.Combine (data, "TestHeli", "params.txt")));
@@ -50,6 +42,58 @@ public class ImportTests
 			Application.persistentDataPath = oldData;
 			TestGame.DeleteData ();
 		}
+	}
+
+	[Fact]
+	public void RejectedDownloadsImportNothing ()
+	{
+		PlayerLoop.Reset ();
+		string root = TestGame.NewData ();
+		string data = Path.Combine (root, "data");
+		Directory.CreateDirectory (data);
+		string oldData = Application.persistentDataPath;
+		Application.persistentDataPath = data;
+		try {
+			Context ctx = NewContext ();
+			// Neither a .zip nor a .lst: the job stops before it fetches anything.
+			File.WriteAllText (Path.Combine (root, "model.txt"), "not a package");
+			Assert.Equal (1f, Import ("file://" + Path.Combine (root, "model.txt")).retCode);
+
+			// An entry that would land beside the data folder rejects the whole archive.
+			string zip = Path.Combine (root, "Escape.zip");
+			using (ZipArchive z = ZipFile.Open (zip, ZipArchiveMode.Create)) {
+				Put (z, "Escape/params.txt", "#begin params\nmodelType 0\n#end params\n");
+				Put (z, "Escape/image.jpg", "\xff\xd8\xff\xd9");
+				Put (z, "../escaped.txt", "outside");
+			}
+			Import ("file://" + zip);
+			Assert.False (File.Exists (Path.Combine (root, "escaped.txt")));
+			Assert.False (Directory.Exists (Path.Combine (data, "Escape")));
+			Assert.Empty (ctx.modelItems);
+		} finally {
+			Context.setContext (null);
+			Application.persistentDataPath = oldData;
+			TestGame.DeleteData ();
+		}
+	}
+
+	static Context NewContext ()
+	{
+		Context ctx = new Context ();
+		Context.setContext (ctx);
+		ctx.modelItems = new GameItem[0];
+		return ctx;
+	}
+
+	// As ImportMenu's Import button starts it, then polls Finish each frame.
+	static Job Import (string url)
+	{
+		Job job = new Job ();
+		job.setURL (url);
+		job.Start ();
+		for (int i = 0; i < 500 && !job.Finish (); i++)
+			Thread.Sleep (10);
+		return job;
 	}
 
 	static void Put (ZipArchive z, string name, string text)

@@ -162,33 +162,15 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		File.AppendAllLines (options, new[] { "reviewParams 1 -10 3600" });
 		try {
 			Scenes.Start (TestGame.NewData ());
-			TestGame.Frames (() => UIButton ("No") != null);
-			UIClick ("No");
-			TestGame.Frames (() => UIButton ("Submit") != null);
+			TestGame.Frames (() => TestGame.UIButton ("No") != null);
+			TestGame.UIClick ("No");
+			TestGame.Frames (() => TestGame.UIButton ("Submit") != null);
 			PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
-			UIClick ("Submit");
+			TestGame.UIClick ("Submit");
 			Assert.Contains ("feedback http://sim.test/endpoint os=iOS data=too hard to hover", site.log.ToString ());
 		} finally {
 			File.WriteAllLines (options, old);
 		}
-	}
-
-	static Button UIButton (string text)
-	{
-		foreach (Button b in PlayerLoop.Active<Button> ()) {
-			Text t = b.GetComponentInChildren<Text> ();
-			if (t != null && t.text == text)
-				return b;
-		}
-		return null;
-	}
-
-	// Clicks a uGUI button; the frame before lets the panel's Start attach its listeners.
-	static void UIClick (string text)
-	{
-		PlayerLoop.Frame ();
-		UIButton (text).onClick.Invoke ();
-		PlayerLoop.Frame ();
 	}
 
 	// Steps the store with Next until the item titled title is shown (the store lists only items

@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public static class TestGame
@@ -117,5 +118,23 @@ public static class TestGame
 			if (c.kind == kind && c.text == text)
 				return true;
 		return false;
+	}
+
+	public static Button UIButton (string text)
+	{
+		foreach (Button b in PlayerLoop.Active<Button> ()) {
+			Text t = b.GetComponentInChildren<Text> ();
+			if (t != null && t.text == text)
+				return b;
+		}
+		return null;
+	}
+
+	// Clicks a uGUI button; the frame before lets the panel's Start attach its listeners.
+	public static void UIClick (string text)
+	{
+		PlayerLoop.Frame ();
+		UIButton (text).onClick.Invoke ();
+		PlayerLoop.Frame ();
 	}
 }
