@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextClipping { Overflow, Clip }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 	public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
 
 	public class RectOffset
@@ -27,11 +26,8 @@ namespace UnityEngine
 		public GUIStyleState normal = new GUIStyleState (), hover = new GUIStyleState (), active = new GUIStyleState ();
 		public TextAnchor alignment;
 		public TextClipping clipping;
-		public FontStyle fontStyle;
 		public Font font;
-		public int fontSize;
 		public float fixedHeight, fixedWidth;
-		public bool wordWrap;
 		public Vector2 contentOffset;
 		public RectOffset border = new RectOffset (), overflow = new RectOffset (), padding = new RectOffset ();
 		public ImagePosition imagePosition;
@@ -44,12 +40,9 @@ namespace UnityEngine
 			active = Copy (other.active);
 			alignment = other.alignment;
 			clipping = other.clipping;
-			fontStyle = other.fontStyle;
 			font = other.font;
-			fontSize = other.fontSize;
 			fixedHeight = other.fixedHeight;
 			fixedWidth = other.fixedWidth;
-			wordWrap = other.wordWrap;
 			contentOffset = other.contentOffset;
 		}
 		static GUIStyleState Copy (GUIStyleState s) { return new GUIStyleState { textColor = s.textColor, background = s.background }; }
@@ -73,15 +66,6 @@ namespace UnityEngine
 		public GUIStyle label { get { return GetStyle ("label"); } }
 		public GUIStyle toggle { get { return GetStyle ("toggle"); } }
 		public GUIStyle box { get { return GetStyle ("box"); } }
-		public GUIStyle textField { get { return GetStyle ("textfield"); } }
-	}
-
-	public class GUIContent
-	{
-		public string text;
-		public Texture image;
-		public GUIContent (string text) { this.text = text; }
-		public GUIContent (string text, Texture image) { this.text = text; this.image = image; }
 	}
 
 	public static class GUI
@@ -150,22 +134,17 @@ namespace UnityEngine
 			return true;
 		}
 
-		static string Text (GUIContent c) { return c == null ? "" : c.text ?? (c.image != null ? c.image.name : ""); }
 		static string Text (Texture t) { return t == null ? "" : t.name; }
 
 		public static bool Button (Rect r, string text) { Record ("Button", r, text, null); return Clicked (text); }
 		public static bool Button (Rect r, string text, GUIStyle style) { return Button (r, text); }
 		public static bool Button (Rect r, Texture image) { return Button (r, Text (image)); }
 		public static bool Button (Rect r, Texture image, GUIStyle style) { return Button (r, Text (image)); }
-		public static bool Button (Rect r, GUIContent content) { return Button (r, Text (content)); }
-		public static bool Button (Rect r, GUIContent content, GUIStyle style) { return Button (r, Text (content)); }
 
 		public static void Label (Rect r, string text) { Record ("Label", r, text, null); }
 		public static void Label (Rect r, string text, GUIStyle style) { Label (r, text); }
 		public static void Label (Rect r, Texture image) { Label (r, Text (image)); }
 		public static void Label (Rect r, Texture image, GUIStyle style) { Label (r, Text (image)); }
-		public static void Label (Rect r, GUIContent content) { Label (r, Text (content)); }
-		public static void Label (Rect r, GUIContent content, GUIStyle style) { Label (r, Text (content)); }
 		public static void Box (Rect r, string text) { Record ("Box", r, text, null); }
 		public static void Box (Rect r, string text, GUIStyle style) { Box (r, text); }
 
@@ -177,7 +156,6 @@ namespace UnityEngine
 			return value;
 		}
 		public static bool Toggle (Rect r, bool value, string text, GUIStyle style) { return Toggle (r, value, text); }
-		public static bool Toggle (Rect r, bool value, GUIContent content, GUIStyle style) { return Toggle (r, value, Text (content)); }
 		public static bool Toggle (Rect r, bool value, Texture image, GUIStyle style) { return Toggle (r, value, Text (image)); }
 
 		public static float HorizontalSlider (Rect r, float value, float min, float max)

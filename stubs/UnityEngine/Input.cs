@@ -6,13 +6,10 @@ namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Escape = 27, K = 107, L = 108 }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
 		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
+		public Vector2 position;
 	}
 
 	public static class Input

@@ -65,11 +65,6 @@ namespace UnityEngine
 				return 0;
 			return (float)Math.Acos (Mathf.Clamp (Dot (from, to) / d, -1, 1)) * Mathf.Rad2Deg;
 		}
-		public static Vector3 Project (Vector3 v, Vector3 n)
-		{
-			float s = Dot (n, n);
-			return s < 1e-15f ? zero : n * (Dot (v, n) / s);
-		}
 		public static Vector3 Min (Vector3 a, Vector3 b) { return new Vector3 (Math.Min (a.x, b.x), Math.Min (a.y, b.y), Math.Min (a.z, b.z)); }
 		public static Vector3 Max (Vector3 a, Vector3 b) { return new Vector3 (Math.Max (a.x, b.x), Math.Max (a.y, b.y), Math.Max (a.z, b.z)); }
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -156,20 +151,6 @@ namespace UnityEngine
 			return m.rotation;
 		}
 		public static Quaternion LookRotation (Vector3 forward) { return LookRotation (forward, Vector3.up); }
-		public static Quaternion Slerp (Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01 (t);
-			float d = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-			if (d < 0) { b = new Quaternion (-b.x, -b.y, -b.z, -b.w); d = -d; }
-			float wa, wb;
-			if (d > 0.9995f) { wa = 1 - t; wb = t; } else {
-				double th = Math.Acos (d), s = Math.Sin (th);
-				wa = (float)(Math.Sin ((1 - t) * th) / s);
-				wb = (float)(Math.Sin (t * th) / s);
-			}
-			Quaternion q = new Quaternion (a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-			return q.Normalized ();
-		}
 		internal Quaternion Normalized ()
 		{
 			float m = (float)Math.Sqrt (x * x + y * y + z * z + w * w);
@@ -233,7 +214,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-		public void SetTRS (Vector3 pos, Quaternion q, Vector3 s) { this = TRS (pos, q, s); }
 
 		// Rotation part of an orthonormal matrix.
 		internal Quaternion rotation {
@@ -339,9 +319,7 @@ namespace UnityEngine
 		public static float Cos (float f) { return (float)Math.Cos (f); }
 		public static float Tan (float f) { return (float)Math.Tan (f); }
 		public static float Asin (float f) { return (float)Math.Asin (f); }
-		public static float Acos (float f) { return (float)Math.Acos (f); }
 		public static float Atan (float f) { return (float)Math.Atan (f); }
-		public static float Atan2 (float y, float x) { return (float)Math.Atan2 (y, x); }
 		public static float Floor (float f) { return (float)Math.Floor (f); }
 		public static float Max (float a, float b) { return a > b ? a : b; }
 		public static float Min (float a, float b) { return a < b ? a : b; }
@@ -410,12 +388,9 @@ namespace UnityEngine
 		public Color (float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color (float r, float g, float b) : this (r, g, b, 1) { }
 		public static Color white { get { return new Color (1, 1, 1); } }
-		public static Color black { get { return new Color (0, 0, 0); } }
 		public static Color red { get { return new Color (1, 0, 0); } }
-		public static Color green { get { return new Color (0, 1, 0); } }
 		public static Color blue { get { return new Color (0, 0, 1); } }
 		public static Color yellow { get { return new Color (1, 0.92f, 0.016f); } }
-		public static Color gray { get { return new Color (0.5f, 0.5f, 0.5f); } }
 		public static Color clear { get { return new Color (0, 0, 0, 0); } }
 	}
 }

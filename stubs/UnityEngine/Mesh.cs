@@ -40,7 +40,6 @@ namespace UnityEngine
 			}
 		}
 		public void SetTriangles (int[] tris, int subMesh) { subMeshes [subMesh] = (int[])tris.Clone (); }
-		public int[] GetTriangles (int subMesh) { return (int[])subMeshes [subMesh].Clone (); }
 
 		public void RecalculateBounds ()
 		{

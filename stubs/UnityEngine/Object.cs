@@ -302,7 +302,6 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled = true;
-		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class YieldInstruction { }
@@ -333,12 +332,6 @@ namespace UnityEngine
 			return co;
 		}
 		public Coroutine StartCoroutine (string method) { return StartCoroutine ((IEnumerator)PlayerLoop.Invoke (this, method, null)); }
-		public void StopAllCoroutines ()
-		{
-			foreach (Coroutine co in PlayerLoop.coroutines)
-				if (co.owner == (object)this)
-					co.done = true;
-		}
 		public static void print (object message) { Debug.Log (message); }
 	}
 }

@@ -77,10 +77,8 @@ namespace UnityEngine
 					System.Threading.Thread.Sleep (wait);
 				clock.Restart ();
 			}
-			Time.unscaledDeltaTime = frameTime;
 			Time.deltaTime = frameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 
 			StartNew ();
 			fixedAccumulator += Time.deltaTime;
@@ -88,7 +86,6 @@ namespace UnityEngine
 				fixedAccumulator -= Time.fixedDeltaTime;
 				float dt = Time.deltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Time.fixedTime += Time.fixedDeltaTime;
 				Broadcast ("FixedUpdate");
 				foreach (Component c in AllComponents ())
 					if (c is Rigidbody && c.gameObject.activeInHierarchy)
@@ -252,17 +249,15 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float deltaTime, unscaledDeltaTime, time, fixedTime;
+		public static float deltaTime;
+		internal static float time;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1;
-		public static int frameCount;
-		public static float realtimeSinceStartup { get { return time; } }
 		internal static void Reset ()
 		{
-			deltaTime = unscaledDeltaTime = time = fixedTime = 0;
+			deltaTime = time = 0;
 			fixedDeltaTime = 0.02f;
 			timeScale = 1;
-			frameCount = 0;
 		}
 	}
 

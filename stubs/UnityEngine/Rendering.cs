@@ -1,11 +1,9 @@
 // Stand-in for the Unity engine's rendering types: Camera, Renderer, Material, Shader, textures, particles,
 // RenderSettings, QualitySettings. Nothing is drawn; each object keeps what is set on it.
 // Real: Renderer.bounds (world box of the MeshFilter's mesh), Renderer.material (a per-renderer copy, as in Unity),
-// Camera's perspective projection (WorldToScreenPoint/ScreenToWorldPoint), Texture2D.EncodeToPNG (a real PNG).
+// Camera's perspective projection (WorldToScreenPoint/ScreenToWorldPoint).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -165,7 +163,6 @@ namespace UnityEngine
 	{
 		public TextureFormat format = TextureFormat.RGBA32;
 		internal byte[] imageBytes;
-		Color[] pixels;
 
 		public Texture2D (int width, int height)
 		{
@@ -180,72 +177,11 @@ namespace UnityEngine
 			imageBytes = data;
 			return true;
 		}
-		public void SetPixel (int x, int y, Color c)
-		{
-			if (pixels == null)
-				pixels = new Color[width * height];
-			if (x >= 0 && y >= 0 && x < width && y < height)
-				pixels [y * width + x] = c;
-		}
+		// Nothing is drawn: pixels are neither kept nor read, and the encoded image is empty.
+		public void SetPixel (int x, int y, Color c) { }
 		public void Apply () { }
-		// Nothing is drawn, so the screen reads as black.
-		public void ReadPixels (Rect source, int destX, int destY)
-		{
-			if (pixels != null)
-				for (int y = 0; y < (int)source.height; y++)
-					for (int x = 0; x < (int)source.width; x++)
-						SetPixel (destX + x, destY + y, Color.black);
-		}
-
-		// An 8-bit RGBA PNG of the pixels set (black where none was set), rows from the top as PNG wants.
-		public byte[] EncodeToPNG ()
-		{
-			var raw = new MemoryStream ();
-			using (var z = new ZLibStream (raw, CompressionLevel.Optimal, true))
-				for (int y = height - 1; y >= 0; y--) {
-					z.WriteByte (0);
-					for (int x = 0; x < width; x++) {
-						Color c = pixels == null ? Color.black : pixels [y * width + x];
-						z.WriteByte (ToByte (c.r));
-						z.WriteByte (ToByte (c.g));
-						z.WriteByte (ToByte (c.b));
-						z.WriteByte (pixels == null ? (byte)255 : ToByte (c.a));
-					}
-				}
-			var png = new MemoryStream ();
-			png.Write (new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			var ihdr = new MemoryStream ();
-			WriteInt (ihdr, width);
-			WriteInt (ihdr, height);
-			ihdr.Write (new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
-			WriteChunk (png, "IHDR", ihdr.ToArray ());
-			WriteChunk (png, "IDAT", raw.ToArray ());
-			WriteChunk (png, "IEND", new byte[0]);
-			return png.ToArray ();
-		}
-		static byte ToByte (float f) { return (byte)Math.Round (Mathf.Clamp01 (f) * 255); }
-		static void WriteInt (Stream s, int v)
-		{
-			s.WriteByte ((byte)(v >> 24));
-			s.WriteByte ((byte)(v >> 16));
-			s.WriteByte ((byte)(v >> 8));
-			s.WriteByte ((byte)v);
-		}
-		static void WriteChunk (Stream s, string type, byte[] data)
-		{
-			byte[] t = System.Text.Encoding.ASCII.GetBytes (type);
-			WriteInt (s, data.Length);
-			s.Write (t, 0, 4);
-			s.Write (data, 0, data.Length);
-			uint crc = 0xffffffff;
-			foreach (byte[] part in new byte[][] { t, data })
-				foreach (byte b in part) {
-					crc ^= b;
-					for (int k = 0; k < 8; k++)
-						crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xedb88320 : crc >> 1;
-				}
-			WriteInt (s, (int)~crc);
-		}
+		public void ReadPixels (Rect source, int destX, int destY) { }
+		public byte[] EncodeToPNG () { return new byte[0]; }
 	}
 
 	public class RenderTexture : Texture
@@ -280,7 +216,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public class ParticleSystem : Component

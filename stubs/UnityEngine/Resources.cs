@@ -76,13 +76,6 @@ namespace UnityEngine
 			float f;
 			return Values.TryGetValue (key, out v) && float.TryParse (v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : defaultValue;
 		}
-		public static int GetInt (string key, int defaultValue)
-		{
-			string v;
-			int i;
-			return Values.TryGetValue (key, out v) && int.TryParse (v, out i) ? i : defaultValue;
-		}
-		public static bool HasKey (string key) { return Values.ContainsKey (key); }
 		public static void DeleteKey (string key) { Values.Remove (key); Save (); }
 	}
 

@@ -52,7 +52,5 @@ namespace UnityEngine
 	{
 		public Texture texture;
 		public Rect pixelInset;
-		public Color color = Color.gray;
-		public bool HitTest (Vector3 screenPosition) { return enabled && pixelInset.Contains (screenPosition); }
 	}
 }
