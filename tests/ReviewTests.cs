@@ -21,11 +21,11 @@ public class ReviewTests : IDisposable
 
 		Scenes.Start (data);
 		TestGame.Frames (() => TestGame.UIButton ("No") != null);
-		TestGame.UIClick ("No");
+		TestGame.Click ("No");
 		Assert.Null (TestGame.UIButton ("Yes"));
 		TestGame.Frames (() => TestGame.UIButton ("Submit") != null);
 		PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
-		TestGame.UIClick ("Submit");
+		TestGame.Click ("Submit");
 
 		Assert.Null (TestGame.UIButton ("Submit"));
 		TestGame.Frames (() => TestGame.Drawn ("Button", "Start"));

@@ -163,10 +163,10 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		try {
 			Scenes.Start (TestGame.NewData ());
 			TestGame.Frames (() => TestGame.UIButton ("No") != null);
-			TestGame.UIClick ("No");
+			TestGame.Click ("No");
 			TestGame.Frames (() => TestGame.UIButton ("Submit") != null);
 			PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
-			TestGame.UIClick ("Submit");
+			TestGame.Click ("Submit");
 			Assert.Contains ("feedback http://sim.test/endpoint os=iOS data=too hard to hover", site.log.ToString ());
 		} finally {
 			File.WriteAllLines (options, old);

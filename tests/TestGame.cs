@@ -103,13 +103,11 @@ public static class TestGame
 		}
 	}
 
-	// Clicks an IMGUI control; the frame after draws the page the click leads to.
+	// Clicks the control drawn with this text (IMGUI or uGUI) as the player's "click" does; the
+	// frame after draws the page the click leads to.
 	public static void Click (string text)
 	{
-		GUI.QueueClick (text);
-		PlayerLoop.Frame ();
-		Assert.True (GUI.clickTaken, text);
-		PlayerLoop.Frame ();
+		Assert.Equal ("clicked " + text, Program.Run ("click " + text));
 	}
 
 	public static bool Drawn (string kind, string text)
@@ -128,13 +126,5 @@ public static class TestGame
 				return b;
 		}
 		return null;
-	}
-
-	// Clicks a uGUI button; the frame before lets the panel's Start attach its listeners.
-	public static void UIClick (string text)
-	{
-		PlayerLoop.Frame ();
-		UIButton (text).onClick.Invoke ();
-		PlayerLoop.Frame ();
 	}
 }
