@@ -118,7 +118,7 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 	}
 
 	// A free server item (options.txt: enableFreeModels 1) is downloaded with its image and parameters,
-	// cached under the data folder, and reaches state 8 (ready).
+	// cached under the data folder, and reaches state 8 (ready); Select loads it and returns to the main menu.
 	[Fact]
 	public void FreeServerItemIsDownloadedAndCached ()
 	{
@@ -135,6 +135,10 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		TestGame.Click ("Model: Trainer Heli");
 		ShowItem ("Bell 47");
 		Assert.True (TestGame.Drawn ("Label", "Status: Ready"));
+		TestGame.Click ("Select");
+		TestGame.Frames (() => TestGame.Drawn ("Button", "Start"));
+		Assert.Equal (Context.LEVEL_MENU, Application.loadedLevel);
+		Assert.True (TestGame.Drawn ("Button", "Model: Bell 47"));
 	}
 
 	// Sign-in with any name and password is refused by the server and the sign-in screen says so.

@@ -311,6 +311,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator> ();
 		internal MonoBehaviour owner;
 		internal float waitUntil;
+		internal int frame;
 		internal bool done;
 	}
 

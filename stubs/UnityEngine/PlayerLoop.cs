@@ -16,6 +16,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo> ();
 		static readonly Dictionary<int, Action> levels = new Dictionary<int, Action> ();
 		static int pendingLevel = -1;
+		static int frame;
 		static float fixedAccumulator;
 		public static bool quitRequested;
 
@@ -77,6 +78,7 @@ namespace UnityEngine
 					System.Threading.Thread.Sleep (wait);
 				clock.Restart ();
 			}
+			frame++;
 			Time.deltaTime = frameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 
@@ -196,13 +198,15 @@ namespace UnityEngine
 		static void RunCoroutines ()
 		{
 			foreach (Coroutine co in coroutines.ToArray ())
-				if (!co.done && Time.time >= co.waitUntil)
+				if (!co.done && co.frame != frame && Time.time >= co.waitUntil)
 					Advance (co);
 		}
 
 		// Runs a coroutine to its next yield; nested enumerators run to their end first.
+		// As in Unity, a coroutine resumes in a later frame than the one it was started or resumed in.
 		internal static void Advance (Coroutine co)
 		{
+			co.frame = frame;
 			while (!co.done) {
 				if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) {
 					co.done = true;
