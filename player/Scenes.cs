@@ -51,7 +51,7 @@ public static class Scenes
 
 	static void Play ()
 	{
-		Make ("GameCamera", typeof(Camera), typeof(LookAtCamera));
+		Make ("GameCamera", typeof(Camera), typeof(LookAtCamera), typeof(ScreenShot));
 		Make ("CloseUpCam", typeof(Camera), typeof(CloseUpCam));
 		Make ("Controller", typeof(Controller), typeof(LevelMenu), typeof(SwipeControl));
 		Sticks ();

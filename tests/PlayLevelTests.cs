@@ -7,6 +7,9 @@
  * rpm tells whether the motor drives it.
  */
 using System;
+using System.Buffers.Binary;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -64,5 +67,28 @@ public class PlayLevelTests : IDisposable
 
 		Assert.Equal ("clicked ThrHld:On", Program.Run ("click ThrHld:On"));
 		Assert.Equal (1, tx.getControlData (3), 3);
+	}
+
+	// L saves a picture of the game camera (ScreenShot) into the screenshots folder beside Assets:
+	// a PNG of ScreenShot's size, which the test removes again.
+	[Fact]
+	public void LKeyWritesAScreenshotOfItsSize ()
+	{
+		TestGame.FlyImported ("TestHeli", null);
+		string dir = Path.Combine (Application.dataPath, "..", "screenshots");
+		var before = new HashSet<string> (Directory.GetFiles (dir));
+		Program.Run ("key l");
+		string[] made = Array.FindAll (Directory.GetFiles (dir), f => !before.Contains (f));
+		try {
+			Assert.Single (made);
+			Assert.StartsWith ("screen_2550x3300_", Path.GetFileName (made [0]));
+			byte[] png = File.ReadAllBytes (made [0]);
+			Assert.Equal ("\x89PNG", System.Text.Encoding.Latin1.GetString (png, 0, 4));
+			Assert.Equal (2550, BinaryPrimitives.ReadInt32BigEndian (png.AsSpan (16)));
+			Assert.Equal (3300, BinaryPrimitives.ReadInt32BigEndian (png.AsSpan (20)));
+		} finally {
+			foreach (string f in made)
+				File.Delete (f);
+		}
 	}
 }

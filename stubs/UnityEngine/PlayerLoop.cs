@@ -292,7 +292,11 @@ namespace UnityEngine
 		public static void LoadLevel (int level) { PlayerLoop.RequestLevel (level); }
 		public static void Quit () { PlayerLoop.quitRequested = true; }
 		public static void OpenURL (string url) { Debug.Log ("OpenURL " + url); }
-		public static void CaptureScreenshot (string file, int superSize) { CaptureScreenshot (file); }
-		public static void CaptureScreenshot (string file) { Debug.Log ("CaptureScreenshot " + file); }
+		// Nothing is rendered: the file is a blank PNG of the screen's size times superSize; a relative
+		// name is taken under persistentDataPath, as on a phone.
+		public static void CaptureScreenshot (string file, int superSize)
+		{
+			File.WriteAllBytes (Path.Combine (persistentDataPath, file), Texture2D.BlankPNG (Screen.width * superSize, Screen.height * superSize));
+		}
 	}
 }

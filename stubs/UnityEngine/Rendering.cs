@@ -1,9 +1,13 @@
 // Stand-in for the Unity engine's rendering types: Camera, Renderer, Material, Shader, textures, particles,
 // RenderSettings, QualitySettings. Nothing is drawn; each object keeps what is set on it.
 // Real: Renderer.bounds (world box of the MeshFilter's mesh), Renderer.material (a per-renderer copy, as in Unity),
-// Camera's perspective projection (WorldToScreenPoint/ScreenToWorldPoint).
+// Camera's perspective projection (WorldToScreenPoint/ScreenToWorldPoint), Texture2D.EncodeToPNG (a valid PNG
+// of the texture's size, blank as nothing is drawn).
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 
 namespace UnityEngine
 {
@@ -177,11 +181,50 @@ namespace UnityEngine
 			imageBytes = data;
 			return true;
 		}
-		// Nothing is drawn: pixels are neither kept nor read, and the encoded image is empty.
+		// Nothing is drawn: pixels are neither kept nor read, and the encoded image is blank.
 		public void SetPixel (int x, int y, Color c) { }
 		public void Apply () { }
 		public void ReadPixels (Rect source, int destX, int destY) { }
-		public byte[] EncodeToPNG () { return new byte[0]; }
+		public byte[] EncodeToPNG () { return BlankPNG (width, height); }
+
+		// A PNG of width x height black RGB pixels: rows of zeros, each after its filter byte, zlib-compressed.
+		internal static byte[] BlankPNG (int width, int height)
+		{
+			MemoryStream pixels = new MemoryStream ();
+			using (ZLibStream z = new ZLibStream (pixels, CompressionLevel.Optimal)) {
+				byte[] row = new byte[1 + width * 3];
+				for (int y = 0; y < height; y++)
+					z.Write (row, 0, row.Length);
+			}
+			byte[] header = new byte[13];
+			BinaryPrimitives.WriteInt32BigEndian (header, width);
+			BinaryPrimitives.WriteInt32BigEndian (header.AsSpan (4), height);
+			header [8] = 8;
+			header [9] = 2;
+			MemoryStream png = new MemoryStream ();
+			png.Write (new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			Chunk (png, "IHDR", header);
+			Chunk (png, "IDAT", pixels.ToArray ());
+			Chunk (png, "IEND", new byte[0]);
+			return png.ToArray ();
+		}
+
+		// Length, type, data and the CRC-32 of type and data.
+		static void Chunk (MemoryStream png, string type, byte[] data)
+		{
+			byte[] c = new byte[12 + data.Length];
+			BinaryPrimitives.WriteInt32BigEndian (c, data.Length);
+			System.Text.Encoding.ASCII.GetBytes (type, 0, 4, c, 4);
+			data.CopyTo (c, 8);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < 8 + data.Length; i++) {
+				crc ^= c [i];
+				for (int k = 0; k < 8; k++)
+					crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+			}
+			BinaryPrimitives.WriteUInt32BigEndian (c.AsSpan (8 + data.Length), ~crc);
+			png.Write (c, 0, c.Length);
+		}
 	}
 
 	public class RenderTexture : Texture
