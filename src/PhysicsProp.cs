@@ -187,7 +187,7 @@ public class PhysicsProp : PhysicsPart {
       propStepInch = pr.getParamNum(propStepInch,"propStepInch");
       propPrecessionForce = pr.getParamNum(propPrecessionForce,"propPrecessionForce");
       propTorqCoef = pr.getParamNum(propTorqCoef,"propTorqCoef");
-      propVer = pr.getParamNum(propTorqCoef,"propVer");
+      propVer = pr.getParamNum(propVer,"propVer");
       propTorqMaxSpeed = pr.getParamNum(propTorqMaxSpeed,"propTorqMaxSpeed");
       propWindmillAdjustment = pr.getParamNum(propWindmillAdjustment,"propWindmillAdjustment");
       renderGroupName = pr.getParamVal(renderGroupName,"renderGroupName");
