@@ -4,8 +4,13 @@ using com.evnero.loaders.ac3d;
 using UnityEngine;
 using Xunit;
 
-public class AC3DTests
+public class AC3DTests : IDisposable
 {
+	public void Dispose ()
+	{
+		TestGame.DeleteData ();
+	}
+
 	[Fact]
 	public void LoadsMaterialsMeshesAndPivotNodes ()
 	{
@@ -27,5 +32,31 @@ public class AC3DTests
 		Assert.Equal (8, cabin.vertexCount);
 		Assert.Equal (36, cabin.triangles.Length);
 		Assert.Equal (0.6f, cabin.bounds.size.z, 3);
+	}
+
+	// A box of quads keeps all its faces (two triangles each); line surfaces, open (2 refs) or
+	// closed (4 refs), make no triangles and do not stop the load.
+	[Fact]
+	public void QuadsBecomeTwoTrianglesAndLinesAreLeftOut ()
+	{
+		PlayerLoop.Reset ();
+		string ac = "AC3Db\nMATERIAL \"grey\" rgb 0.5 0.5 0.5\nOBJECT world\nkids 1\nOBJECT poly\nname \"box\"\nnumvert 8\n";
+		for (int i = 0; i < 8; i++)
+			ac += (i & 4) / 4 + " " + (i & 2) / 2 + " " + (i & 1) + "\n";
+		string[] surfs = { "10 0 1 3 2", "10 4 6 7 5", "10 0 4 5 1", "10 2 3 7 6", "10 0 2 6 4", "10 1 5 7 3", "12 0 7", "11 0 1 5 4" };
+		ac += "numsurf " + surfs.Length + "\n";
+		foreach (string s in surfs) {
+			string[] refs = s.Split (' ');
+			ac += "SURF 0x" + refs [0] + "\nmat 0\nrefs " + (refs.Length - 1) + "\n";
+			for (int i = 1; i < refs.Length; i++)
+				ac += refs [i] + " 0 0\n";
+		}
+		string dir = TestGame.NewData () + "/";
+		Directory.CreateDirectory (dir);
+		File.WriteAllText (dir + "box.ac", ac + "kids 0\n");
+
+		GameObject go = new ModelLoader ().parseAC3D (dir, "box.ac").createGameObject ();
+		Mesh box = go.transform.Find ("box").GetComponent<MeshFilter> ().sharedMesh;
+		Assert.Equal (6 * 2 * 3, box.triangles.Length);
 	}
 }

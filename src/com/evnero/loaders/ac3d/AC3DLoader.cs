@@ -199,7 +199,7 @@ namespace com.evnero.loaders.ac3d
 					case "numsurf":
 						int numSurf = int.Parse(tokens[1], CultureInfo.InvariantCulture);
 						for (int i = 0; i < numSurf; i++)
-							surfaces.Add(readSurface());
+							readSurface(surfaces);
 						break;
 					case "kids":
 						numKids = int.Parse(tokens[1], CultureInfo.InvariantCulture);
@@ -229,8 +229,8 @@ namespace com.evnero.loaders.ac3d
 			return obj;
 		}
 
-		// SURF 0xNN, mat i, refs n, then n lines "index u v"
-		private AC3DSurface readSurface()
+		// SURF 0xNN, mat i, refs n, then n lines "index u v"; adds the polygon's triangles to surfaces
+		private void readSurface(ArrayList surfaces)
 		{
 			int flags = 0;
 			int material = 0;
@@ -269,9 +269,11 @@ namespace com.evnero.loaders.ac3d
 			}
 
 			// the low 4 bits are the type (0 polygon, 1 closed line, 2 line), 0x10 is shaded and
-			// 0x20 is two-sided
-			return new AC3DSurface(flags & 0xF, (flags & 0x20) != 0, (flags & 0x10) != 0,
-			                       material, surfVerts, textCoords);
+			// 0x20 is two-sided; the mesh takes triangles: a polygon becomes a fan of them, a line none
+			for (int i = 2; (flags & 0xF) == AC3DSurface.POLYGON && i < surfVerts.Length; i++)
+				surfaces.Add(new AC3DSurface(AC3DSurface.POLYGON, (flags & 0x20) != 0, (flags & 0x10) != 0, material,
+				                             new int[] { surfVerts[0], surfVerts[i - 1], surfVerts[i] },
+				                             new float[][] { textCoords[0], textCoords[i - 1], textCoords[i] }));
 		}
 
 		// "data n" is followed by n characters, which may run over several lines
