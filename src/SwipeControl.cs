@@ -290,7 +290,11 @@ public class SwipeControl  : MonoBehaviour
 	private Vector2 touchPosOld;	
 	
 	public enum Swipe { NONE, UP/*forw*/, DOWN/*bkwd*/, RIGHT, LEFT };
-	public const int SWIPE_NONE = (int)Swipe.NONE, SWIPE_UP = (int)Swipe.UP, SWIPE_DOWN = (int)Swipe.DOWN, SWIPE_RIGHT = (int)Swipe.RIGHT, SWIPE_LEFT = (int)Swipe.LEFT;
+	public const int SWIPE_NONE = (int)Swipe.NONE;
+	public const int SWIPE_UP = (int)Swipe.UP;
+	public const int SWIPE_DOWN = (int)Swipe.DOWN;
+	public const int SWIPE_RIGHT = (int)Swipe.RIGHT;
+	public const int SWIPE_LEFT = (int)Swipe.LEFT;
 	/// <summary>
 	/// Returns an int in Swipe order (0 none, 1 up, 2 down, 3 right, 4 left). It uses the larger
 	/// axis and only reports once per touch. Example: position (0.2, -0.05) with minSwipeLen 0.05

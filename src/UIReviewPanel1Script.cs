@@ -9,7 +9,15 @@ public class UIReviewPanel1Script : MonoBehaviour {
 	public int result = 0;
 
 	void Start () {
-		transform.Find ("Yes").GetComponent<Button> ().onClick.AddListener (() => result = 2);
-		transform.Find ("No").GetComponent<Button> ().onClick.AddListener (() => result = 1);
+		transform.Find ("Yes").GetComponent<Button> ().onClick.AddListener (OnYes);
+		transform.Find ("No").GetComponent<Button> ().onClick.AddListener (OnNo);
+	}
+
+	void OnYes () {
+		result = 2;
+	}
+
+	void OnNo () {
+		result = 1;
 	}
 }

@@ -9,8 +9,20 @@ public class UIReviewPanel2Script : MonoBehaviour {
 	public int result = 0;
 
 	void Start () {
-		transform.Find ("Rate").GetComponent<Button> ().onClick.AddListener (() => result = 1);
-		transform.Find ("Later").GetComponent<Button> ().onClick.AddListener (() => result = 2);
-		transform.Find ("No").GetComponent<Button> ().onClick.AddListener (() => result = 3);
+		transform.Find ("Rate").GetComponent<Button> ().onClick.AddListener (OnRate);
+		transform.Find ("Later").GetComponent<Button> ().onClick.AddListener (OnLater);
+		transform.Find ("No").GetComponent<Button> ().onClick.AddListener (OnNo);
+	}
+
+	void OnRate () {
+		result = 1;
+	}
+
+	void OnLater () {
+		result = 2;
+	}
+
+	void OnNo () {
+		result = 3;
 	}
 }

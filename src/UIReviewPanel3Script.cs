@@ -9,13 +9,20 @@ using UnityEngine.UI;
 public class UIReviewPanel3Script : MonoBehaviour {
 	public int result = 0;
 	public string text = string.Empty;
+	InputField field;
 
 	void Start () {
-		InputField field = transform.Find ("Feedback").GetComponent<InputField> ();
-		transform.Find ("Cancel").GetComponent<Button> ().onClick.AddListener (() => result = 1);
-		transform.Find ("Submit").GetComponent<Button> ().onClick.AddListener (() => {
-			text = field.text;
-			result = 2;
-		});
+		field = transform.Find ("Feedback").GetComponent<InputField> ();
+		transform.Find ("Cancel").GetComponent<Button> ().onClick.AddListener (OnCancel);
+		transform.Find ("Submit").GetComponent<Button> ().onClick.AddListener (OnSubmit);
+	}
+
+	void OnCancel () {
+		result = 1;
+	}
+
+	void OnSubmit () {
+		text = field.text;
+		result = 2;
 	}
 }
