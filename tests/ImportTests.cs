@@ -8,24 +8,20 @@ using Xunit;
 
 public class ImportTests : IDisposable
 {
-	readonly string root = TestGame.NewData (), data, oldData = Application.persistentDataPath;
-	readonly Context ctx = new Context ();
+	readonly string root = TestGame.NewData (), data;
+	readonly Context ctx;
 
-	// A data folder of its own, and a Context with an empty catalogue for the job to fill.
+	// The game started as the program starts it, on a data folder of its own, so the job fills
+	// the real catalogue; the zips lie in a folder beside it.
 	public ImportTests ()
 	{
-		PlayerLoop.Reset ();
-		data = Path.Combine (root, "data");
-		Directory.CreateDirectory (data);
-		Application.persistentDataPath = data;
-		Context.setContext (ctx);
-		ctx.modelItems = new GameItem[0];
+		Directory.CreateDirectory (root);
+		ctx = TestGame.StartToMenu (TestGame.NewData ());
+		data = Application.persistentDataPath;
 	}
 
 	public void Dispose ()
 	{
-		Context.setContext (null);
-		Application.persistentDataPath = oldData;
 		TestGame.DeleteData ();
 	}
 
@@ -41,12 +37,14 @@ public class ImportTests : IDisposable
 			Put (z, "TestHeli/body.ac", "AC3Db\nOBJECT world\nkids 0\n");
 		}
 
+		int before = ctx.modelItems.Length;
 		Job job = Import ("file://" + zip);
 
 		Assert.Equal (0f, job.retCode);
 		Assert.True (File.Exists (Path.Combine (data, "TestHeli", "params.txt")));
 		Assert.False (File.Exists (Path.Combine (data, "TestHeli.zip")));
-		GameItem gi = Assert.Single (ctx.modelItems);
+		Assert.Equal (before + 1, ctx.modelItems.Length);
+		GameItem gi = GameItem.getItemById (ctx.modelItems, "TestHeli");
 		Assert.Equal ("TestHeli", gi.title);
 		Assert.Equal ("Imported model", gi.description);
 		Assert.Equal (1f, gi.loadMethod);
@@ -56,6 +54,7 @@ public class ImportTests : IDisposable
 	[Fact]
 	public void RejectedDownloadsImportNothing ()
 	{
+		int before = ctx.modelItems.Length;
 		// Neither a .zip nor a .lst: the job stops before it fetches anything.
 		File.WriteAllText (Path.Combine (root, "model.txt"), "not a package");
 		Assert.Equal (1f, Import ("file://" + Path.Combine (root, "model.txt")).retCode);
@@ -70,7 +69,7 @@ public class ImportTests : IDisposable
 		Import ("file://" + zip);
 		Assert.False (File.Exists (Path.Combine (root, "escaped.txt")));
 		Assert.False (Directory.Exists (Path.Combine (data, "Escape")));
-		Assert.Empty (ctx.modelItems);
+		Assert.Equal (before, ctx.modelItems.Length);
 	}
 
 	// As ImportMenu's Import button starts it, then polls Finish each frame.

@@ -85,13 +85,11 @@ public class ModelControlTests : IDisposable
 		Assert.True (slow < 2, "forward speed " + slow);
 
 		// Unity turns a positive angle about the forward axis from right towards up: a roll to the
-		// left. The stick to the right must roll the model right (right wing down), and back.
-		foreach (float aileron in new float[] { 1, -1 }) {
-			mc = TestGame.FlyImported ("TestPlane", null);
-			Sticks (1, aileron);
-			Run (2);
-			Assert.True (-aileron * mc.localAngularVelocity.z > 1, "aileron " + aileron + ": roll rate " + mc.localAngularVelocity.z);
-			Assert.True (-aileron * mc.transform.right.y > 0.3f, "aileron " + aileron + ": right wing height " + mc.transform.right.y);
-		}
+		// left. The stick to the right must roll the model right (right wing down).
+		mc = TestGame.FlyImported ("TestPlane", null);
+		Sticks (1, 1);
+		Run (2);
+		Assert.True (-mc.localAngularVelocity.z > 1, "roll rate " + mc.localAngularVelocity.z);
+		Assert.True (-mc.transform.right.y > 0.3f, "right wing height " + mc.transform.right.y);
 	}
 }

@@ -108,7 +108,11 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		Context ctx = TestGame.StartToMenu (TestGame.NewData ());
 		TestGame.Click ("Model: Trainer Heli");
 		ShowItem ("Racer");
+		failedPurchase = null;
+		Prime31.GoogleIABManager.purchaseFailedEvent += purchaseFailed;
 		TestGame.Click ("Buy");
+		Prime31.GoogleIABManager.purchaseFailedEvent -= purchaseFailed;
+		Assert.Equal ("purchase not paid: heli.racer", failedPurchase);
 		GameItem racer = Item (ctx.modelItems, "heli.racer");
 		Assert.Equal (0, racer.state);
 		Assert.Equal (0, racer.orderState);
@@ -153,7 +157,7 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		Assert.Contains ("sign-in http://sim.test/endpoint user=pilot1 -> refused", site.log.ToString ());
 	}
 
-	// The review prompt's feedback reaches the server.
+	// The review prompt's feedback reaches the server; the panel closes and the prompt is disarmed.
 	[Fact]
 	public void ReviewFeedbackReachesTheServer ()
 	{
@@ -168,6 +172,8 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 			PlayerLoop.Active<InputField> () [0].text = "too hard to hover";
 			TestGame.Click ("Submit");
 			Assert.Contains ("feedback http://sim.test/endpoint os=iOS data=too hard to hover", site.log.ToString ());
+			Assert.Null (TestGame.UIButton ("Submit"));
+			Assert.StartsWith ("0", PlayerPrefs.GetString ("Review1").Trim ());
 		} finally {
 			File.WriteAllLines (options, old);
 		}
@@ -200,5 +206,13 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		GameItem gi = GameItem.getItemById (items, id);
 		Assert.NotNull (gi);
 		return gi;
+	}
+
+	// What the billing stand-in's purchase-failed event said last.
+	static string failedPurchase;
+
+	static void purchaseFailed (string error, int response)
+	{
+		failedPurchase = error;
 	}
 }

@@ -1,13 +1,21 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class WindTests
+public class WindTests : IDisposable
 {
+	readonly string data = TestGame.NewData (), oldDataPath = Application.dataPath;
+
+	public void Dispose ()
+	{
+		Application.dataPath = oldDataPath;
+		TestGame.DeleteData ();
+	}
+
 	[Fact]
 	public void SteadyWindTurnsWithItsDirection ()
 	{
-		string data = Path.Combine (Path.GetTempPath (), "windtest-" + Path.GetRandomFileName ());
 		string dir = Path.Combine (data, "Resources", "wind");
 		Directory.CreateDirectory (dir);
 		File.WriteAllLines (Path.Combine (dir, "Breeze.sc.txt"), new[] { ">script", ">name Breeze", ">desc", "steady breeze", "<desc", ">windef", "steady", "<windef" });
