@@ -5,7 +5,7 @@ using Xunit;
 
 public class WindTests : IDisposable
 {
-	readonly string data = TestGame.NewData (), oldDataPath = Application.dataPath;
+	readonly string oldDataPath = Application.dataPath;
 
 	public void Dispose ()
 	{
@@ -16,6 +16,7 @@ public class WindTests : IDisposable
 	[Fact]
 	public void SteadyWindTurnsWithItsDirection ()
 	{
+		string data = TestGame.NewData ();
 		string dir = Path.Combine (data, "Resources", "wind");
 		Directory.CreateDirectory (dir);
 		File.WriteAllLines (Path.Combine (dir, "Breeze.sc.txt"), new[] { ">script", ">name Breeze", ">desc", "steady breeze", "<desc", ">windef", "steady", "<windef" });
@@ -42,5 +43,36 @@ public class WindTests : IDisposable
 		Vector3 turned = wind.getWindVect (new Vector3 (0, 1, 0));
 		Assert.Equal (0, turned.x, 3);
 		Assert.Equal (-east.x, turned.z, 3);
+	}
+
+	// The Trainer's fuselage drag carries it with the wind: the same climb drifts sideways in
+	// Steady Wind and not in No Wind.
+	[Fact]
+	public void SteadyWindDriftsTheTrainer ()
+	{
+		Vector3 windy = Climb ("Steady Wind"), calm = Climb (null);
+		Assert.True (new Vector2 (windy.x, windy.z).magnitude > 2, "drift " + windy);
+		Assert.True (new Vector2 (calm.x, calm.z).magnitude < 0.01f, "drift " + calm);
+	}
+
+	// Starts the game with the gamepad/keyboard controller chosen, picks the wind in the menu (null:
+	// the first start's No Wind) and gives where the Trainer is after three seconds at full throttle.
+	static Vector3 Climb (string wind)
+	{
+		string data = TestGame.NewData ();
+		Application.persistentDataPath = data;
+		PlayerPrefs.SetFloat ("controllerType", 2);
+		PlayerPrefs.Save ();
+		TestGame.StartToMenu (data);
+		if (wind != null) {
+			TestGame.Click ("Wind: No Wind");
+			TestGame.Click (wind);
+			TestGame.Click ("Select");
+		}
+		TestGame.Click ("Start");
+		Program.Run ("axis Throttle1 1");
+		Program.Run ("axis Throttle1NG 1");
+		Program.Run ("frames 150");
+		return Context.getContext ().model.transform.position;
 	}
 }

@@ -6,6 +6,7 @@
 // the network is out of reach. A request is done when it is constructed.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
@@ -141,7 +142,8 @@ namespace UnityEngine
 	}
 
 	// A placeholder prefab: one line an object, "PATH: Type Type ... = label", PATH "." being the root;
-	// the label is the text of the last component that has one (UI Text, InputField). '#' starts a comment.
+	// the label is the text of the last component that has one (UI Text, InputField), or for a
+	// MeshFilter "X Y Z", the size of the box mesh it holds, centred on the node. '#' starts a comment.
 	internal static class Prefab
 	{
 		internal static GameObject Build (string name, string lines)
@@ -166,7 +168,9 @@ namespace UnityEngine
 				if (colon >= 0)
 					foreach (string tn in line.Substring (colon + 1).Split (new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries))
 						last = go.AddComponent (FindType (tn));
-				if (label != null && last != null) {
+				if (label != null && last is MeshFilter)
+					((MeshFilter)last).sharedMesh = Box (label);
+				else if (label != null && last != null) {
 					var p = last.GetType ().GetProperty ("text");
 					if (p != null)
 						p.SetValue (last, label);
@@ -176,6 +180,19 @@ namespace UnityEngine
 			}
 			root.selfActive = true;
 			return root;
+		}
+
+		static Mesh Box (string size)
+		{
+			string[] s = size.Split (' ', StringSplitOptions.RemoveEmptyEntries);
+			Vector3 h = new Vector3 (float.Parse (s [0], CultureInfo.InvariantCulture), float.Parse (s [1], CultureInfo.InvariantCulture), float.Parse (s [2], CultureInfo.InvariantCulture)) * 0.5f;
+			Vector3[] v = new Vector3[8];
+			for (int i = 0; i < 8; i++)
+				v [i] = new Vector3 ((i & 4) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 1) != 0 ? h.z : -h.z);
+			Mesh m = new Mesh ();
+			m.vertices = v;
+			m.triangles = new int[] { 0, 1, 3, 0, 3, 2, 4, 6, 7, 4, 7, 5, 0, 4, 5, 0, 5, 1, 2, 3, 7, 2, 7, 6, 0, 2, 6, 0, 6, 4, 1, 5, 7, 1, 7, 3 };
+			return m;
 		}
 
 		static GameObject Node (GameObject root, string path)
