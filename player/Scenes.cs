@@ -24,7 +24,7 @@ public static class Scenes
 		foreach (string a in axes)
 			Input.SetAxis (a, 0);
 
-		PlayerLoop.RegisterLevel (Context.LEVEL_START, () => Make ("Context", typeof(Context)));
+		PlayerLoop.RegisterLevel (Context.LEVEL_START, StartLevel);
 		PlayerLoop.RegisterLevel (Context.LEVEL_MENU, () => {
 			Make ("Camera", typeof(Camera), typeof(MainMenu));
 			Make ("DirectionalLight");
@@ -47,6 +47,12 @@ public static class Scenes
 		});
 		PlayerLoop.RegisterLevel (Context.LEVEL_SIGNIN, () => Make ("Camera", typeof(Camera), typeof(SignInMenu)));
 		PlayerLoop.LoadLevelNow (Context.LEVEL_START);
+	}
+
+	// The Context object, with the default floor its scene hands it.
+	static void StartLevel ()
+	{
+		Make ("Context", typeof(Context)).GetComponent<Context> ().floorObject1 = (GameObject)Resources.Load ("landscapes/Common/FloorObject");
 	}
 
 	static void Play ()

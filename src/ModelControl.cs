@@ -67,7 +67,9 @@ public class ModelControl : MonoBehaviour {
 
 	/// <summary>
 	/// Loads body.ac and fmodel.ac of the model folder into one root object with the children
-	/// "body" and "fmodel". The root gets its ModelControl here, so the parts find the folder.
+	/// "body" and "fmodel", and a hidden "colbody" with colliders fitted to the meshes of
+	/// colbody.ac, or of body.ac when the folder has none. The root gets its ModelControl here,
+	/// so the parts find the folder.
 	/// </summary>
 	public static GameObject createInstanceFromFiles (string appDataPath, string modelDirName)
 	{
@@ -87,6 +89,15 @@ public class ModelControl : MonoBehaviour {
 		GameObject f = ml.parseAC3D (path, "fmodel.ac").createGameObject ();
 		f.name = "fmodel";
 		f.transform.parent = go.transform;
+
+		string cf = "colbody.ac";
+		if (!System.IO.File.Exists (System.IO.Path.Combine (path, cf)))
+			cf = "body.ac";
+		GameObject c = ml.parseAC3D (path, cf).createGameObject ();
+		c.name = "colbody";
+		c.transform.parent = go.transform;
+		new CreateCollider ().addColliders (c.transform);
+		mc.hideGO (false, c);
 
 		Debug.Log ("createInstanceFromFiles: " + path + " " + ml.getLogData ());
 		return go;
@@ -322,13 +333,13 @@ public class ModelControl : MonoBehaviour {
 
 	/// <summary>
 	/// mode 1: a model from files, its sounds are the wavdata/ files of the folder (SoundControl
-	/// mode 0); mode 2: an instance of a Resources item, its sounds lie under the same Resources
-	/// path (SoundControl mode 1).
+	/// mode 0); mode 2: an instance of a prefab (Resources or a downloaded bundle), its sounds are
+	/// the AudioSources of its children audio0, audio1, ... (SoundControl mode 2).
 	/// </summary>
 	public static void organizeSound (int mode, ModelControl mc, string appDataPath, string modelDirName)
 	{
 		SoundControl sc = new SoundControl ();
-		sc.setParams (mode - 1, mc, appDataPath, modelDirName, mc.model, mc.modelType, mc.modelSubType);
+		sc.setParams (mode == 1 ? 0 : 2, mc, appDataPath, modelDirName, mc.model, mc.modelType, mc.modelSubType);
 		sc.loadSound ();
 		mc.soundControl = sc;
 	}
@@ -411,8 +422,36 @@ public class ModelControl : MonoBehaviour {
 	void FixedUpdate ()
 	{
 		float fdt = Time.fixedDeltaTime;
+		ctx.updateModelUse (fdt, body);
 		localAngularVelocity = transform.InverseTransformDirection (body.angularVelocity);
 		for (int i = 0; i < simParts.Length; i++)
 			simParts [i].FixedUpdate (fdt);
+	}
+
+	/// <summary>
+	/// A contact on a collider under a rotor's or prop's "name_rot" node is a crash of that part;
+	/// the body or gear resting on the ground is not. Once crashed, later contacts are ignored.
+	/// </summary>
+	void OnCollisionStay (Collision collision)
+	{
+		if (ctx.crashFlag != 0)
+			return;
+		for (int i = 0; i < collision.contacts.Length; i++) {
+			for (Transform t = collision.contacts [i].thisCollider.transform; t != null && t != transform; t = t.parent) {
+				for (int k = 0; k < props.Length; k++) {
+					if (t.name != props [k].name + "_rot")
+						continue;
+					ctx.crashFlag = 1;
+					modelCrash = 2;
+					if (props [k].pr.pType == props [k].pr.T_MAINROTOR)
+						mainRotorCrash = 1;
+					else if (props [k].pr.pType == props [k].pr.T_TAILROTOR)
+						tailRotorCrash = 1;
+					else
+						propCrash = 1;
+					return;
+				}
+			}
+		}
 	}
 }

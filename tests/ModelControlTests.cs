@@ -4,9 +4,8 @@
  * from its start scene with the gamepad/keyboard controller chosen, the model is picked and the
  * play level is loaded, where LevelMenu builds it through Context.instantiateModel and
  * instantiateModelEvneRo. The sticks are the input axes the Controller reads, which reach the
- * model through GamePadControl and SimTransmiter.
- * The engine stand-in has no ground contact: a model falls from its start, so heights and speeds
- * are compared after the rotor or prop has spun up, and against a run with the throttle low.
+ * model through GamePadControl and SimTransmiter. The model starts on the field's floor, which
+ * holds it through its colliders (the plane's wheels through their gear).
  */
 using System;
 using UnityEngine;
@@ -20,12 +19,14 @@ public class ModelControlTests : IDisposable
 	}
 
 	// The Controller reads the throttle from "Throttle1NG" in stick modes 2 and 4, from "Throttle1"
-	// in modes 1 and 3. A positive "Aileron1" is the stick to the right.
-	static void Sticks (float throttle, float aileron)
+	// in modes 1 and 3, the elevator likewise. A positive "Aileron1" is the stick to the right.
+	static void Sticks (float throttle, float aileron, float elevator)
 	{
 		Input.SetAxis ("Throttle1", throttle);
 		Input.SetAxis ("Throttle1NG", throttle);
 		Input.SetAxis ("Aileron1", aileron);
+		Input.SetAxis ("Elevator1", elevator);
+		Input.SetAxis ("Elevator1NG", elevator);
 	}
 
 	static void Run (float seconds)
@@ -35,60 +36,80 @@ public class ModelControlTests : IDisposable
 			PlayerLoop.Frame ();
 	}
 
+	// Resting on the field, full throttle lifts the heli; with the throttle off it comes back down
+	// onto the field and stops there. The time it flew counts as use.
 	[Fact]
-	public void HeliThrottleSpinsTheRotorAndLifts ()
+	public void HeliLiftsOffTheFieldAndLandsBackOnIt ()
 	{
 		ModelControl mc = TestGame.FlyImported ("TestHeli", null);
 		Assert.Equal (0, mc.modelType);
 		Assert.Equal (Context.M_HELI, mc.ctx.mType);
-		Sticks (1, 0);
-		Run (2);
-		float y2 = mc.transform.position.y;
-		Run (2);
-		float high = mc.transform.position.y;
-		Assert.True (mc.rpm > 0.9f, "rotor rpm " + mc.rpm);
-		Assert.True (mc.body.velocity.y > 1, "climb " + mc.body.velocity.y);
-		Assert.True (high > y2 + 2, "height " + y2 + " -> " + high);
+		Sticks (-1, 0, 0);
+		Run (1);
+		float ground = mc.transform.position.y;
+		Run (1);
+		Assert.Equal (ground, mc.transform.position.y, 3);
+		Assert.Equal (0, mc.body.velocity.y, 3);
 
-		mc = TestGame.FlyImported ("TestHeli", null);
-		Sticks (-1, 0);
-		Run (2);
-		y2 = mc.transform.position.y;
-		Run (2);
-		float low = mc.transform.position.y;
+		Sticks (1, 0, 0);
+		Run (4);
+		Assert.True (mc.rpm > 0.9f, "rotor rpm " + mc.rpm);
+		Assert.True (mc.transform.position.y > ground + 2, "height " + ground + " -> " + mc.transform.position.y);
+		Assert.True (mc.ctx.getTotalUseTime () > 0);
+
+		Sticks (-1, 0, 0);
+		Run (6);
 		Assert.True (mc.rpm < 0.05f, "rotor rpm " + mc.rpm);
-		Assert.True (mc.body.velocity.y < -10, "fall " + mc.body.velocity.y);
-		Assert.True (low < y2 - 10, "height " + y2 + " -> " + low);
-		Assert.True (high > low + 20, "throttle high " + high + ", low " + low);
+		Assert.Equal (ground, mc.transform.position.y, 1);
+		Assert.Equal (0, mc.body.velocity.magnitude, 2);
+		Assert.Equal (0, mc.ctx.crashFlag);
+	}
+
+	// Rolled over onto its rotor (aileron held), the heli crashes: the rotor stops, the crash sound
+	// has played, and three seconds on the play level freezes.
+	[Fact]
+	public void HeliRolledOntoItsRotorCrashes ()
+	{
+		ModelControl mc = TestGame.FlyImported ("TestHeli", null);
+		Sticks (0, 1, 0);
+		Run (2);
+		Assert.NotEqual (0, mc.ctx.crashFlag);
+		Assert.Equal (1, mc.mainRotorCrash);
+		Assert.Equal (3, mc.modelCrash);
+		Assert.True (mc.rpm < 0.05f, "rotor rpm " + mc.rpm);
+		Run (4);
+		Assert.Equal (0, Time.timeScale);
 	}
 
 	[Fact]
 	public void PlaneThrottleDrivesItForwardAndAileronRollsIt ()
 	{
-		// Forward: the speed over the ground along the heading the model started with.
+		// With the throttle low the plane stays where it stands on its wheels.
 		ModelControl mc = TestGame.FlyImported ("TestPlane", null);
 		Assert.Equal (1, mc.modelType);
 		Assert.Equal (Context.M_PLANE, mc.ctx.mType);
-		Vector3 heading = Vector3.Scale (mc.transform.forward, new Vector3 (1, 0, 1)).normalized;
-		Sticks (1, 0);
+		Vector3 start = mc.transform.position;
+		Sticks (-1, 0, 0);
 		Run (2);
-		float fast = Vector3.Dot (mc.body.velocity, heading);
-		Assert.True (mc.rpm > 0.9f, "prop rpm " + mc.rpm);
-		Assert.True (fast > 5, "forward speed " + fast);
-
-		mc = TestGame.FlyImported ("TestPlane", null);
-		heading = Vector3.Scale (mc.transform.forward, new Vector3 (1, 0, 1)).normalized;
-		Sticks (-1, 0);
-		Run (2);
-		float slow = Vector3.Dot (mc.body.velocity, heading);
 		Assert.True (mc.rpm < 0.3f, "prop rpm " + mc.rpm);
-		Assert.True (slow < 2, "forward speed " + slow);
+		Assert.True (Vector3.Distance (start, mc.transform.position) < 0.05f, "moved " + start + " -> " + mc.transform.position);
+
+		// Full throttle and up elevator: it rolls along the field on its wheels and takes off.
+		mc = TestGame.FlyImported ("TestPlane", null);
+		start = mc.transform.position;
+		Vector3 heading = mc.transform.forward;
+		Sticks (1, 0, 1);
+		Run (2);
+		Assert.True (mc.rpm > 0.7f, "prop rpm " + mc.rpm);
+		Assert.True (Vector3.Dot (mc.body.velocity, heading) > 3, "forward speed " + mc.body.velocity);
+		Assert.Equal (start.y, mc.transform.position.y, 1);
+		Run (3);
+		Assert.True (mc.transform.position.y > start.y + 2, "height " + start.y + " -> " + mc.transform.position.y);
 
 		// Unity turns a positive angle about the forward axis from right towards up: a roll to the
 		// left. The stick to the right must roll the model right (right wing down).
-		mc = TestGame.FlyImported ("TestPlane", null);
-		Sticks (1, 1);
-		Run (2);
+		Sticks (1, 1, 0);
+		Run (1);
 		Assert.True (-mc.localAngularVelocity.z > 1, "roll rate " + mc.localAngularVelocity.z);
 		Assert.True (-mc.transform.right.y > 0.3f, "right wing height " + mc.transform.right.y);
 	}

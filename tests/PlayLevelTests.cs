@@ -3,8 +3,7 @@
  * tests/models lies in the data folder as an imported model, the game starts from its start
  * scene with the gamepad/keyboard controller chosen, the model is picked and the play level is
  * loaded; the overlay's buttons are clicked with the player's "click" command (Program.Run).
- * The engine stand-in has no ground contact: the model falls from its start, so the rotor's
- * rpm tells whether the motor drives it.
+ * The rotor's rpm tells whether the motor drives it.
  */
 using System;
 using System.Buffers.Binary;

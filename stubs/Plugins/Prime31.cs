@@ -16,7 +16,6 @@ namespace Prime31
 		public enum GooglePurchaseState
 		{
 			Purchased,
-			Canceled,
 			Refunded
 		}
 

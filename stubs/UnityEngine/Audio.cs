@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's audio types: AudioSource and AudioClip. Nothing is heard;
-// each object keeps what is set on it, and Play/Stop keep the playing state.
+// each object keeps what is set on it, Play/Stop keep the playing state, and Play logs the clip it plays.
 namespace UnityEngine
 {
 	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
@@ -22,7 +22,12 @@ namespace UnityEngine
 		bool playing;
 
 		public bool isPlaying { get { return playing; } }
-		public void Play () { playing = clip != null; }
+		public void Play ()
+		{
+			playing = clip != null;
+			if (playing)
+				Debug.Log ("AudioSource " + name + " plays " + clip.name + (mute ? " (muted)" : ""));
+		}
 		public void Stop () { playing = false; }
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics: Rigidbody integrates the forces and torques added to it each fixed step;
-// colliders are boxes in world space that Physics.Raycast tests; there is no collision solver.
+// colliders are boxes in world space that Physics.Raycast tests. Contacts only: a body whose colliders overlap a
+// collider of an object without a Rigidbody gets OnCollisionEnter/OnCollisionStay and is stopped at that surface.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +17,7 @@ namespace UnityEngine
 		Vector3 com, tensor = new Vector3 (1, 1, 1) / 6f;
 		bool comSet, tensorSet;
 		Vector3 force, torque;
+		bool touching;
 
 		public Vector3 centerOfMass { get { return com; } set { com = value; comSet = true; } }
 		public Vector3 inertiaTensor { get { return tensorSet ? tensor : tensor * mass; } set { tensor = value; tensorSet = true; } }
@@ -37,7 +39,6 @@ namespace UnityEngine
 		}
 		public void AddForce (float x, float y, float z) { AddForce (new Vector3 (x, y, z)); }
 		public void AddRelativeForce (Vector3 f) { AddForce (transform.TransformDirection (f)); }
-		public void AddTorque (Vector3 t) { torque += t; }
 		public void AddRelativeTorque (Vector3 t) { torque += transform.TransformDirection (t); }
 		public void AddForceAtPosition (Vector3 f, Vector3 p) { AddForceAtPosition (f, p, ForceMode.Force); }
 		public void AddForceAtPosition (Vector3 f, Vector3 p, ForceMode mode)
@@ -50,7 +51,6 @@ namespace UnityEngine
 				angularVelocity += TensorSolve (t) * (mode == ForceMode.Impulse ? 1 : mass);
 		}
 		public Vector3 GetPointVelocity (Vector3 p) { return velocity + Vector3.Cross (angularVelocity, p - worldCenterOfMass); }
-		public Vector3 GetRelativePointVelocity (Vector3 p) { return GetPointVelocity (transform.TransformPoint (p)); }
 
 		// World torque divided by the inertia tensor, in its principal frame.
 		Vector3 TensorSolve (Vector3 t)
@@ -74,8 +74,58 @@ namespace UnityEngine
 				Vector3 pos = transform.position;
 				transform.rotation = (dq * transform.rotation).Normalized ();
 				transform.position = c + velocity * dt + dq * (pos - c);
+				Contacts ();
 			}
 			force = torque = Vector3.zero;
+		}
+
+		// Each of the body's colliders against each collider of an object without a Rigidbody: where their
+		// boxes overlap, the contact's normal is the other box's face of least overlap; the body is moved
+		// out along it and loses its speed into it, then hears of the contacts as Unity tells a body.
+		void Contacts ()
+		{
+			var contacts = new List<ContactPoint> ();
+			foreach (Collider mine in GetComponentsInChildren<Collider> (false)) {
+				if (!Solid (mine) || mine.attachedRigidbody != this)
+					continue;
+				foreach (GameObject go in PlayerLoop.objects.ToArray ())
+					foreach (Collider other in go.GetComponents<Collider> ()) {
+						if (!Solid (other) || !go.activeInHierarchy || other.attachedRigidbody != null)
+							continue;
+						Bounds a = mine.bounds, b = other.bounds;
+						Vector3 lo = Vector3.Max (a.min, b.min), hi = Vector3.Min (a.max, b.max), n = Vector3.zero;
+						float depth = float.MaxValue;
+						for (int i = 0; i < 3; i++)
+							if (hi [i] - lo [i] < depth) {
+								depth = hi [i] - lo [i];
+								n = Vector3.zero;
+								n [i] = a.center [i] < b.center [i] ? -1 : 1;
+							}
+						if (depth < 0)
+							continue;
+						ContactPoint cp = new ContactPoint ();
+						cp.point = (lo + hi) * 0.5f;
+						cp.normal = n;
+						cp.thisCollider = mine;
+						cp.otherCollider = other;
+						contacts.Add (cp);
+						transform.position += n * depth;
+						if (Vector3.Dot (velocity, n) < 0)
+							velocity -= n * Vector3.Dot (velocity, n);
+					}
+			}
+			bool was = touching;
+			touching = contacts.Count > 0;
+			if (!touching)
+				return;
+			Collision c = new Collision ();
+			c.contacts = contacts.ToArray ();
+			gameObject.SendMessage (was ? "OnCollisionStay" : "OnCollisionEnter", c, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static bool Solid (Collider c)
+		{
+			return c.enabled && !c.isTrigger && !(c is WheelCollider);
 		}
 	}
 
@@ -137,7 +187,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 		internal override void Added () { MeshFilter mf = GetComponent<MeshFilter> (); sharedMesh = mf != null ? mf.sharedMesh : null; }
 		internal override Bounds LocalBounds { get { return sharedMesh != null ? sharedMesh.bounds : new Bounds (); } }
 	}
@@ -159,8 +208,6 @@ namespace UnityEngine
 
 	public class Collision
 	{
-		public GameObject gameObject;
-		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts = new ContactPoint[0];
 	}
 

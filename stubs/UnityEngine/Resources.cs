@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 
@@ -142,8 +143,9 @@ namespace UnityEngine
 	}
 
 	// A placeholder prefab: one line an object, "PATH: Type Type ... = label", PATH "." being the root;
-	// the label is the text of the last component that has one (UI Text, InputField), or for a
-	// MeshFilter "X Y Z", the size of the box mesh it holds, centred on the node. '#' starts a comment.
+	// the label is the text of the last component that has one (UI Text, InputField), for a MeshFilter "X Y Z",
+	// the size of the box mesh it holds, centred on the node, else the values of the component's fields
+	// ("center 0 1 0 size 2 2 2" for a BoxCollider, "clip crash1" for an AudioSource). '#' starts a comment.
 	internal static class Prefab
 	{
 		internal static GameObject Build (string name, string lines)
@@ -174,8 +176,10 @@ namespace UnityEngine
 					var p = last.GetType ().GetProperty ("text");
 					if (p != null)
 						p.SetValue (last, label);
-					else
+					else if (last.GetType ().GetField ("text") != null)
 						last.GetType ().GetField ("text").SetValue (last, label);
+					else
+						SetFields (last, label);
 				}
 			}
 			root.selfActive = true;
@@ -185,7 +189,7 @@ namespace UnityEngine
 		static Mesh Box (string size)
 		{
 			string[] s = size.Split (' ', StringSplitOptions.RemoveEmptyEntries);
-			Vector3 h = new Vector3 (float.Parse (s [0], CultureInfo.InvariantCulture), float.Parse (s [1], CultureInfo.InvariantCulture), float.Parse (s [2], CultureInfo.InvariantCulture)) * 0.5f;
+			Vector3 h = new Vector3 (Num (s [0]), Num (s [1]), Num (s [2])) * 0.5f;
 			Vector3[] v = new Vector3[8];
 			for (int i = 0; i < 8; i++)
 				v [i] = new Vector3 ((i & 4) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 1) != 0 ? h.z : -h.z);
@@ -194,6 +198,30 @@ namespace UnityEngine
 			m.triangles = new int[] { 0, 1, 3, 0, 3, 2, 4, 6, 7, 4, 7, 5, 0, 4, 5, 0, 5, 1, 2, 3, 7, 2, 7, 6, 0, 2, 6, 0, 6, 4, 1, 5, 7, 1, 7, 3 };
 			return m;
 		}
+
+		// "name x y z name v ...": each named field of c gets the numbers that follow, a Vector3 or a float;
+		// a field that holds an engine object gets a blank one of that name ("clip crash1").
+		static void SetFields (Component c, string label)
+		{
+			string[] w = label.Split (new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			for (int i = 0; i < w.Length;) {
+				FieldInfo f = c.GetType ().GetField (w [i]);
+				if (typeof(Object).IsAssignableFrom (f.FieldType)) {
+					Object o = Resources.Blank (f.FieldType);
+					o.name = w [i + 1];
+					f.SetValue (c, o);
+					i += 2;
+				} else if (f.FieldType == typeof(Vector3)) {
+					f.SetValue (c, new Vector3 (Num (w [i + 1]), Num (w [i + 2]), Num (w [i + 3])));
+					i += 4;
+				} else {
+					f.SetValue (c, Num (w [i + 1]));
+					i += 2;
+				}
+			}
+		}
+
+		static float Num (string s) { return float.Parse (s, CultureInfo.InvariantCulture); }
 
 		static GameObject Node (GameObject root, string path)
 		{
@@ -300,7 +328,13 @@ namespace UnityEngine
 		public AssetBundle assetBundle { get { return error == null ? new AssetBundle (text) : null; } }
 		public Texture2D texture { get { Texture2D t = new Texture2D (2, 2); t.LoadImage (bytes); return t; } }
 		public void LoadImageIntoTexture (Texture2D t) { t.LoadImage (bytes); }
-		public AudioClip GetAudioClip (bool threeD) { return (AudioClip)Resources.Blank (typeof(AudioClip)); }
+		// A blank clip named after the file.
+		public AudioClip GetAudioClip (bool threeD)
+		{
+			AudioClip c = (AudioClip)Resources.Blank (typeof(AudioClip));
+			c.name = Path.GetFileNameWithoutExtension (url);
+			return c;
+		}
 		public static string EscapeURL (string s) { return Uri.EscapeDataString (s); }
 		public void Dispose () { }
 	}

@@ -41,7 +41,6 @@ namespace UnityEngine
 
 	public class ConfigurableJoint : Component
 	{
-		public Rigidbody connectedBody;
 		public ConfigurableJointMotion xMotion, yMotion, zMotion, angularXMotion, angularYMotion, angularZMotion;
 		public SoftJointLimit linearLimit;
 		public JointDrive yDrive;
