@@ -127,10 +127,17 @@ public static class Program
 			ModelControl mc = model.GetComponent<ModelControl> ();
 			if (mc != null)
 				o.Append ("\nrpm " + mc.rpm.ToString ("0.0", CultureInfo.InvariantCulture));
-			o.Append ("\nwind " + (ctx.wind != null ? F (ctx.wind.getWindVect (model.transform.position)) : "-"));
+			o.Append ("\nwind " + Air (ctx, model.transform.position));
 		} else
-			o.Append ("\nwind " + (ctx.wind != null ? F (ctx.wind.getWindVect (Vector3.zero)) : "-"));
+			o.Append ("\nwind " + Air (ctx, Vector3.zero));
 		return o.ToString ();
+	}
+
+	// The air's velocity at p. The game's wind vector points where the wind comes from (the physics
+	// parts add it to their own speed to get the airflow; WindCurve turns a rising wind's vector down).
+	static string Air (Context ctx, Vector3 p)
+	{
+		return ctx.wind != null ? F (Vector3.zero - ctx.wind.getWindVect (p)) : "-";
 	}
 
 	static string F (Vector3 v)

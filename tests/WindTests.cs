@@ -45,13 +45,14 @@ public class WindTests : IDisposable
 		Assert.Equal (-east.x, turned.z, 3);
 	}
 
-	// The Trainer's fuselage drag carries it with the wind: the same climb drifts sideways in
-	// Steady Wind and not in No Wind.
+	// The Trainer's fuselage drag carries it with the wind: the same climb drifts downwind in
+	// Steady Wind and not in No Wind. Steady Wind's vector (4, 0, 0) is where the wind comes from,
+	// so the air moves towards -x.
 	[Fact]
 	public void SteadyWindDriftsTheTrainer ()
 	{
 		Vector3 windy = Climb ("Steady Wind"), calm = Climb (null);
-		Assert.True (new Vector2 (windy.x, windy.z).magnitude > 2, "drift " + windy);
+		Assert.True (windy.x < -2, "drift " + windy);
 		Assert.True (new Vector2 (calm.x, calm.z).magnitude < 0.01f, "drift " + calm);
 	}
 
