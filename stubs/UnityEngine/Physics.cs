@@ -85,34 +85,37 @@ namespace UnityEngine
 		void Contacts ()
 		{
 			var contacts = new List<ContactPoint> ();
+			var statics = new List<Collider> ();
+			foreach (GameObject go in PlayerLoop.objects)
+				if (go.activeInHierarchy)
+					foreach (Collider other in go.GetComponents<Collider> ())
+						if (Solid (other) && other.attachedRigidbody == null)
+							statics.Add (other);
 			foreach (Collider mine in GetComponentsInChildren<Collider> (false)) {
 				if (!Solid (mine) || mine.attachedRigidbody != this)
 					continue;
-				foreach (GameObject go in PlayerLoop.objects.ToArray ())
-					foreach (Collider other in go.GetComponents<Collider> ()) {
-						if (!Solid (other) || !go.activeInHierarchy || other.attachedRigidbody != null)
-							continue;
-						Bounds a = mine.bounds, b = other.bounds;
-						Vector3 lo = Vector3.Max (a.min, b.min), hi = Vector3.Min (a.max, b.max), n = Vector3.zero;
-						float depth = float.MaxValue;
-						for (int i = 0; i < 3; i++)
-							if (hi [i] - lo [i] < depth) {
-								depth = hi [i] - lo [i];
-								n = Vector3.zero;
-								n [i] = a.center [i] < b.center [i] ? -1 : 1;
-							}
-						if (depth < 0)
-							continue;
-						ContactPoint cp = new ContactPoint ();
-						cp.point = (lo + hi) * 0.5f;
-						cp.normal = n;
-						cp.thisCollider = mine;
-						cp.otherCollider = other;
-						contacts.Add (cp);
-						transform.position += n * depth;
-						if (Vector3.Dot (velocity, n) < 0)
-							velocity -= n * Vector3.Dot (velocity, n);
-					}
+				foreach (Collider other in statics) {
+					Bounds a = mine.bounds, b = other.bounds;
+					Vector3 lo = Vector3.Max (a.min, b.min), hi = Vector3.Min (a.max, b.max), n = Vector3.zero;
+					float depth = float.MaxValue;
+					for (int i = 0; i < 3; i++)
+						if (hi [i] - lo [i] < depth) {
+							depth = hi [i] - lo [i];
+							n = Vector3.zero;
+							n [i] = a.center [i] < b.center [i] ? -1 : 1;
+						}
+					if (depth < 0)
+						continue;
+					ContactPoint cp = new ContactPoint ();
+					cp.point = (lo + hi) * 0.5f;
+					cp.normal = n;
+					cp.thisCollider = mine;
+					cp.otherCollider = other;
+					contacts.Add (cp);
+					transform.position += n * depth;
+					if (Vector3.Dot (velocity, n) < 0)
+						velocity -= n * Vector3.Dot (velocity, n);
+				}
 			}
 			bool was = touching;
 			touching = contacts.Count > 0;

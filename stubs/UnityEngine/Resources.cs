@@ -174,10 +174,11 @@ namespace UnityEngine
 					((MeshFilter)last).sharedMesh = Box (label);
 				else if (label != null && last != null) {
 					var p = last.GetType ().GetProperty ("text");
+					FieldInfo f = last.GetType ().GetField ("text");
 					if (p != null)
 						p.SetValue (last, label);
-					else if (last.GetType ().GetField ("text") != null)
-						last.GetType ().GetField ("text").SetValue (last, label);
+					else if (f != null)
+						f.SetValue (last, label);
 					else
 						SetFields (last, label);
 				}
