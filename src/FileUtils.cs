@@ -25,12 +25,12 @@ public class FileUtils
 		{
 			List<string> list = new List<string>();
 
-			WebClient request = new WebClient();
+			using WebClient request = new WebClient();
 
 
 			Stream webf = request.OpenRead(url);
 		
-			StreamReader r = new StreamReader(webf);
+			using StreamReader r = new StreamReader(webf);
 
 			string line;
 			while ((line = r.ReadLine()) != null)

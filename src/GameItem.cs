@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using com.evnero.loaders.ac3d;
 
 public class GameItem{
@@ -70,6 +71,11 @@ public class GameItem{
 		landBoatFlag = getParamNum("landBoatFlag");
 		landPlaneFlag = getParamNum("landPlaneFlag");
 		landHeliFlag = getParamNum("landHeliFlag");
+		// A missing key counts as 0.
+		if(landCarFlag == P_ERR) {landCarFlag = 0;}
+		if(landBoatFlag == P_ERR) {landBoatFlag = 0;}
+		if(landPlaneFlag == P_ERR) {landPlaneFlag = 0;}
+		if(landHeliFlag == P_ERR) {landHeliFlag = 0;}
 		
 		// When no land flag is set, or all four are missing, every land flag falls back to 1.
 		if(landBoatFlag == 0 && landPlaneFlag == 0 && landHeliFlag == 0 && landCarFlag == 0){
@@ -146,9 +152,9 @@ public class GameItem{
         if (ind >= ss.Length) ind = ss.Length - 1;
 
         float v = 0;
-        // float.Parse uses the current culture, so a decimal point in the file can fail to parse
-        // under a comma-decimal locale and give P_ERR.
-        try { v = float.Parse(ss[ind]); }
+        // Parsed with the invariant culture: the files write decimal points whatever the device's
+        // locale.
+        try { v = float.Parse(ss[ind], CultureInfo.InvariantCulture); }
         catch (Exception e) { v = P_ERR; }
 
         return v;
@@ -168,7 +174,7 @@ public class GameItem{
         if (ind >= ss.Length / 3) ind = ss.Length / 3 - 1;
 
         float x, y, z;
-        try { x = float.Parse(ss[ind * 3]); y = float.Parse(ss[ind * 3 + 1]); z = float.Parse(ss[ind * 3 + 2]); }
+        try { x = float.Parse(ss[ind * 3], CultureInfo.InvariantCulture); y = float.Parse(ss[ind * 3 + 1], CultureInfo.InvariantCulture); z = float.Parse(ss[ind * 3 + 2], CultureInfo.InvariantCulture); }
         catch (Exception e) { return noFoundVect; }
 
         Vector3 v3 = new Vector3(x, y, z);
@@ -269,7 +275,7 @@ public class GameItem{
 					// The bundle is then read from the cached file; loadGameObject returns early
 					// while the download field is null.
 					download.Dispose();
-					download = null;
+					this.download = null;
 					Context ctx = Context.getContext();
 					paramLines = ctx.getFile(ctx.getAPath(), ctx.webAddress, ctx.appID, this.productIdentifier, this.productLocation, "params.txt");
 					paramLines1 = ctx.getSecondParamLines(2, this);

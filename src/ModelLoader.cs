@@ -203,9 +203,9 @@ public class ModelLoader
 
                          const int bufferSize = 1024 * 16;
 
-                         WebClient request = new WebClient();
+                         using WebClient request = new WebClient();
                          using (Stream fileStream = request.OpenRead(url))
-                         using (FileStream outStream = new FileStream(destinationFileName, FileMode.OpenOrCreate, FileAccess.Write))
+                         using (FileStream outStream = new FileStream(destinationFileName, FileMode.Create, FileAccess.Write))
                          {
                           byte[] copyBuffer = new byte[bufferSize];
                           int bytesRead;

@@ -74,9 +74,8 @@ public class SoundResource {
 			if(asr.GetComponent<AudioSource>().clip==null){
 				Debug.Log("=================SoundResource: Init: CLIP IS NULL");
 			}
-			// Ready is set here without going through isReady, so mode 1 sources skip the loop
-			// setup done in state 3.
-			ready=true;		
+			// The clip is set here; isReady then waits for it and sets up looping, as in mode 2.
+			ready=false;loadState=2;		
 		}
 	} // end of init
 	public void muteSound(bool m){
@@ -119,6 +118,7 @@ public class SoundResource {
 				if(!string.IsNullOrEmpty(www.error)){
 					ready=true;
 					loadState=-1;
+					www.Dispose();
 
 				}else{
 					string temp=" clip is NULL";
@@ -150,6 +150,8 @@ public class SoundResource {
 			ready=false;
 		}
 		else if(loadState==3){
+			// The clip is ready to play, so its download is no longer needed.
+			if(www!=null)www.Dispose();
 			
 			if(playType==1){
 				asr.GetComponent<AudioSource>().loop=true;
@@ -159,7 +161,8 @@ public class SoundResource {
 			
 			loadState=4;
 			ready=true;
-		}else{
+		}else if(loadState==0){
+			// Done (4) and failed (-1) sources keep the ready they were given.
 			ready=false;
 		}
 

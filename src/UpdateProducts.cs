@@ -1,7 +1,7 @@
 /*
  * Writes product id files into resource folders: first four fixed entries, then one for each pair
  * parsed from the files named by ctx.modelList and ctx.landscapeList under ProductID. Any
- * exception silently ends the whole update and skips the remaining writes.
+ * exception is logged and ends the whole update, skipping the remaining writes.
  */
 using UnityEngine;
 using System;
@@ -55,9 +55,9 @@ public class UpdateProducts {
 				if (v!=null){
 					int index=v.IndexOf("/");
 					// Skips two characters past the slash position, so "a/Landscapes/X" gives
-					// "landscapes/X/productId.txt" as the folder passed on.
+					// "landscapes/X" as the folder passed on.
 					v=v.Substring(index+2);
-					v="l"+v+"/productId.txt";						               
+					v="l"+v;						               
 					FileUtils.WriteAllLines (string.Empty, basePath+v, "productId.txt",
 					                         new string[]{key,"\n"});				  
 				}
@@ -65,7 +65,8 @@ public class UpdateProducts {
 		}
 
 		}
-		catch(Exception) {
+		catch(Exception e) {
+			Debug.Log("UpdateProducts exception: " + e.Message);
 		}
 
 	}
