@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using System.IO;
+using System.Globalization;
 
 public class Context : MonoBehaviour
 {
@@ -2149,6 +2150,7 @@ public class Context : MonoBehaviour
                     Application.LoadLevel(level);
 			}
 		} catch (Exception e) {
+			Debug.Log ("Awake3 exception: " + e.Message);
 		}
 	}
 
@@ -2491,6 +2493,7 @@ public class Context : MonoBehaviour
 		try {
 			Update1 ();
 		} catch (Exception e) {
+			Debug.Log ("Update exception: " + e.Message);
 		}
 	}
 
@@ -3511,7 +3514,7 @@ public class Context : MonoBehaviour
 					}
 
 					if (parms [0] == "modelType") {
-							float ff = (float)(double.Parse (parms [1]));
+							float ff = (float)(double.Parse (parms [1], CultureInfo.InvariantCulture));
 							return ff;
 					}
 			}

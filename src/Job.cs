@@ -179,8 +179,9 @@ public class Job : ThreadedJob
                          }
 
                      }
-                     catch (Exception) 
+                     catch (Exception e) 
                      {
+                         Debug.Log("Job: ThreadFunction failed " + e.ToString());
                      }
          }
 

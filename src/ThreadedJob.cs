@@ -1,9 +1,10 @@
 /*
  * Runs ThreadFunction on its own thread. Start calls OnStart on the caller's thread and then
- * starts the worker, which sets IsDone when ThreadFunction returns. The owner polls Finish, which
- * runs OnFinish once on the polling thread unless the job was aborted.
+ * starts the worker, which sets IsDone when ThreadFunction returns or throws. The owner polls
+ * Finish, which runs OnFinish once on the polling thread unless the job was aborted.
  */
 using UnityEngine;
+using System;
 using System.Threading;
 
 public class ThreadedJob
@@ -101,7 +102,9 @@ public class ThreadedJob
 
         private void Run()
         {
-            ThreadFunction();
+            // A failing ThreadFunction is reported and still ends the run.
+            try { ThreadFunction(); }
+            catch (Exception e) { Debug.Log("ThreadedJob exception: " + e.ToString()); }
             // IsDone is set before IsRunning is cleared.
             IsDone = true;
             IsRunning = false;
