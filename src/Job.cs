@@ -179,7 +179,7 @@ public class Job : ThreadedJob
                          }
 
                      }
-                     catch (Exception e) 
+                     catch (Exception e)
                      {
                          Debug.Log("Job: ThreadFunction failed " + e.ToString());
                      }

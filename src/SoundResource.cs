@@ -75,7 +75,7 @@ public class SoundResource {
 				Debug.Log("=================SoundResource: Init: CLIP IS NULL");
 			}
 			// The clip is set here; isReady then waits for it and sets up looping, as in mode 2.
-			ready=false;loadState=2;		
+			ready=false;loadState=2;
 		}
 	} // end of init
 	public void muteSound(bool m){

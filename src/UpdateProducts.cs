@@ -57,7 +57,7 @@ public class UpdateProducts {
 					// Skips two characters past the slash position, so "a/Landscapes/X" gives
 					// "landscapes/X" as the folder passed on.
 					v=v.Substring(index+2);
-					v="l"+v;						               
+					v="l"+v;
 					FileUtils.WriteAllLines (string.Empty, basePath+v, "productId.txt",
 					                         new string[]{key,"\n"});				  
 				}
