@@ -102,10 +102,11 @@ public class BasicGear : PhysicsPart
         uw.mass = 0.01f;
         uw.radius = radius;
         uw.suspensionTravel = travel;
-        // Every gear type uses the tail spring and bounce values, including main gear.
-        uw.springRate = tailGearSpring;
+        // Main and nose gear take their own spring and bounce; the tail gear and any other
+        // wheel the tail values.
+        uw.springRate = gearType == 1 ? mainGearSpring : gearType == 3 ? noseGearSpring : tailGearSpring;
         uw.springPreload = 0;
-        uw.damping = tailGearBounce;
+        uw.damping = gearType == 1 ? mainGearBounce : gearType == 3 ? noseGearBounce : tailGearBounce;
         uw.axisBrake = 0;
         uw.rigidBody = gameObject.transform.root.gameObject.GetComponent<Rigidbody>();
         uw.forwardFrictionCoef = 1;

@@ -8,14 +8,39 @@
  * holds it through its colliders (the plane's wheels through their gear).
  */
 using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class ModelControlTests : IDisposable
 {
+	static readonly List<string> variants = new List<string> ();
+
 	public void Dispose ()
 	{
 		TestGame.DeleteData ();
+		foreach (string v in variants)
+			Directory.Delete (v, true);
+		variants.Clear ();
+	}
+
+	// Writes a variant of the model of tests/models under the name given, each pair of strings
+	// replaced in its params.txt (its .ac files too when ac is set), and flies it.
+	public static ModelControl FlyVariant (string model, string name, bool ac, params string[] replace)
+	{
+		string from = Path.Combine (AppContext.BaseDirectory, "models", model);
+		string dir = Path.Combine (AppContext.BaseDirectory, "models", name);
+		Directory.CreateDirectory (dir);
+		variants.Add (dir);
+		foreach (string f in Directory.GetFiles (from)) {
+			string text = File.ReadAllText (f);
+			if (ac || f.EndsWith ("params.txt"))
+				for (int i = 0; i + 1 < replace.Length; i += 2)
+					text = text.Replace (replace [i], replace [i + 1]);
+			File.WriteAllText (Path.Combine (dir, Path.GetFileName (f)), text);
+		}
+		return TestGame.FlyImported (name, null);
 	}
 
 	// The Controller reads the throttle from "Throttle1NG" in stick modes 2 and 4, from "Throttle1"
@@ -112,5 +137,28 @@ public class ModelControlTests : IDisposable
 		Run (1);
 		Assert.True (-mc.localAngularVelocity.z > 1, "roll rate " + mc.localAngularVelocity.z);
 		Assert.True (-mc.transform.right.y > 0.3f, "right wing height " + mc.transform.right.y);
+	}
+
+	// The plane rests on its main gear (maingear1, maingear2) and its nose gear (nosegear); each
+	// takes the spring of its own kind, so a stiffer spring holds its own gear higher.
+	[Fact]
+	public void PlaneGearTakesTheSpringOfItsKind ()
+	{
+		float[] main = new float[3];
+		float[] nose = new float[3];
+		string[][] springs = {
+			new string[0],
+			new string[] {"mainGearSpring 300", "mainGearSpring 1000"},
+			new string[] {"noseGearSpring 300", "noseGearSpring 1000"}
+		};
+		for (int i = 0; i < springs.Length; i++) {
+			ModelControl mc = FlyVariant ("TestPlane", "TestPlaneGear" + i, false, springs [i]);
+			Sticks (-1, 0, 0);
+			Run (4);
+			main [i] = mc.transform.Find ("fmodel/gearL_mov/gearL_rot/maingear1").position.y;
+			nose [i] = mc.transform.Find ("fmodel/nose_mov/nose_rot/nosegear").position.y;
+		}
+		Assert.True (main [1] > main [0] + 0.002f, "main gear 300: " + main [0] + ", 1000: " + main [1]);
+		Assert.True (nose [2] > nose [0] + 0.002f, "nose gear 300: " + nose [0] + ", 1000: " + nose [2]);
 	}
 }
