@@ -563,10 +563,9 @@ public class SimMixer : SimPart {
 
 			try {
 				float spd = mctx.body.velocity.magnitude;
-				// The divide turns a value taken as metres per second into miles per hour (1 m/s
-				// is about 2.2369 mph), despite the comment, so the window below is in the same
-				// mph units as mode1LowSpeedMPH and mode1HighSpeedMPH.
-				spd /= 2.2369f; // convert from mph to m/sec
+				// 1 m/s is about 2.2369 mph, so the window below is in the same mph units as
+				// mode1LowSpeedMPH and mode1HighSpeedMPH.
+				spd *= 2.2369f; // convert from m/sec to mph
 
 				// In demo mode speed is pinned to the top of the window, so cval comes out at
 				// mode1LinkRatio whatever the real airspeed.

@@ -170,7 +170,7 @@ public class SimReceiver : SimPart {
 		autoDriftCoef = pr.getParamNum(autoDriftCoef, "autoDriftCoef");
 		autoDriftCtlZoneCoef = pr.getParamNum(autoDriftCtlZoneCoef, "autoDriftCtlZoneCoef");
 		autoLevel = pr.getParamNum(autoLevel, "autoLevel");
-		autoHover = pr.getParamNum(autoLevel, "autoHover");
+		autoHover = pr.getParamNum(autoHover, "autoHover");
 		
 		setPIDGain();
 	}
@@ -369,9 +369,9 @@ public class SimReceiver : SimPart {
 
 		// auto-pilot auto-level
 		if(autoHover == 1 && angle2 < 45 && angle2_ < 45) {
-			xPID.iGain = 0;
-			xPID.dGain = 0.2f;
-			xPID.pGain = 0.1f;
+			yPID.iGain = 0;
+			yPID.dGain = 0.2f;
+			yPID.pGain = 0.1f;
 
 			zPID.iGain = 0;
 			zPID.dGain = 0.2f;
@@ -381,7 +381,7 @@ public class SimReceiver : SimPart {
 			eTmp1 = eTmp1* (1 - autoHoverCoef*1) + 
 					zPID.updatePID(eTmp1*90 + angle2_, angle2_)*autoHoverCoef;
 			rTmp1 = rTmp1* (1 - autoHoverCoef*1) + 
-					xPID.updatePID(rTmp1*90 + angle2, angle2)*autoHoverCoef;
+					yPID.updatePID(rTmp1*90 + angle2, angle2)*autoHoverCoef;
 		}
 
 		if(autoElevatorControl == 1) {
