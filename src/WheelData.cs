@@ -153,9 +153,13 @@ public class WheelData {
             uw.damping = fdata;
         }
         wheelDamp = uw.damping;
-        // This needs a "Spring" object with a Rigidbody. It runs even when springGO was not found.
-        uw.rigidBody = springGO.GetComponent<Rigidbody>();
-        springGO.GetComponent<Rigidbody>().inertiaTensor = new Vector3(0.1f, 0.1f, 0.1f);
+        // The wheel pushes the "Spring" object's Rigidbody, or the model's own body when there is
+        // no "Spring" object.
+        uw.rigidBody = ((GameObject)col.transform.root.gameObject).GetComponent<Rigidbody>();
+        if (springGO != null) {
+            uw.rigidBody = springGO.GetComponent<Rigidbody>();
+            springGO.GetComponent<Rigidbody>().inertiaTensor = new Vector3(0.1f, 0.1f, 0.1f);
+        }
 
         uw.forwardFrictionCoef = 1.0f;
         uw.forwardSlipCoef = 1.0f;

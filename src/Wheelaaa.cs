@@ -120,7 +120,7 @@ public class Wheelaaa : MonoBehaviour {
         if (f > GameItem.P_ERR) {
             damper = f;
         }
-        f = gi.getParamNum(wn+".spring",1);
+        f = gi.getParamNum(wn+".spring",0);
         if (f > GameItem.P_ERR) {
             js.spring = f;
         }
