@@ -508,6 +508,10 @@ public class PhysicsWing : PhysicsPart
         {
          uw.axisBrake = 100 * wheelBraking;
         }
+        else
+        {
+         uw.axisBrake = 0;
+        }
         
         // The spring gets stiffer and the damping drops to zero as ground speed rises from 0 to 5.
         uw.springRate = getVal(RigidbodySpeedKphABS, 0, 5f, wheelSpring*1f, wheelSpring*5f);

@@ -26,8 +26,8 @@ public class ModelControlTests : IDisposable
 	}
 
 	// Writes a variant of the model of tests/models under the name given, each pair of strings
-	// replaced in its params.txt (its .ac files too when ac is set), and flies it.
-	public static ModelControl FlyVariant (string model, string name, bool ac, params string[] replace)
+	// replaced in its params.txt (its .ac files too when ac is set), and gives its folder.
+	static string Variant (string model, string name, bool ac, params string[] replace)
 	{
 		string from = Path.Combine (AppContext.BaseDirectory, "models", model);
 		string dir = Path.Combine (AppContext.BaseDirectory, "models", name);
@@ -40,6 +40,13 @@ public class ModelControlTests : IDisposable
 					text = text.Replace (replace [i], replace [i + 1]);
 			File.WriteAllText (Path.Combine (dir, Path.GetFileName (f)), text);
 		}
+		return dir;
+	}
+
+	// Flies such a variant.
+	public static ModelControl FlyVariant (string model, string name, bool ac, params string[] replace)
+	{
+		Variant (model, name, ac, replace);
 		return TestGame.FlyImported (name, null);
 	}
 
@@ -160,5 +167,33 @@ public class ModelControlTests : IDisposable
 		}
 		Assert.True (main [1] > main [0] + 0.002f, "main gear 300: " + main [0] + ", 1000: " + main [1]);
 		Assert.True (nose [2] > nose [0] + 0.002f, "nose gear 300: " + nose [0] + ", 1000: " + nose [2]);
+	}
+
+	// A plane on wheels made of lift surfaces (advanced 2, jointCreate 1: a node whose name holds
+	// "wheel", found in body.ac too): at rest with the throttle low its wheels brake; with the
+	// throttle open they let go, so the plane rolls and its wheels turn.
+	[Fact]
+	public void PlaneWheelBrakesLetGoWhenTheThrottleOpens ()
+	{
+		string wheel = "advanced 2\njointCreate 1\njointCreateAxis 1\njointAttachToName fuse\n" +
+			"wheelRadiusCoef 2\nwheelSuspCoef 2\nwheelSpring 300\nwheelDamping 0.6\n";
+		string dir = Variant ("TestPlane", "TestPlaneWheels", true,
+			"gearL.", "wheelL.", "gearR.", "wheelR.", "nose.", "wheelN.",
+			"#begin gear.gearL\nmainGearSpring 300\nmainGearBounce 0.6\n#end gearL", "#begin liftsurface.wheelL\n" + wheel + "#end wheelL",
+			"#begin gear.gearR\nmainGearSpring 300\nmainGearBounce 0.6\n#end gearR", "#begin liftsurface.wheelR\n" + wheel + "#end wheelR",
+			"#begin gear.nose\nnoseGearSpring 300\n#end nose", "#begin liftsurface.wheelN\n" + wheel + "#end wheelN");
+		File.Move (Path.Combine (dir, "body.ac"), Path.Combine (dir, "colbody.ac"));
+		File.Copy (Path.Combine (dir, "fmodel.ac"), Path.Combine (dir, "body.ac"));
+		ModelControl mc = TestGame.FlyImported ("TestPlaneWheels", null);
+		Transform w = mc.transform.Find ("body/wheelL_mov/wheelL_rot/maingear1");
+		Vector3 start = mc.transform.position;
+		Sticks (-1, 0, 0);
+		Run (1);
+		Assert.True (Vector3.Distance (start, mc.transform.position) < 0.05f, "moved " + start + " -> " + mc.transform.position);
+
+		Sticks (1, 0, 0);
+		Run (2);
+		Assert.True (mc.body.velocity.magnitude > 3, "speed " + mc.body.velocity);
+		Assert.True (Vector3.Angle (w.localRotation * Vector3.up, Vector3.up) > 10, "wheel turned " + w.localEulerAngles);
 	}
 }
