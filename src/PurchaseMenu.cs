@@ -394,6 +394,12 @@ public class PurchaseMenu : MonoBehaviour
 
                 ctx.modelItems = items;
                 gItems = ctx.modelItems;
+                // The chosen model and the remembered position move down with the items after
+                // the removed one.
+                if (ctx.curModel > curInd)
+                    ctx.curModel--;
+                if (gInd > curInd)
+                    gInd--;
                 Application.LoadLevel(Context.LEVEL_PURCHASE);
             }
         }
