@@ -30,16 +30,7 @@ public class SignInMenu : MonoBehaviour {
 	private bool exitFlag = false;
 	private string inText = string.Empty;
 	/// <summary>
-	/// Masked field text as of the previous frame, used to tell how many characters the password
-	/// field gained or lost.
-	/// </summary>
-	private string inPass = string.Empty;
-	/// <summary>
-	/// What the password field shows; after each added character it is rewritten as asterisks.
-	/// </summary>
-	private string inPass1 = string.Empty;
-	/// <summary>
-	/// The real password, built up from the characters typed.
+	/// The real password, as edited in the masked password field.
 	/// </summary>
 	private string pwd = string.Empty;
 	private Job myJob;
@@ -78,6 +69,9 @@ public class SignInMenu : MonoBehaviour {
 	private void OnGUI() {
 
         ctx = Context.getContext();
+		if (ctx == null) {
+			return;
+		}
 
 		// Scales all GUI drawing from the design size to the real screen, so the design-unit
 		// values from getX and getY land proportionally. For example, a design width of 1000 on a
@@ -121,24 +115,9 @@ public class SignInMenu : MonoBehaviour {
 		// Input fields for User Id and Password
 		inText = GUI.TextField(new Rect(getX(0.35f),getY(0.6f),getX(0.3f),getY(0.05f)), inText, 500);
 		
-		// Masking example: pwd is "ab" and the field shows "**". Typing c makes the field "**c",
-		// longer than inPass, so "c" is appended to pwd and the field is redrawn as "***".
-		// Deleting one character gives "**", shorter than inPass, so pwd is cut to its first 2
-		// characters.
-		inPass1 = GUI.TextField(new Rect(getX(0.35f),getY(0.66f),getX(0.3f),getY(0.05f)), inPass1, 500);
-		if ( inPass1.Length < inPass.Length){
-			pwd = pwd.Substring(0, Mathf.Min(pwd.Length, inPass1.Length));
-			inPass = inPass1;
-		}
-		if ( inPass.Length < inPass1.Length){
-			pwd = pwd + inPass1.Substring(inPass.Length);
-			inPass = inPass1;
-			int n = inPass1.Length;
-			inPass1 = string.Empty;
-			for (int j=0; j<n; j++){
-				inPass1 = inPass1 + "*";
-			}
-		}
+		// The password field shows pwd as asterisks and returns it as edited, wherever characters
+		// are typed, replaced or deleted.
+		pwd = GUI.PasswordField(new Rect(getX(0.35f),getY(0.66f),getX(0.3f),getY(0.05f)), pwd, '*', 500);
 		
 		// after some time, let the user sign in as a guest only, at the Player Store
 		if ( ctx.getTotalUseTime()>1800 ){   // after using the device more than 30 minutes...
@@ -170,11 +149,8 @@ public class SignInMenu : MonoBehaviour {
 			if ( code == 0 ){
 				Application.LoadLevel(Context.LEVEL_MENU);
 			}else{
-				// On failure, all four strings are cleared together so the masking comparison
-				// starts over consistently.
+				// On failure, the user id and the password are cleared together.
 				inText = string.Empty;
-				inPass = string.Empty;
-				inPass1 = string.Empty;
 				pwd = string.Empty;
 			}
 		}

@@ -178,5 +178,15 @@ namespace UnityEngine
 		public static string TextField (Rect r, string text, int maxLength) { string t = TextField (r, text); return t.Length > maxLength ? t.Substring (0, maxLength) : t; }
 		public static string TextField (Rect r, string text, GUIStyle style) { return TextField (r, text); }
 		public static string TextField (Rect r, string text, int maxLength, GUIStyle style) { return TextField (r, text, maxLength); }
+		// A text field drawn masked: the queued text is the password as edited, the recorded value its mask.
+		public static string PasswordField (Rect r, string password, char maskChar, int maxLength)
+		{
+			if (textIndex < texts.Count)
+				password = texts [textIndex];
+			if (password.Length > maxLength)
+				password = password.Substring (0, maxLength);
+			Record ("TextField", r, "#" + textIndex++, new string (maskChar, password.Length));
+			return password;
+		}
 	}
 }
