@@ -77,14 +77,14 @@ public class Joystick : MonoBehaviour
         if (gui != null)
         guiInset = gui.pixelInset;
 
+        guiCenter.x = transform.position.x * Screen.width;
+        guiCenter.y = transform.position.y * Screen.height;
+
         tmprect = guiInset;
         //Position at the wanted coordinates, takes into account remaining width and height after GUITexture's size
         tmprect.x = guiCenter.x + guiInset.x;            
         tmprect.y = guiCenter.y + guiInset.y;
         gui.pixelInset = tmprect;
-
-        guiCenter.x = transform.position.x * Screen.width;
-        guiCenter.y = transform.position.y * Screen.height;
 
         // The transform position was only read as relative screen coordinates for guiCenter, and
         // it is zeroed so the transform itself does not offset the GUITexture.
@@ -283,9 +283,9 @@ public class Joystick : MonoBehaviour
 
             if (touchzoneInset.Contains(touch.position))
             {
-                // Any touch inside the zone whose id differs from the tracked one takes over the
-                // stick and re-anchors it. The most recent such touch in the list wins.
-                if (lastFingerId == -1 || lastFingerId != touch.fingerId)
+                // While no finger is tracked, the first touch inside the zone takes the stick and
+                // anchors it; other fingers leave it to the tracked one.
+                if (lastFingerId == -1)
                 {
                     lastFingerId = touch.fingerId;
 

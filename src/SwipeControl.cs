@@ -168,9 +168,9 @@ public class SwipeControl  : MonoBehaviour
 
 			touchPos2 = touch.position;
 			
-			// A touch that is not already tracked becomes the tracked finger, and its current
-			// point becomes the start of the drag.
-			if ( lastFingerId == -1 || lastFingerId != touch.fingerId){
+			// While no finger is tracked, the first touch becomes the tracked finger, and its
+			// current point becomes the start of the drag.
+			if ( lastFingerId == -1 ){
 				lastFingerId = touch.fingerId;
 				touchPos1.x = touch.position.x;
 				touchPos1.y = touch.position.y;
