@@ -175,10 +175,8 @@ public class Controller: MonoBehaviour
 	//------------------------------
 	public float getAxisOld(int ind)
 	{
+		// getAxis has already applied expo, except to the throttle (index 3).
 		float v = getAxis(ind);
-		// Throttle (index 3) skips expo so its full travel stays linear.
-		if(ind==3) return v;
-		v = calcExpo(expo, v);
 		return(v);
 	}
 

@@ -143,7 +143,7 @@ class Meter1
 		ignoreNum++;
 		
 		// Already-recorded samples of that axis are zeroed so it cannot win the check again.
-		for (int a = 1; a < ind; a++)
+		for (int a = 0; a < ind; a++)
 		{
 			if (sampInd[a] == i)
 			{
@@ -255,7 +255,8 @@ class Meter1
 				chanInd = sampInd[ind2];
 				chanName = "X"+(chanInd+1);
 
-				if (sampValue[ind2] > 0)
+				// The direction is that of the move away from the axis's rest position.
+				if (sampValue[ind2] > cpos1[sampInd[ind2]])
 				{
 					chanDir = 1;
 				}

@@ -246,8 +246,8 @@ public class AddManager
     if(adRequest == null)
 			adRequest = CreateAdRequest();
 
-    // interRequested stops a second request while one is pending. A failed load nulls interstitual
-    // but leaves this flag at 1, so no new request is made until a show resets it.
+    // interRequested stops a second request while one is pending. A show or a failed load
+    // clears it again.
     if(interstitual == null && interRequested==0) 
     {
         interRequested   = 1;
@@ -420,6 +420,7 @@ public void HandleInterstitialFailedToLoad(object sender, GoogleMobileAds.Api.Ad
   Debug.Log("HandleInterstitialFailedToLoad event received with message: " + args.Message);
   ctx.addMan.addState     = ctx.addMan.ADD_STATE0;
   interstitual = null;
+  interRequested = 0;
 	ctx.addMan.loadCount = 0;
 }
 
