@@ -59,6 +59,24 @@ public class GamepadTests : IDisposable
 		Assert.Equal (-1f, ctx.ctl.getAxis (4), 3);
 	}
 
+	// An axis that rests away from the centre (here at -1) takes its direction from the move away
+	// from its rest position: moved up from -1 to 0, it is assigned forward.
+	[Fact]
+	public void CalibrationTakesTheDirectionFromTheRestPosition ()
+	{
+		TestGame.StartToMenu (TestGame.NewData ());
+		TestGame.Click ("Controls Setup");
+		TestGame.Click ("Controls: Touch");
+		TestGame.Click ("GamePad");
+		Input.SetAxis ("X3", -1);
+		TestGame.Click ("Start");
+		Hold ("X3", 0, "Label", "2. Hold LEFT stick full RIGHT");
+		Context ctx = Context.getContext ();
+		Assert.Equal ("X3", ctx.cd.ctlChanName [2]);
+		Assert.Equal (-1f, ctx.cd.ctlChanCenter [2]);
+		Assert.Equal (1f, ctx.cd.ctlChanDir [2]);
+	}
+
 	// Holds one axis until the wizard moves on to the next stage, then centres it.
 	static void Hold (string axis, float v, string kind, string next)
 	{

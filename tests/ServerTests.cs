@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -161,6 +164,59 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 		Assert.Contains ("sign-in http://sim.test/endpoint user=pilot1 -> refused", site.log.ToString ());
 	}
 
+	// The password field shows the password masked, and the password sent is the one edited there:
+	// all of it selected and a new one typed over it.
+	[Fact]
+	public void SignInSendsThePasswordAsEdited ()
+	{
+		TestGame.StartToMenu (TestGame.NewData ());
+		Application.LoadLevel (Context.LEVEL_SIGNIN);
+		TestGame.Frames (() => TestGame.Drawn ("Button", "Sign In"));
+		GUI.QueueText ("pilot1");
+		GUI.QueueText ("secret");
+		PlayerLoop.Frame ();
+		PlayerLoop.Frame ();
+		Assert.Equal ("******", Field ("#1"));
+
+		using (SignInRecorder endpoint = new SignInRecorder ()) {
+			string proxy = Environment.GetEnvironmentVariable ("http_proxy");
+			Environment.SetEnvironmentVariable ("http_proxy", "http://127.0.0.1:" + endpoint.Port);
+			try {
+				GUI.QueueText ("pilot1");
+				GUI.QueueText ("guess");
+				TestGame.Click ("Sign In");
+			} finally {
+				Environment.SetEnvironmentVariable ("http_proxy", proxy);
+			}
+			Assert.Contains ("&pwd=guess&", "&" + endpoint.form + "&");
+		}
+		Assert.True (TestGame.Drawn ("Label", "Sign-in refused: unknown user id or password"));
+	}
+
+	// Deleting an imported model in the store keeps the chosen model, which came after it in the list.
+	[Fact]
+	public void DeletingAnImportedModelKeepsTheChosenOne ()
+	{
+		string data = TestGame.NewData ();
+		TestGame.ImportModel (data, "TestHeli", null);
+		Context ctx = TestGame.StartToMenu (data);
+		Assert.True (TestGame.Drawn ("Button", "Model: TestHeli"));
+		TestGame.Click ("Model: TestHeli");
+		ShowItem ("Trainer Heli");
+		TestGame.Click ("Select");
+		TestGame.Frames (() => TestGame.Drawn ("Button", "Model: Trainer Heli"));
+
+		TestGame.Click ("Model: Trainer Heli");
+		ShowItem ("TestHeli");
+		TestGame.Click ("Delete");
+		TestGame.Frames (() => Label (0.06f) != null);
+		Assert.Equal ("Trainer Heli", Label (0.06f));
+		Assert.False (Directory.Exists (Path.Combine (data, "TestHeli")));
+		TestGame.Click ("Main Menu");
+		Assert.True (TestGame.Drawn ("Button", "Model: Trainer Heli"));
+		Assert.Equal ("Trainer Heli", ctx.getModelGameItem (ctx.curModel).title);
+	}
+
 	// The review prompt's feedback reaches the server; the panel closes and the prompt is disarmed.
 	[Fact]
 	public void ReviewFeedbackReachesTheServer ()
@@ -203,6 +259,71 @@ public class ServerTests : IClassFixture<ServerTests.Site>, IDisposable
 			if (c.kind == "Label" && Math.Abs (c.rect.y - Context.getDesignHeight () * y) < 0.5f)
 				return c.text;
 		return null;
+	}
+
+	// The value drawn in the text field named name ("#0" the first one drawn).
+	static string Field (string name)
+	{
+		foreach (GUI.Control c in GUI.controls)
+			if (c.kind == "TextField" && c.text == name)
+				return c.value;
+		return null;
+	}
+
+	// An HTTP proxy of the test's own for one sign-in: it gives the endpoint's address, keeps the
+	// form posted to the endpoint and refuses the sign-in as the server stand-in does.
+	sealed class SignInRecorder : IDisposable
+	{
+		readonly TcpListener listener = new TcpListener (IPAddress.Loopback, 0);
+		public string form;
+		public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+		public SignInRecorder ()
+		{
+			listener.Start ();
+			Task.Run (Serve);
+		}
+
+		async Task Serve ()
+		{
+			try {
+				while (true) {
+					TcpClient c = await listener.AcceptTcpClientAsync ();
+					_ = Task.Run (() => Answer (c));
+				}
+			} catch (Exception) {
+			}
+		}
+
+		void Answer (TcpClient c)
+		{
+			using (c) {
+				NetworkStream s = c.GetStream ();
+				StreamReader r = new StreamReader (s, Encoding.ASCII);
+				for (string line; (line = r.ReadLine ()) != null;) {
+					int length = 0;
+					for (string h; (h = r.ReadLine ()) != null && h != "";)
+						if (h.StartsWith ("Content-Length:", StringComparison.OrdinalIgnoreCase))
+							length = int.Parse (h.Substring (15).Trim ());
+					char[] body = new char[length];
+					r.ReadBlock (body, 0, length);
+					string reply = "http://sim.test/endpoint";
+					if (line.StartsWith ("POST")) {
+						form = new string (body);
+						reply = ContentServer.Refusal;
+					} else if (!line.Contains ("/absoluteSimServerEndPoint.txt "))
+						reply = null;
+					byte[] head = Encoding.ASCII.GetBytes ((reply == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK")
+						+ "\r\nContent-Length: " + (reply ?? "").Length + "\r\n\r\n" + reply);
+					s.Write (head, 0, head.Length);
+				}
+			}
+		}
+
+		public void Dispose ()
+		{
+			listener.Stop ();
+		}
 	}
 
 	static GameItem Item (GameItem[] items, string id)
