@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Lift and drag coefficient lookup by angle of attack. Built-in tables cover 0..90 degrees and are
@@ -198,9 +199,8 @@ public class Airfoil
 	{
 		if (f1 != null) {
 			if (f2 != null) {
-				// checkNumbers only reassigns its own parameters, so f1 and f2 stay non-null after
-				// it returns and the null checks below never return.
-				checkNumbers (f1, f2);
+				// checkNumbers nulls f1 and f2 when the pair fails its rules; the table is then kept.
+				checkNumbers (ref f1, ref f2);
 				if (f1 == null) {
 					return;
 				}
@@ -220,7 +220,7 @@ public class Airfoil
 	{
 		if (f1 != null) {
 			if (f2 != null) {
-				checkNumbers (f1, f2);
+				checkNumbers (ref f1, ref f2);
 				if (f1 == null) {
 					return;
 				}
@@ -237,8 +237,8 @@ public class Airfoil
 		}
 	}
 	/// <summary>
-	/// Negates the file's angles and coefficients in place, which changes the caller's arrays. Once
-	/// negated, the angles descend from 0.
+	/// Negates the file's angles and coefficients in place, which changes the caller's arrays. The
+	/// file gives these angles from 0 down to -180; once negated they ascend from 0 to 180.
 	/// </summary>
 	public void setCustomLift180Neg(float[] f1,float[] f2)
 	{
@@ -248,7 +248,7 @@ public class Airfoil
 					f1 [i] = -f1 [i];
 					f2 [i] = -f2 [i];
 				}
-				checkNumbers (f1, f2);
+				checkNumbers (ref f1, ref f2);
 				if (f1 == null) {
 					return;
 				}
@@ -274,7 +274,7 @@ public class Airfoil
 				for (int i = 0; i < f1.Length; i++) {
 					f1 [i] = -f1 [i];
 				}
-				checkNumbers (f1, f2);
+				checkNumbers (ref f1, ref f2);
 				if (f1 == null) {
 					return;
 				}
@@ -293,9 +293,10 @@ public class Airfoil
 
 /// <summary>
 /// Rules tested: equal lengths, strictly ascending angles, whole-number angles (the last element is
-/// not tested), first angle 0 and last angle 180. Failures only null the local parameters.
+/// not tested), first angle 0 and last angle 180. A failure nulls both of the caller's arrays, so the
+/// setter keeps its table.
 /// </summary>
-private void checkNumbers(float[] index,float[] data)
+private void checkNumbers(ref float[] index,ref float[] data)
 	{
 		if (index == null) {
 			data = null;
@@ -340,13 +341,12 @@ private void checkNumbers(float[] index,float[] data)
 		float[] ord = null;
 		System.Collections.ArrayList arr = new System.Collections.ArrayList ();
 		char[] cspace = { ' ' };
-		// Values are separated by spaces only. float.Parse uses the current culture, so the
-		// decimal separator depends on the locale.
+		// Values are separated by spaces only; the decimal separator is a point in every locale.
 		string[] value = s.Split (cspace, System.StringSplitOptions.RemoveEmptyEntries);
 		ord = new float[value.Length];
 		for (int i = 0; i < value.Length; i++) {
 			try {
-				ord [i] = float.Parse (value [i]);
+				ord [i] = float.Parse (value [i], CultureInfo.InvariantCulture);
 			} catch (System.Exception) {
 				UnityEngine.Debug.Log ("Airfoil: line " + linenum + " incorrect element, number=" + (i + 1));
 				return null;
@@ -479,7 +479,7 @@ private void checkNumbers(float[] index,float[] data)
 				return val;
 			}
 		}
-		return val;
+		return lData[lInd.Length-1];
 	}
 	/// <summary>
 	/// Only the negative branch clamps the angle, so a positive angle above the last index returns
@@ -612,7 +612,7 @@ private void checkNumbers(float[] index,float[] data)
 				return val;
 			}
 		}
-		return val;
+		return lData[lInd.Length-1];
 	}
 
 	public int getAirfoilIndex()
