@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -359,7 +360,7 @@ public class ModelParams
 			ind = s.Length - 1;
 		float f = 0.0f;
 		try {
-			f = float.Parse(s[ind]);
+			f = float.Parse(s[ind], CultureInfo.InvariantCulture);
 		} catch (Exception e) {
 			f = P_ERR;
 		}
@@ -385,9 +386,9 @@ public class ModelParams
 			ind = s.Length/3 - 1;
 		float x, y, z;
 		try {
-			x = float.Parse(s[ind*3]);
-			y = float.Parse(s[ind*3 + 1]);
-			z = float.Parse(s[ind*3 + 2]);
+			x = float.Parse(s[ind*3], CultureInfo.InvariantCulture);
+			y = float.Parse(s[ind*3 + 1], CultureInfo.InvariantCulture);
+			z = float.Parse(s[ind*3 + 2], CultureInfo.InvariantCulture);
 		} catch (Exception e) {
 			return vErr;
 		}

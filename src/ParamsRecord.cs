@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Globalization;
 
 /**
  * ParamsRecord is a list of parameters for a given item, the given item can be simple like strings
@@ -127,7 +128,7 @@ public class ParamsRecord
 			return P_ERR;
 		float f = 0.0f;
 		try {
-			f = float.Parse(s[ind]);
+			f = float.Parse(s[ind], CultureInfo.InvariantCulture);
 		} catch (Exception e) {
 			f = P_ERR;
 		}
@@ -152,9 +153,9 @@ public class ParamsRecord
 			ind = s.Length/3 - 1;
 		float x, y, z;
 		try {
-			x = float.Parse(s[ind*3]);
-			y = float.Parse(s[ind*3 + 1]);
-			z = float.Parse(s[ind*3 + 2]);
+			x = float.Parse(s[ind*3], CultureInfo.InvariantCulture);
+			y = float.Parse(s[ind*3 + 1], CultureInfo.InvariantCulture);
+			z = float.Parse(s[ind*3 + 2], CultureInfo.InvariantCulture);
 		} catch (Exception e) {
 			return notFound;
 		}
