@@ -67,6 +67,7 @@ public class AutoPilot : MonoBehaviour
 		}
 		
 		ctx.getGX().getWorldControl().setAutoPilot(this);
+		CheckSwipe();
 		
 		dir = ctx.model.GetComponent<Rigidbody>().velocity;
 
@@ -123,8 +124,8 @@ public class AutoPilot : MonoBehaviour
 		
 		acc2 = acc1*100;
 
-		// dt is half the remaining climb time, re-taken each step before flyTime is decreased.
-		float dt = 0.5f*flyTime;
+		// dt is half the whole climb time, as for the dive below.
+		float dt = 0.5f*flyTime1;
 		flyTime  = flyTime - Time.fixedDeltaTime;
 		if (flyTime > dt)
 		{
