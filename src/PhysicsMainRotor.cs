@@ -111,6 +111,7 @@ public class PhysicsMainRotor : PhysicsTailRotor
     rotorFlexCoef = pr.getParamNum(rotorFlexCoef, "rotorFlexCoef");
     
     flybarTiltAngle = pr.getParamNum(flybarTiltAngle, "flybarTiltAngle");
+    pFlyBar.setMaxTiltAngleDeg(flybarTiltAngle);
     flybarHillerCoef = pr.getParamNum(flybarHillerCoef, "flybarHillerCoef");
     flybarPaddleCoef = pr.getParamNum(flybarPaddleCoef, "flybarPaddleCoef");
     flybarWeightCoef = pr.getParamNum(flybarWeightCoef, "flybarWeightCoef");

@@ -761,7 +761,7 @@ public class PhysicsProp : PhysicsPart {
       // Errors from ground distance lookup or coning are logged, and the unadjusted thrust and
       // centre are kept.
       try {
-         propThrust = computeGroundEffectAtPos(ctPos,propThrust);
+         propThrust = computeGroundEffectAtPos(ref ctPos,propThrust);
          ctPos = computeConningAtPos(ctPos);
       } catch (System.Exception e) {
          Debug.Log(e.Message);
@@ -821,7 +821,7 @@ public class PhysicsProp : PhysicsPart {
    /// raised to 1 so it cannot reduce thrust. Effect is skipped when the prop is tilted between 30
    /// and 150 degrees from vertical.
    /// </summary>
-   internal virtual float computeGroundEffectAtPos (Vector3 tPos, float thrust) {
+   internal virtual float computeGroundEffectAtPos (ref Vector3 tPos, float thrust) {
       if (groundDistanceCoef == 0) return thrust;
       float dist = mctx.getGroundDistance(base.transform.TransformPoint(tPos));
       if (groundLiftCoef < 1) groundLiftCoef = 1; 
@@ -974,7 +974,7 @@ public class PhysicsProp : PhysicsPart {
       Vector3 ltPos;
       float vertDeg = Vector3.Angle(base.transform.InverseTransformDirection(Vector3.up), Vector3.up);;
 
-      ltPos = new Vector3();
+      ltPos = mctx.body.angularVelocity;
       float rot = ltPos.magnitude;
       float speed = mctx.body.velocity.magnitude;
       // Each limit gives a factor of 1 when its setting is negative (feature off), 0 when the
