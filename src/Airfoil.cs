@@ -61,30 +61,30 @@ public class Airfoil
 	internal static float[] lData=liftData09;
 
 	/// <summary>
-	/// Default user-airfoil tables, used when no file is read or a file line fails validation. Data
-	/// after 90 degrees mirrors the first half.
+	/// This airfoil's user tables, the defaults until readAirfoils replaces them; a table stays when
+	/// no file is read or a file line fails validation. Data after 90 degrees mirrors the first half.
 	/// </summary>
-	internal static float[] customLiftIndex180Pos=new float[23]{		// angle deg
+	internal float[] customLiftIndex180Pos=new float[23]{		// angle deg
 			0, 5, 10, 16, 20, 25, 30, 45, 50, 60, 80, 90, 100, 120, 130, 135, 150, 155, 160, 164, 170, 175,180};
-	internal static float[] customLiftData180Pos=new float[23]{		// Cl
+	internal float[] customLiftData180Pos=new float[23]{		// Cl
 			0, 0.49f, 0.80f, 0.7f, 0.75f, 0.85f, 1f, 1.1f, 1.05f, 0.9f, 0.35f, 0f,
 			0.35f, 0.9f, 1.05f, 1.1f, 1.0f, 0.85f, 0.75f, 0.7f, 0.8f, 0.49f, 0f};
 
-	internal static float[] customDragIndex180Pos=new float[21]{		// angle deg
+	internal float[] customDragIndex180Pos=new float[21]{		// angle deg
 			0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
-	internal static float[] customDragData180Pos=new float[21]{		// Cd
+	internal float[] customDragData180Pos=new float[21]{		// Cd
 			0,0.02f,0.11f,0.30f,0.40f,0.6f,1.30f,1.5f,1.7f,1.8f,1.81f,
 			1.8f,1.7f,1.5f,1.30f,0.6f,0.40f,0.30f,0.11f,0.02f,0f};    // Mod;
 
-	internal static float[] customLiftIndex180Neg=new float[23]{		// angle deg
+	internal float[] customLiftIndex180Neg=new float[23]{		// angle deg
 			0, 5, 10, 16, 20, 25, 30, 45, 50, 60, 80, 90, 100, 120, 130, 135, 150, 155, 160, 164, 170, 175,180};
-	internal static float[] customLiftData180Neg=new float[23]{		// Cl
+	internal float[] customLiftData180Neg=new float[23]{		// Cl
 			0, 0.49f, 0.80f, 0.7f, 0.75f, 0.85f, 1f, 1.1f, 1.05f, 0.9f, 0.35f, 0f,
 			0.35f, 0.9f, 1.05f, 1.1f, 1.0f, 0.85f, 0.75f, 0.7f, 0.8f, 0.49f, 0f};
 
-	internal static float[] customDragIndex180Neg=new float[21]{		// angle deg
+	internal float[] customDragIndex180Neg=new float[21]{		// angle deg
 			0,10,11,20,25,30,50,60,70,80,90,100,110,120,130,150,155,160,169,170,180};
-	internal static float[] customDragData180Neg=new float[21]{		// Cd
+	internal float[] customDragData180Neg=new float[21]{		// Cd
 			0,0.02f,0.11f,0.30f,0.40f,0.6f,1.30f,1.5f,1.7f,1.8f,1.81f,
 			1.8f,1.7f,1.5f,1.30f,0.6f,0.40f,0.30f,0.11f,0.02f,0f};    // Mod;
 

@@ -47,6 +47,17 @@ public class FlightModelTests : IDisposable
 		Assert.Equal (0.645f, af.computeLiftCoef (7.5f), 3);
 	}
 
+	// A wing and a tail that name different user airfoils each fly on their own table.
+	[Fact]
+	public void UserAirfoilsOfTwoPartsKeepTheirOwnTables ()
+	{
+		string data = TestGame.NewData ();
+		Airfoil wing = ReadAirfoil (data, "wing", "0 5 180", "0 0.6 0");
+		Airfoil tail = ReadAirfoil (data, "tail", "0 5 180", "0 0.3 0");
+		Assert.Equal (0.6f, wing.computeLiftCoef (5), 3);
+		Assert.Equal (0.3f, tail.computeLiftCoef (5), 3);
+	}
+
 	// Parameter files and airfoil files write a decimal point; a device whose locale writes a comma
 	// reads them the same.
 	[Fact]
