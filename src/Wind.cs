@@ -92,7 +92,9 @@ public class Wind {
             windRot = rotXYZ(windRot, 
                     new Vector3(0, 0.017453292f*windDir, 0));
             Vector3 pp = new Vector3(pos.x, pos.y, pos.z);
-            pp = windRot.MultiplyPoint(pp);
+            // The point goes into the wind's frame by the inverse turn, so that the sum turned
+            // back by windRot below blows along the same field.
+            pp = windRot.inverse.MultiplyPoint(pp);
             float vxdist = 0;
             float vxgen  = 0;
             float horang = 0;
@@ -119,7 +121,7 @@ public class Wind {
                 // p is the point in this generator's own frame and is used only for the masks. The
                 // distance, vertical and horizontal curves are sampled on pp, the frame rotated by
                 // windDir only.
-                p = windRot2.MultiplyPoint(p);
+                p = windRot2.inverse.MultiplyPoint(p);
 
             vxdist = 0;
             if (ws.winDef[i1].winDist != null) {

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -202,6 +203,8 @@ public class WindCurve {
         }
         // duration: defined curve duration in msecs.
 
+        // the ramp between the levels runs over this curve's whole time, as in getValueBase
+        float x01 = x / duration;
         x = x * compoundDuration / duration;
         // now x is shifted relative to real base curve duration
 
@@ -219,9 +222,8 @@ public class WindCurve {
                 break;
             }
         }
-        // Here x is the time left inside the chosen child, not a 0..1 fraction, and the child's
-        // result is scaled again by this curve's amplitude.
-        v = startLevel + (endLevel - startLevel) * x + amplitude * v;
+        // The child's result is scaled again by this curve's amplitude.
+        v = startLevel + (endLevel - startLevel) * x01 + amplitude * v;
         // unity calculations:
         // w.w = 0.0      : startLevel
         // w.w = 1.0      : endLevel
@@ -918,12 +920,12 @@ public class WindCurve {
             string x = (string)arr[i];
             f[i] = 0f;
             try {
-                // A trailing f is stripped so that 0.5f parses, and float.Parse uses the current
-                // culture's number format; a token that fails to parse stays 0. For example, "0,
+                // A trailing f is stripped so that 0.5f parses, and float.Parse reads a dot as the
+                // decimal point in any culture; a token that fails to parse stays 0. For example, "0,
                 // 0.5f 1" gives {0, 0.5, 1}.
                 if (x.EndsWith("f"))
                     x = x.Substring(0, x.Length - 1);
-                f[i] = float.Parse(x);
+                f[i] = float.Parse(x, CultureInfo.InvariantCulture);
             }
             catch (Exception) {
             }
