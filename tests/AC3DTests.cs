@@ -59,4 +59,21 @@ public class AC3DTests : IDisposable
 		Mesh box = go.transform.Find ("box").GetComponent<MeshFilter> ().sharedMesh;
 		Assert.Equal (6 * 2 * 3, box.triangles.Length);
 	}
+
+	// A group's kids are built under the group, inside the model, not at the scene's root.
+	[Fact]
+	public void NestedObjectsStayUnderTheirGroup ()
+	{
+		PlayerLoop.Reset ();
+		string ac = "AC3Db\nMATERIAL \"grey\" rgb 0.5 0.5 0.5\nOBJECT world\nkids 1\nOBJECT group\nname \"plane\"\nkids 1\n"
+			+ "OBJECT poly\nname \"wing\"\nnumvert 3\n0 0 0\n1 0 0\n0 0 1\nnumsurf 1\nSURF 0x10\nmat 0\nrefs 3\n0 0 0\n1 0 0\n2 0 0\nkids 0\n";
+		string dir = TestGame.NewData () + "/";
+		Directory.CreateDirectory (dir);
+		File.WriteAllText (dir + "plane.ac", ac);
+
+		GameObject go = new ModelLoader ().parseAC3D (dir, "plane.ac").createGameObject ();
+		Transform wing = go.transform.Find ("plane/wing");
+		Assert.NotNull (wing);
+		Assert.Equal (3, wing.GetComponent<MeshFilter> ().sharedMesh.vertexCount);
+	}
 }

@@ -626,9 +626,8 @@ namespace com.evnero.loaders.ac3d
             GameObject go = new GameObject();
             go.name = modelName;
 
-            // When there is no world object or it has no children, the method returns null, yet
-            // the root GameObject has already been created and is left in the scene.
-            if (worldObject == null || worldObject.kids == null) return null;
+            // When there is no world object or it has no children, the root is returned empty.
+            if (worldObject == null || worldObject.kids == null) return go;
 
             //go is the parent of object below
             mk = 1;
@@ -687,6 +686,7 @@ namespace com.evnero.loaders.ac3d
                 if (thistexture == null)
                 {
                     WWW u1 = new WWW(defTexturePath);
+                    while (!u1.isDone) { }
                     thistexture = new Texture2D(1024, 1024, TextureFormat.RGBA32, false);
                     u1.LoadImageIntoTexture(thistexture);
                     thistexture = u1.texture;
@@ -987,10 +987,8 @@ namespace com.evnero.loaders.ac3d
             mk++;
             foreach (AC3DObject tobj in pObj.kids)
             {
-                    // Nested AC3D objects are built, but their GameObjects are never parented or
-                    // returned here. Only the direct children of the world object end up in the
-                    // hierarchy.
-                    createFlatGameObject(path, name + "-" + go.name, tobj);
+                    // Nested AC3D objects are built under the object that holds them.
+                    createFlatGameObject(path, name + "-" + go.name, tobj).transform.parent = go.transform;
             }
             return go;
 
