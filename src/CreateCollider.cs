@@ -74,6 +74,17 @@ public class CreateCollider
 		for(int k=0;k<newVc.Length;k++){
 			hash[""+newVc[k].x+" "+newVc[k].y+" "+newVc[k].z]=k;
 		}
+		// Texture coordinates and normals follow their vertex to its merged index; as with the
+		// positions, a later duplicate's values are kept.
+		Vector2[] uv = ms.uv;
+		Vector3[] nm = ms.normals;
+		Vector2[] newUv = new Vector2[uv.Length > 0 ? newVc.Length : 0];
+		Vector3[] newNm = new Vector3[nm.Length > 0 ? newVc.Length : 0];
+		for(int k=0;k<vc.Length;k++){
+			int n = (int)hash[""+vc[k].x+" "+vc[k].y+" "+vc[k].z];
+			if(uv.Length > 0) newUv[n] = uv[k];
+			if(nm.Length > 0) newNm[n] = nm[k];
+		}
 		
 		Vector3 v;
 		int[] tr = ms.triangles;
@@ -87,6 +98,8 @@ public class CreateCollider
 		// Triangles are set before vertices, so indices may point past the new, shorter vertex
 		// array until vertices is assigned.
 		ms.vertices=newVc;
+		ms.uv=newUv;
+		ms.normals=newNm;
 		ms.RecalculateBounds();
 	}
 
@@ -203,8 +216,8 @@ public class CreateCollider
 		Matrix4x4 inv = matrix.inverse;
 		Vector3[] newVc = ms.vertices;
 		for(int k=0;k<newVc.Length;k++){
-			// Moves vertices into the fitted frame so the box is axis-aligned there; the transform
-			// then gets the frame's position and rotation.
+			// Moves vertices into the fitted frame so the box is axis-aligned there; setFrame then
+			// moves the transform by the frame's position and rotation.
 			newVc[k]=inv.MultiplyPoint(newVc[k]);
 			// A singular frame shows up as Inf or NaN on the first vertex; the mesh is left
 			// unchanged and -1 returned.
@@ -223,8 +236,7 @@ public class CreateCollider
 		if(scale.y <= 0)scale.y = 0.001f; 
 		if(scale.z <= 0)scale.z = 0.001f;
 		col.size = scale;
-		t.localPosition = matrix.MultiplyPoint(new Vector3(0,0,0));
-		t.localRotation = quat;
+		setFrame(t, ms, matrix, quat);
 		return 0;
 	}
 
@@ -371,6 +383,7 @@ public class CreateCollider
 		if(Mathf.Abs(v.x - v.y) < distance && Mathf.Abs(v.x - v.z) < distance && Mathf.Abs(v.y - v.z) < distance){
 			SphereCollider col = (SphereCollider)t.gameObject.AddComponent<SphereCollider>();
 			col.radius = col.radius * 0.8f;
+			setFrame(t, ms, matrix, quat);
 			return 0;
 		}
 		BoxCollider col1 = (BoxCollider)t.gameObject.AddComponent<BoxCollider>();
@@ -380,9 +393,29 @@ public class CreateCollider
 		if(scale.y <= 0)scale.y = 0.001f; 
 		if(scale.z <= 0)scale.z = 0.001f;
 		col1.size = scale;
-		t.localPosition = matrix.MultiplyPoint(new Vector3(0,0,0));
-		t.localRotation = quat;
+		setFrame(t, ms, matrix, quat);
 		return 0;
+	}
+
+	/// <summary>
+	/// Puts t into the fitted frame whose inverse its vertices went through: the normals turn with
+	/// the vertices, t's own placement is composed with the frame, and t's children are moved back
+	/// by the frame's inverse, so that the mesh and its children stay where they were.
+	/// </summary>
+	void setFrame(Transform t, Mesh ms, Matrix4x4 matrix, Quaternion quat)
+	{
+		Matrix4x4 inv = matrix.inverse;
+		Vector3[] nm = ms.normals;
+		for(int k=0;k<nm.Length;k++){
+			nm[k]=inv.MultiplyVector(nm[k]);
+		}
+		ms.normals=nm;
+		foreach(Transform c in t){
+			c.localPosition = inv.MultiplyPoint(c.localPosition);
+			c.localRotation = Quaternion.Inverse(quat)*c.localRotation;
+		}
+		t.position = t.TransformPoint(matrix.MultiplyPoint(new Vector3(0,0,0)));
+		t.rotation = t.rotation*quat;
 	}
 
 	bool checkInf(Quaternion pos){
@@ -484,18 +517,10 @@ public class CreateCollider
 
 
 	/// <summary>
-	/// Sign of each quaternion part is taken from the antisymmetric matrix terms; a pure rotation
-	/// matrix is assumed.
+	/// The rotation of a pure rotation matrix, from its z (forward) and y (up) columns; signs taken
+	/// from the antisymmetric terms, which vanish in a half turn, would lose the turn's axis.
 	/// </summary>
 	public static Quaternion QuaternionFromMatrix(Matrix4x4 m) { 
-		Quaternion q = new Quaternion();
-		q.w = Mathf.Sqrt( Mathf.Max( 0, 1 + m[0,0] + m[1,1] + m[2,2] ) ) / 2; 
-		q.x = Mathf.Sqrt( Mathf.Max( 0, 1 + m[0,0] - m[1,1] - m[2,2] ) ) / 2; 
-		q.y = Mathf.Sqrt( Mathf.Max( 0, 1 - m[0,0] + m[1,1] - m[2,2] ) ) / 2; 
-		q.z = Mathf.Sqrt( Mathf.Max( 0, 1 - m[0,0] - m[1,1] + m[2,2] ) ) / 2; 
-		q.x *= Mathf.Sign( q.x * ( m[2,1] - m[1,2] ) );
-		q.y *= Mathf.Sign( q.y * ( m[0,2] - m[2,0] ) );
-		q.z *= Mathf.Sign( q.z * ( m[1,0] - m[0,1] ) );
-		return q;
+		return Quaternion.LookRotation(m.GetColumn(2), m.GetColumn(1));
 	} 
 }
