@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// A single track tile, or a composite chain of tiles from a "Custom" resource list, that can be
@@ -63,7 +64,7 @@ public class TileObject
 			try{
 				// A step that does not parse leaves the tile flat (0) instead of failing the
 				// construction.
-				stepY =  (float.Parse(tileParts[1]));
+				stepY =  (float.Parse(tileParts[1], CultureInfo.InvariantCulture));
 			}catch(System.Exception ex){
 				stepY = 0;
 			}
@@ -128,6 +129,7 @@ public class TileObject
 			nextType[0] = (int)TileType.LR;
 			nextType[1] = (int)TileType.RU;
 			nextType[2] = (int)TileType.RD;
+			type1 = (int)TileType1.COR;
 		}else if(typeName.CompareTo("UL")==0)
 		{
 			type = (int)TileType.UL;
@@ -135,6 +137,7 @@ public class TileObject
 			nextType[0] = (int)TileType.RL;
 			nextType[1] = (int)TileType.LU;
 			nextType[2] = (int)TileType.LD;
+			type1 = (int)TileType1.COR;
 		}else if(typeName.CompareTo("DR")==0)
 		{
 			type = (int)TileType.DR;
@@ -421,8 +424,8 @@ public class TileObject
 	}
 	/// <summary>
 	/// Returns 0 on success or a negative code. A composite reads its list, loads each child, and
-	/// chains each child's entry to the previous child's exit. The first child keeps the scale set
-	/// in its constructor; later children get this tile's scaleVector.
+	/// chains each child's entry to the previous child's exit. Every child gets this tile's
+	/// scaleVector, which a "scale" line in the list sets.
 	/// </summary>
 	public float load(string path)
 	{
@@ -438,6 +441,7 @@ public class TileObject
 				numTiles = tn.Length;
 				to =  new TileObject[numTiles];
 				to[0] = new TileObject(tn[0]);
+				to[0].scaleVector = scaleVector;
 				float rs =0;
 				rs = to[0].load(path);
 				if(rs<0){
@@ -484,10 +488,10 @@ public class TileObject
 					{
 						degree = 90.0f;
 					}
-					GameObject aaa  = tile.transform.Find("Tile").gameObject;
+					GameObject aaa  = tile.transform.Find("Tile")?.gameObject;
 					if(aaa!=null)
 						aaa.transform.Rotate(0,degree,0);
-					aaa  = tile.transform.Find("TileObjects").gameObject;
+					aaa  = tile.transform.Find("TileObjects")?.gameObject;
 					if(aaa!=null)
 						aaa.transform.Rotate(0,degree,0);
 				}else{
@@ -496,7 +500,7 @@ public class TileObject
 
 
 
-				GameObject tileObj  = tile.transform.Find("Tile").gameObject;
+				GameObject tileObj  = tile.transform.Find("Tile")?.gameObject;
 
 				if(tileObj != null)
 				{
@@ -504,7 +508,7 @@ public class TileObject
 					// stays unscaled for TransformPoint in getExitPos.
 					tileObj.transform.localScale = Vector3.Scale(tileObj.transform.localScale,scaleVector);
 				}
-				tileObj = tile.transform.Find("TileObjects").gameObject;
+				tileObj = tile.transform.Find("TileObjects")?.gameObject;
 				if( tileObj!=null){
 					tileObj.transform.localScale = Vector3.Scale(tileObj.transform.localScale,scaleVector);
 				}
@@ -514,7 +518,7 @@ public class TileObject
 				// so the car drives over the water.
 				if(Context.mTYPE == Context.M_CAR)
 				{
-					tileObj = tile.transform.Find("Tile/Water").gameObject;
+					tileObj = tile.transform.Find("Tile/Water")?.gameObject;
 					if( tileObj!=null){
 						BoxCollider bc = tileObj.GetComponent<BoxCollider>();
 						if(bc != null)
@@ -522,7 +526,8 @@ public class TileObject
 							bc.isTrigger = false;
 						}
 						FluidVolume fv =  tileObj.GetComponent<FluidVolume>();
-						fv.enabled = false;
+						if(fv != null)
+							fv.enabled = false;
 					}
 
 				}
@@ -541,7 +546,7 @@ public class TileObject
 				bool bbox_found=false;
 				Vector3 bminus = new Vector3(0f,0f,0f);
 				Vector3 bplus = new Vector3(0f,0f,0f);
-				tileObj = tile.transform.Find("Tile").gameObject;
+				tileObj = tile.transform.Find("Tile")?.gameObject;
 				if(tileObj == null){
 					tileState = (int)TileState.ERR_SIZE;
 					return (float)TileState.ERR_SIZE;
@@ -1055,9 +1060,9 @@ public class TileObject
 							float sfY = 0;
 							float sfZ = 0;
 							try{
-								sfX =  (float.Parse(scaleParts[0]));
-								sfY =  (float.Parse(scaleParts[1]));
-								sfZ =  (float.Parse(scaleParts[2]));
+								sfX =  (float.Parse(scaleParts[0], CultureInfo.InvariantCulture));
+								sfY =  (float.Parse(scaleParts[1], CultureInfo.InvariantCulture));
+								sfZ =  (float.Parse(scaleParts[2], CultureInfo.InvariantCulture));
 								scaleVector = new Vector3(sfX,sfY,sfZ);
 							}catch(System.Exception ex){
 								// A malformed scale line resets the scale to the default 2,2,2.

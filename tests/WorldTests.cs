@@ -10,8 +10,11 @@ using Xunit;
 
 public class WorldTests : IDisposable
 {
+	readonly string oldDataPath = Application.dataPath;
+
 	public void Dispose ()
 	{
+		Application.dataPath = oldDataPath;
 		TestGame.DeleteData ();
 	}
 
@@ -132,5 +135,44 @@ public class WorldTests : IDisposable
 		Assert.NotNull (ball.GetComponent<SphereCollider> ());
 		AllAmong (triWas, Corners (tri));
 		AllAmong (ballWas, Corners (ball));
+	}
+
+	// Tiles load without the children they do not need: one without "TileObjects" loads, one
+	// without "Tile" gives ERR_SIZE, and in car mode one without water or with water but no fluid
+	// volume loads. A track whose list sets a scale chains all its tiles at that
+	// scale, and its scale and steps read with a decimal point in any culture.
+	[Fact]
+	public void TilesLoadWithoutTheirOptionalParts ()
+	{
+		PlayerLoop.Reset ();
+		string data = TestGame.NewData ();
+		string dir = Path.Combine (data, "Resources", "Tiles");
+		Directory.CreateDirectory (dir);
+		Application.dataPath = data;
+		File.WriteAllText (Path.Combine (dir, "Plain.prefab"), "Tile/Floor1x1sq: MeshRenderer MeshFilter = 1 0.1 1\n");
+		File.WriteAllText (Path.Combine (dir, "Bare.prefab"), "TileObjects: MeshRenderer MeshFilter = 1 0.1 1\n");
+		File.WriteAllText (Path.Combine (dir, "Wet.prefab"), "Tile/Floor1x1sq: MeshRenderer MeshFilter = 1 0.1 1\nTile/Water: BoxCollider\n");
+		File.WriteAllText (Path.Combine (dir, "CustomTrack.txt"), "scale 0.5 0.5 0.5\nLR-Plain\nLR-Plain 0.25\n");
+
+		Assert.Equal (0, new TileObject ("LR-Plain").load ("Tiles"));
+		Assert.Equal ((float)TileObject.TileState.ERR_SIZE, new TileObject ("LR-Bare").load ("Tiles"));
+		float mode = Context.mTYPE;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			Context.mTYPE = Context.M_CAR;
+			Assert.Equal (0, new TileObject ("LR-Plain").load ("Tiles"));
+			Assert.Equal (0, new TileObject ("LR-Wet").load ("Tiles"));
+			Context.mTYPE = 0;
+
+			CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
+			TileObject track = new TileObject ("LR-CustomTrack");
+			Assert.Equal (0, track.load ("Tiles"));
+			Vector3 run = track.getExitPos () - track.getEntryPos ();
+			Assert.Equal (1, run.x, 3);
+			Assert.Equal (0.25f, run.y, 3);
+		} finally {
+			Context.mTYPE = mode;
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
