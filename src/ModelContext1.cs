@@ -19,7 +19,7 @@ public class ModelContext1 : MonoBehaviour {
             var componentsInChildren5 = transform.GetComponentsInChildren<ParticleRenderer>();
 
             foreach (var particleRenderer in componentsInChildren5) {
-                var sharedMaterial2 = particleRenderer.material;
+                var sharedMaterial2 = particleRenderer.sharedMaterial;
 
                   if (sharedMaterial2 != null && sharedMaterial2.shader != null)
                   {

@@ -349,7 +349,8 @@ public class SectorObject {
 			
 		}
 		
-		// Create a new mesh on the target object
+		// Create a new mesh on the target object, destroying the one it replaces
+		Object.Destroy(to.transform.GetComponent<MeshFilter>().mesh);
 		to.transform.GetComponent<MeshFilter>().mesh = new Mesh();
 		
 		// Combine meshes

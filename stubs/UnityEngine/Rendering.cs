@@ -83,6 +83,8 @@ namespace UnityEngine
 			}
 		}
 
+		public Material sharedMaterial { get { return mats.Length == 0 ? null : mats [0]; } set { material = value; } }
+
 		// The world box of the mesh on this object's MeshFilter.
 		public Bounds bounds {
 			get {
