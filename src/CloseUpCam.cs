@@ -26,7 +26,7 @@ public class CloseUpCam : MonoBehaviour {
 		GetComponent<Camera>().farClipPlane=1000f;
 		if(ctx.mobj!=null && ctx.camMode!=4f){
 			float dist;
-			Vector3 v13 = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+			Vector3 v13 = ctx.mobj.transform.position;
 		
 			dist = v13.magnitude;
 			
@@ -37,7 +37,7 @@ public class CloseUpCam : MonoBehaviour {
 			GetComponent<Camera>().nearClipPlane=1.0f;
 			GetComponent<Camera>().farClipPlane=1000f;
 		}
-		mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+		mpos = ctx.mobj.transform.position;
 		
 		float dist2=mpos.magnitude;
 		if(dist2<0.1f)dist2=0.1f;

@@ -239,13 +239,13 @@ public class LookAtCamera : MonoBehaviour
 		pos2 = mposFollow2;
 		pos3 = pos2 - pos1;
 
-		// Steps at most chaseSpeed * fixedDeltaTime per call toward the target. Within that step
+		// Steps at most chaseSpeed * deltaTime per frame toward the target. Within that step
 		// it snaps exactly onto the target, so it never overshoots.
-		if (pos3.magnitude>Time.fixedDeltaTime*chaseSpeed) {
+		if (pos3.magnitude>Time.deltaTime*chaseSpeed) {
 			pos3.Normalize ();
-			pos1.x = pos1.x + pos3.x * Time.fixedDeltaTime * chaseSpeed;
-			pos1.y = pos1.y + pos3.y * Time.fixedDeltaTime * chaseSpeed;
-			pos1.z = pos1.z + pos3.z * Time.fixedDeltaTime * chaseSpeed;
+			pos1.x = pos1.x + pos3.x * Time.deltaTime * chaseSpeed;
+			pos1.y = pos1.y + pos3.y * Time.deltaTime * chaseSpeed;
+			pos1.z = pos1.z + pos3.z * Time.deltaTime * chaseSpeed;
 		} else {
 			pos1 = mposFollow2;
 		}
@@ -336,7 +336,7 @@ public class LookAtCamera : MonoBehaviour
 		if (ctx.mobj != null) {
 			
 			if (floorCube != null && floorCube1 != null) {
-				Vector3 cenpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (ctx.mobj.transform.localPosition);
+				Vector3 cenpos = ctx.mobj.transform.position;
 				cenpos.y = floorCube.transform.localPosition.y;
 				
 				// Once the vehicle comes within 25 units of the FloorCube collider's half-size,
@@ -355,7 +355,7 @@ public class LookAtCamera : MonoBehaviour
 				}
 				
 				if (chaseMode == 0 && ctx.mType != Context.M_CAR) {
-					Vector3 relPos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (ctx.mobj.transform.localPosition);
+					Vector3 relPos = ctx.mobj.transform.position;
 					float fcDist = relPos.magnitude;
 					// Far clip is at least 200 (40 * 5), so close to the origin the view never
 					// shrinks below that.
@@ -370,9 +370,9 @@ public class LookAtCamera : MonoBehaviour
 			}
 			
 
-			mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (ctx.mobj.transform.localPosition + followPoint);
-			mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (ctx.mobj.transform.localPosition + lookAtPoint);
-			mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (ctx.mobj.transform.localPosition);
+			mposFollow = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (followPoint);
+			mposLookAt = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint (lookAtPoint);
+			mpos = ctx.mobj.transform.position;
 			
 			// Flattens the follow offset onto the ground plane but keeps its full length, then
 			// sets its height to followPoint.y. Example: offset (3,4,0) has length 5 and becomes
