@@ -81,8 +81,6 @@ public class ControllerMenu: MonoBehaviour
 
 		if(Input.GetKeyDown(KeyCode.Escape))
 		{
-			// GUI styles are shared across scenes, so the label colour is reset before leaving.
-			GUI.skin.GetStyle("Label").normal.textColor = new Color(1,1,1,1);
 			if(ctx.winFlag>0)
 				ctx.controllerType=2;
 			else
@@ -126,6 +124,9 @@ public class ControllerMenu: MonoBehaviour
 			ctx.mainMenuSubmenu=Context.LEVEL_CTLSELECT;
 			Application.LoadLevel(Context.LEVEL_MENU);
 		}
+		// GUI styles are shared across scenes, so the label colour is reset before Escape leaves
+		// (in OnGUI, since GUI.skin may only be used there).
+		if(Input.GetKeyDown(KeyCode.Escape)) GUI.skin.GetStyle("Label").normal.textColor = new Color(1,1,1,1);
 	}
 
 	//------------------------------

@@ -29,6 +29,10 @@ public class HomeMenu : MonoBehaviour {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
 			menuState = Context.LEVEL_EXIT;
 		}
+		// The exit screen's Quit (and its ad button, after opening the ad's page) ends the app.
+		if (exitFlag) {
+			Application.Quit ();
+		}
 	}
 
 
@@ -268,7 +272,7 @@ public class HomeMenu : MonoBehaviour {
 			if (ctx.version != Context.VER_PAID) {
 				Application.OpenURL (ctx.evneroAndroidURL);
 			}
-			menuState = Context.LEVEL_MENU;
+			menuState = Context.LEVEL_HOME;
 		}
 
 		if (GUI.Button (new Rect (getX (0.6f), getY (0.7f), getX (0.2f), getY (0.1f)), "Quit")) {

@@ -36,6 +36,7 @@ public class LevelMenu : MonoBehaviour
 	int i;
 	
 	float menuState1; // Menu state of main selection
+	Texture2D bg1; // The autopilot screens' box background, made once
 	public static int M_APSETTINGS1 = 1; // Heli AP Settings
 	public static int M_APSETTINGS2 = 2; // Plane AP Settings
 	float apLevel = 1; 
@@ -364,7 +365,7 @@ public class LevelMenu : MonoBehaviour
 
 		GUIStyle s = GUI.skin.GetStyle ("Box");
 		// Make a background box
-		Texture2D bg1 = new Texture2D (1, 1, TextureFormat.ARGB32, false);
+		if (bg1 == null) bg1 = new Texture2D (1, 1, TextureFormat.ARGB32, false);
 		bg1.SetPixel (0, 0, new Color (0.2f, 0.2f, 0.2f, 0.7f));
 		bg1.Apply ();
 		s.normal.background = bg1;
@@ -490,7 +491,7 @@ public class LevelMenu : MonoBehaviour
 		hSliderStyle.fixedHeight = getY (0.03f);
 		GUIStyle s = GUI.skin.GetStyle ("Box");
 		// Make a background box
-		Texture2D bg1 = new Texture2D (1, 1, TextureFormat.ARGB32, false);
+		if (bg1 == null) bg1 = new Texture2D (1, 1, TextureFormat.ARGB32, false);
 		bg1.SetPixel (0, 0, new Color (0.2f, 0.2f, 0.2f, 0.7f));
 		bg1.Apply ();
 		s.normal.background = bg1;
@@ -924,10 +925,10 @@ public class LevelMenu : MonoBehaviour
 					labelStr="AP:On";
 				}
 				// Opening the autopilot screen freezes time and reloads stored values, so unsaved
-				// slider edits are dropped. Model types other than heli and plane freeze without a
-				// screen.
+				// slider edits are dropped. Model types other than heli and plane have no screen, so
+				// they do not freeze.
 				if(GUI.Button(new Rect(getX(0.010f), getY(0.230f)+bShift, getX(0.1f), getY(0.1f)), labelStr)){
-					modelFreese(true);
+					modelFreese(ctx.getModelGameItem(ctx.curModel).mType==Context.M_HELI || ctx.getModelGameItem(ctx.curModel).mType==Context.M_PLANE);
 					getAPValues ();
 					if(ctx.getModelGameItem(ctx.curModel).mType==Context.M_HELI) {
 						menuState1=M_APSETTINGS1;

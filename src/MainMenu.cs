@@ -535,7 +535,7 @@ public class MainMenu : MonoBehaviour
 			if(ctx.camMode == 5)ctx.camMode = 2;
 			if(ctx.camMode == 6)ctx.camMode = 3;
 			if(ctx.camMode == 7)ctx.camMode = 4;
-			if(ctx.camMode == 8)ctx.camMode = 1;
+			if(ctx.camMode == 8 && ctx.getGX().getGameMode() != 1f)ctx.camMode = 1;
 		}else{
 			if(ctx.camMode == 2)ctx.camMode = 5;
 			if(ctx.camMode == 3)ctx.camMode = 6;

@@ -68,6 +68,24 @@ public class PlayLevelTests : IDisposable
 		Assert.Equal (1, tx.getControlData (3), 3);
 	}
 
+	// An imported model that is neither heli nor plane (a boat: modelType 2, conentType 3) has no
+	// autopilot screen, so its AP button leaves the time running.
+	[Fact]
+	public void AutopilotButtonOfABoatDoesNotFreezeThePlay ()
+	{
+		string data = TestGame.NewData ();
+		TestGame.ImportModel (data, "TestHeli", null);
+		string p = Path.Combine (data, "TestHeli", "params.txt");
+		File.WriteAllText (p, File.ReadAllText (p).Replace ("modelType 0", "modelType 2\nconentType 3"));
+		Context ctx = TestGame.StartToMenu (data);
+		Assert.Equal (Context.M_BOAT, ctx.getModelGameItem (ctx.curModel).mType);
+		TestGame.Click ("Start");
+		TestGame.Frames (() => TestGame.Drawn ("Button", "AP:Off"));
+		TestGame.Click ("AP:Off");
+		Assert.Equal (1, Time.timeScale);
+		Assert.True (TestGame.Drawn ("Button", "AP:Off"));
+	}
+
 	// L saves a picture of the game camera (ScreenShot) into the screenshots folder beside Assets:
 	// a PNG of ScreenShot's size, which the test removes again.
 	[Fact]
