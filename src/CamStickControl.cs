@@ -86,7 +86,7 @@ public class CamStickControl : MonoBehaviour {
                   if (ctx.mobj != null)
                   {
                       Vector3 mpos;
-                      mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+                      mpos = ctx.mobj.transform.position;
                       
                       if (camRJS != null)
                       {
@@ -138,7 +138,7 @@ public class CamStickControl : MonoBehaviour {
                      if (ctx.mobj != null)
                      {
                         Vector3 mpos;
-                        mpos = ctx.mobj.transform.localToWorldMatrix.MultiplyPoint(ctx.mobj.transform.localPosition);
+                        mpos = ctx.mobj.transform.position;
                         if (camRJS != null)
                         {
                            mpos.y = camRJS.transform.localPosition.y;
