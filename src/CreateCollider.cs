@@ -236,7 +236,7 @@ public class CreateCollider
 		if(scale.y <= 0)scale.y = 0.001f; 
 		if(scale.z <= 0)scale.z = 0.001f;
 		col.size = scale;
-		setFrame(t, ms, matrix, quat);
+		setFrame(t, ms, matrix, inv, quat);
 		return 0;
 	}
 
@@ -383,7 +383,7 @@ public class CreateCollider
 		if(Mathf.Abs(v.x - v.y) < distance && Mathf.Abs(v.x - v.z) < distance && Mathf.Abs(v.y - v.z) < distance){
 			SphereCollider col = (SphereCollider)t.gameObject.AddComponent<SphereCollider>();
 			col.radius = col.radius * 0.8f;
-			setFrame(t, ms, matrix, quat);
+			setFrame(t, ms, matrix, inv, quat);
 			return 0;
 		}
 		BoxCollider col1 = (BoxCollider)t.gameObject.AddComponent<BoxCollider>();
@@ -393,18 +393,17 @@ public class CreateCollider
 		if(scale.y <= 0)scale.y = 0.001f; 
 		if(scale.z <= 0)scale.z = 0.001f;
 		col1.size = scale;
-		setFrame(t, ms, matrix, quat);
+		setFrame(t, ms, matrix, inv, quat);
 		return 0;
 	}
 
 	/// <summary>
-	/// Puts t into the fitted frame whose inverse its vertices went through: the normals turn with
+	/// Puts t into the fitted frame whose inverse, inv, its vertices went through: the normals turn with
 	/// the vertices, t's own placement is composed with the frame, and t's children are moved back
 	/// by the frame's inverse, so that the mesh and its children stay where they were.
 	/// </summary>
-	void setFrame(Transform t, Mesh ms, Matrix4x4 matrix, Quaternion quat)
+	void setFrame(Transform t, Mesh ms, Matrix4x4 matrix, Matrix4x4 inv, Quaternion quat)
 	{
-		Matrix4x4 inv = matrix.inverse;
 		Vector3[] nm = ms.normals;
 		for(int k=0;k<nm.Length;k++){
 			nm[k]=inv.MultiplyVector(nm[k]);

@@ -17,13 +17,10 @@ public class WindTests : IDisposable
 	[Fact]
 	public void SteadyWindTurnsWithItsDirection ()
 	{
-		string data = TestGame.NewData ();
-		string dir = Path.Combine (data, "Resources", "wind");
-		Directory.CreateDirectory (dir);
+		string dir = WindDir ();
 		File.WriteAllLines (Path.Combine (dir, "Breeze.sc.txt"), new[] { ">script", ">name Breeze", ">desc", "steady breeze", "<desc", ">windef", "steady", "<windef" });
 		File.WriteAllLines (Path.Combine (dir, "steady.df.txt"), new[] { ">rotation 0 0 0", ">position 0 0 0", ">windGen 4", "flat 1 1 10 1 1", "<windGen" });
 		File.WriteAllLines (Path.Combine (dir, "flat.txt"), new[] { "0", "0 1", "1 1" });
-		Application.dataPath = data;
 
 		WindScript ws = WindCurve.loadScript ("wind", "Breeze");
 		Assert.Equal ("Breeze", ws.name);
