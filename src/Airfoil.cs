@@ -392,7 +392,7 @@ private void checkNumbers(ref float[] index,ref float[] data)
 				return val;
 			}
 		}
-		return (float)val;
+		return val;
 	}
 
 	/// <summary>
@@ -431,7 +431,7 @@ private void checkNumbers(ref float[] index,ref float[] data)
 				return  val*sign;
 			}
 		}
-		return (float)val * sign;
+		return val * sign;
 	}
 
 	//drag v3

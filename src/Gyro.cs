@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class Gyro {
-	private float PI = (float)Mathf.PI;
+	private float PI = Mathf.PI;
 
 	private float curPos = 0;
 	private float targetPos = 0;
