@@ -684,7 +684,7 @@ public class PhysicsProp : PhysicsPart {
       return r;
    }
    internal static float computeEnergyJ1(float k, float mass, float diam, float rpm) {
-      float rotSec = rpm/60f*2f*3.1415927f;
+      float rotSec = rpm/60f*2f*Mathf.PI;
       float mi = computeMI(k,mass,diam);
       float r = 0.5f * mi * rotSec*rotSec;
       return r;
