@@ -133,8 +133,7 @@ public class AutoPilot : MonoBehaviour
 		}
 		else if (flyTime > 0)
 		{
-			float fly2 = flyTime/dt-1;
-			ctx.ctl.setAxis(6, fly2);
+			ctx.ctl.setAxis(6, flyTime/dt-1);
 			
 		}
 		else
@@ -154,8 +153,7 @@ public class AutoPilot : MonoBehaviour
 		{
 			// Across the second half of the dive the axis ramps from 1 down to -1: with diveTime1
 			// = 1, diveTime 0.25 gives 0.
-			float fly2 = (diveTime/dt)*2-1;
-			ctx.ctl.setAxis(7, fly2);
+			ctx.ctl.setAxis(7, (diveTime/dt)*2-1);
 			
 		}
 		else

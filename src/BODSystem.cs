@@ -300,8 +300,7 @@ public class ModelParams
 		Hashtable ht1 = (Hashtable)paramsHT[compType];
 		if (ht1 == null)
 			return null;
-		ParamsRecord ht2 = (ParamsRecord)ht1[compName];
-		return ht2;
+		return (ParamsRecord)ht1[compName];
 	}
 
 	public Hashtable getComponentHT(string compType, string compName)
@@ -392,8 +391,7 @@ public class ModelParams
 		} catch (Exception e) {
 			return vErr;
 		}
-		Vector3 v3 = new Vector3(x, y, z);
-		return v3;
+		return new Vector3(x, y, z);
 	}
 	
 	public string getParamVal(string compType, string compName, string key)
@@ -436,7 +434,6 @@ public class ModelParams
 		}
 		if (sl.Count == 0)
 			return null;
-		string[] slist = sl.ToArray ();
-		return slist;
+		return sl.ToArray ();
 	}
 }

@@ -59,7 +59,6 @@ public class FrictionCurve
 	private float SetFriction(float slip)
 	{
 		// d sets the peak because the sine never exceeds 1; at zero slip the result is 0.
-		float i = d * Mathf.Sin(c * Mathf.Atan((b * (1 - e) * slip) + (e * Mathf.Atan(b * slip))));
-		return i;
+		return d * Mathf.Sin(c * Mathf.Atan((b * (1 - e) * slip) + (e * Mathf.Atan(b * slip))));
 	}
 }

@@ -42,9 +42,7 @@ public class PIDController : System.Object
         dTerm = dGain * (position - dState); // opposite sign, as position rises, we want to reduce motor power
         dState = position;
 
-        float result1 = pTerm + iTerm - dTerm;
-
-        return result1;
+        return pTerm + iTerm - dTerm;
     }
 
     /// <summary>

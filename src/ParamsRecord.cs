@@ -159,8 +159,7 @@ public class ParamsRecord
 		} catch (Exception e) {
 			return notFound;
 		}
-		Vector3 v3 = new Vector3(x, y, z);
-		return v3;
+		return new Vector3(x, y, z);
 	}
 	
 	public string getParamVal(string notFound, string key)

@@ -680,14 +680,12 @@ public class PhysicsProp : PhysicsPart {
    /// </summary>
    internal static float computeMI (float k, float mass,float diam) {
       float rad = diam*0.0254f/2;
-      float r = k*mass*0.45359f*rad*rad;
-      return r;
+      return k*mass*0.45359f*rad*rad;
    }
    internal static float computeEnergyJ1(float k, float mass, float diam, float rpm) {
       float rotSec = rpm/60f*2f*Mathf.PI;
       float mi = computeMI(k,mass,diam);
-      float r = 0.5f * mi * rotSec*rotSec;
-      return r;
+      return 0.5f * mi * rotSec*rotSec;
    }
     
    /// <summary>
