@@ -87,22 +87,22 @@ public class AutoPilot : MonoBehaviour
 			dirAngle = -dirAngle;
 		} 
 		
-		float one = dirAngle;
+		float dirError = dirAngle;
 
-		if (one > 30)
+		if (dirError > 30)
 		{
-			one = 30;
+			dirError = 30;
 		}
-		if (one < -30)
+		if (dirError < -30)
 		{
-			one = -30;
+			dirError = -30;
 		}
 
 		// Clamped to +-30 degrees and scaled, so an error of 15 degrees gives 0.5 and anything
 		// past 30 saturates at +-1.
-		one /= 30;
+		dirError /= 30;
 		
-		float one2 = pid.updatePID(one, one);
+		float pidOutput = pid.updatePID(dirError, dirError);
 		
 		
 		Vector3 acc = Input.acceleration;

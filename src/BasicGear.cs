@@ -163,9 +163,9 @@ public class BasicGear : PhysicsPart
 			receivers = mctx.getReceivers ();
 		}
 		float throtCoef=mctx.curThrot;
-		float sia = 0.3f;
-		if(throtCoef > sia){	
-			throtCoef = sia;
+		float maxThrotCoef = 0.3f;
+		if(throtCoef > maxThrotCoef){	
+			throtCoef = maxThrotCoef;
 		}
 	}
 

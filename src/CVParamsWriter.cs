@@ -8,7 +8,7 @@ using System.Collections;
     public class CVParamsWriter
     {
         internal int lineNum = 0;
-        internal ArrayList lines_Renamed = new ArrayList();
+        internal ArrayList lineList = new ArrayList();
         internal string paramsName = "none";
         internal string data = string.Empty;
 
@@ -21,7 +21,7 @@ using System.Collections;
         {
             s = data + s;
             // lineNum always equals the list count here, so Insert appends at the end.
-            lines_Renamed.Insert(lineNum, s);
+            lineList.Insert(lineNum, s);
             lineNum++;
             data = string.Empty;
         }
@@ -33,8 +33,8 @@ using System.Collections;
 
         public string[] lines()
         {
-            var retLines = new string[lines_Renamed.Count];
-            for (var i = 0; i < lines_Renamed.Count; i++) retLines[i] = (string)lines_Renamed[i];
+            var retLines = new string[lineList.Count];
+            for (var i = 0; i < lineList.Count; i++) retLines[i] = (string)lineList[i];
             return retLines;
         }
     }

@@ -30,14 +30,14 @@ public class FrictionCurve
 	/// </returns>
 	public float GetFriction(float slip)
 	{
-		float i = Mathf.Abs(slip);
+		float absSlip = Mathf.Abs(slip);
 
 		//Set a cap if the slip is greater than 9, so that an overflow does not occur in the array
-		if (i > 9.0f) return curve[999];
+		if (absSlip > 9.0f) return curve[999];
 
 		// Slip is truncated to 0.01 steps: slip -0.256 reads curve[25], the value for slip 0.25,
 		// and slip 9 reaches index 900.
-		return curve[(int)(i * 100)];
+		return curve[(int)(absSlip * 100)];
 	}
 
 	/// <summary>

@@ -7,7 +7,7 @@ public class GroundSensor
 {
 	private static int num = 50;
 	private float[] colPoints = new float[num];
-	private int tk = 2;
+	private int shiftCountdown = 2;
 	public void init() 
 	{
 		for(int i=0;i<num;i++) {
@@ -31,9 +31,9 @@ public class GroundSensor
 		}
 		// Every 20 calls (the first after 2) a zero is shifted in, so contacts age out after 50
 		// shifts.
-		tk--;
-		if(tk == 0) {
-			tk = 20;
+		shiftCountdown--;
+		if(shiftCountdown == 0) {
+			shiftCountdown = 20;
 			for(int i=num-1;i>0;i--) {
 				colPoints[i] = colPoints[i-1];
 			}

@@ -673,11 +673,11 @@ public class HeliController : MonoBehaviour {
 	void printMeshes(Transform t)
 	{
 		Component[] meshFilters = t.GetComponents (typeof(MeshFilter));
-		MeshFilter[] gg = new MeshFilter[meshFilters.Length];
+		MeshFilter[] filters = new MeshFilter[meshFilters.Length];
 		int k = 0;
 		foreach(Component mf in meshFilters)
 		{
-			gg[k] = (MeshFilter)mf;	
+			filters[k] = (MeshFilter)mf;	
 			if (Context.debugFlag) {
 				Debug.Log ("transform=" + t.name + " mesh=" + mf.name + " " + k);
 			}
@@ -688,7 +688,7 @@ public class HeliController : MonoBehaviour {
 	void printComponents(GameObject go)
 	{
 		Component[] meshFilters = go.GetComponent<Rigidbody>().GetComponents (typeof(MeshFilter));
-		MeshFilter[] gg = new MeshFilter[meshFilters.Length];
+		MeshFilter[] filters = new MeshFilter[meshFilters.Length];
 		
 		int k = 0;
 		foreach(Component mf in meshFilters)

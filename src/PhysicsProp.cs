@@ -833,17 +833,17 @@ public class PhysicsProp : PhysicsPart {
          dx = k1;
       }
       dx = 1-(dx-k1)/(2*k1);
-      Vector3 ppp = new Vector3(0,1,0);
-      ppp = base.transform.InverseTransformDirection(ppp);
+      Vector3 localUp = new Vector3(0,1,0);
+      localUp = base.transform.InverseTransformDirection(localUp);
       Vector3 gdir = new Vector3(0,1,0);
-      float angle = Vector3.Angle(ppp,gdir);
+      float angle = Vector3.Angle(localUp,gdir);
       if (Math.Abs(angle) > 30 && Math.Abs(angle) < 150) {
          return thrust;
       }
       thrust = thrust + thrust * dx*(groundLiftCoef-1);
-      tPos.x = tPos.x + ppp.x * r3 * 0.1f * groundDisturbanceCoef * dx;
+      tPos.x = tPos.x + localUp.x * r3 * 0.1f * groundDisturbanceCoef * dx;
       tPos.y = 0;
-      tPos.z = tPos.z + ppp.z * r3 * 0.1f * groundDisturbanceCoef * dx;
+      tPos.z = tPos.z + localUp.z * r3 * 0.1f * groundDisturbanceCoef * dx;
       return thrust;
    }
    
@@ -857,16 +857,16 @@ public class PhysicsProp : PhysicsPart {
       
       float dx = 1;
       float r3 = (propDiamInch*0.025f)*0.5f;
-      Vector3 ppp = new Vector3(0,1,0);
-      ppp = base.transform.InverseTransformDirection(ppp);
+      Vector3 localUp = new Vector3(0,1,0);
+      localUp = base.transform.InverseTransformDirection(localUp);
       Vector3 gdir = new Vector3(0,1,0);
-      float angle = Vector3.Angle(ppp,gdir);
+      float angle = Vector3.Angle(localUp,gdir);
       if (Math.Abs(angle) > 60 && Math.Abs(angle) < 120) {
          return tPos;
       }
-      tPos.x = 1*tPos.x - (ppp.x * r3 * propConningCoef); 
+      tPos.x = 1*tPos.x - (localUp.x * r3 * propConningCoef); 
       tPos.y = 0;
-      tPos.z = 1*tPos.z - (ppp.z * r3 *propConningCoef); 
+      tPos.z = 1*tPos.z - (localUp.z * r3 *propConningCoef); 
 
       return tPos;
    }
