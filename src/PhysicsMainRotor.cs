@@ -49,8 +49,8 @@ public class PhysicsMainRotor : PhysicsTailRotor
 
   
  private Vector3 mainRotTilt_ = new Vector3();
- private float rotXOld = 0;
- private float rotZOld = 0;
+ private float rotXStep = 0;
+ private float rotZStep = 0;
 
  private float rotFlexCoef = 0;
 
@@ -242,8 +242,8 @@ void FixedUpdate()
   {    
     rotFlexCoef = (relativePropPitchDegree/ 130.0f)*visualRotorConningCoef;
     
-    rotXOld = mctx.body.angularVelocity.x*fdt;
-    rotZOld = mctx.body.angularVelocity.z*fdt;
+    rotXStep = mctx.body.angularVelocity.x*fdt;
+    rotZStep = mctx.body.angularVelocity.z*fdt;
     
     mainRotorStep = mainRotorStep + (propRPM/60)*fdt*Mathf.PI*2;
     if(mainRotorStep > Math.PI*2) { mainRotorStep = mainRotorStep - Mathf.PI*2; }
@@ -256,8 +256,8 @@ void FixedUpdate()
 
     ms = getPropPosition();
 
-    cos = rotXOld*0.8f; // reduced by flap
-    sin = rotZOld*0.8f;     
+    cos = rotXStep*0.8f; // reduced by flap
+    sin = rotZStep*0.8f;     
     
     float a = 0;
     float len = (float) Math.Sqrt(cos*cos + sin*sin);
