@@ -225,7 +225,7 @@ public class PropCalc {
 		float distfromSurfacetoCenterFeet = diamInch/2;
 		// Divides by 4.4394 and multiplies by half the effective diameter in feet, giving
 		// foot-pounds.
-		maxpush = (float)( (maxpush / 4.4394f) *  (distfromSurfacetoCenterFeet / 12.0f)); 
+		maxpush = (maxpush / 4.4394f) *  (distfromSurfacetoCenterFeet / 12.0f); 
 
 
 
@@ -245,13 +245,13 @@ public class PropCalc {
 
 
 		// HP = torque (lb-ft) * rpm / 5252.
-		float hp = (float)(torque * rpm) / 5252.0f;
+		float hp = (torque * rpm) / 5252.0f;
 		return hp;
 	}
 
 
 	public static float getHPFromTorque(float t, float rpm) {
-		float hp = (float)(t * rpm) / 5252.0f;
+		float hp = (t * rpm) / 5252.0f;
 
 		return hp;		
 	}
@@ -263,7 +263,7 @@ public class PropCalc {
 	public static float getTorqueFromHP(float hp, float rpm) {
 		if(rpm < 0.1f)
 			return 0;
-		float torque = (float)(hp*5252/rpm);
+		float torque = hp*5252/rpm;
 		return torque;
 	}
 

@@ -217,7 +217,7 @@ public class SimReceiver : SimPart {
 		}
 		// The drift coefficient from the radio is stored at a quarter of its value. For example, 1
 		// becomes 0.25.
-		this.autoDriftCoef = autoDriftCoef * (float) 0.25;
+		this.autoDriftCoef = autoDriftCoef * 0.25f;
 
 		this.cyclicGyroCoef = cyclicGyroCoef;
 		this.autoHeightControl = autoHeightControl;
@@ -256,7 +256,7 @@ public class SimReceiver : SimPart {
 
 		// The hover flag is decided from the unscaled value; only the stored coefficient is
 		// quartered.
-		this.autoHoverCoef = autoHoverCoef * (float) 0.25;
+		this.autoHoverCoef = autoHoverCoef * 0.25f;
 
 		this.propDampingCoef = propDampingCoef;
 		this.cyclicGyroCoef = cyclicGyroCoef;
@@ -411,13 +411,13 @@ public class SimReceiver : SimPart {
 			}
 			
 			if(heightSet) {
-				pCtl2 = (float) -vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = -vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			}
 			// The speed loop drives vertical speed toward -pitch only while the stick is off
 			// centre.
 			if(Math.Abs(pitch) > 0) {
-				pCtl1 =  (float) -vSpeedPID.updatePID(-pitch - spd, spd);
+				pCtl1 =  -vSpeedPID.updatePID(-pitch - spd, spd);
 			} else {
 				pCtl1 =  0;
 			}
@@ -435,19 +435,19 @@ public class SimReceiver : SimPart {
 		
 		// call gyro for axis
 		aCtl = gyroX.updateGyroAxis(AsoftwareVersion, fdt, 
-				(float)(aTmp1 * 1.0), -mctx.localAngularVelocity.x, 
+				aTmp1, -mctx.localAngularVelocity.x, 
 				AresolutionMinRotationsPerSec*pi2, AresolutionMaxRotationsPerSec*pi2, 
 				AheadingHoldMaxRotationsPerSec*pi2, AheadingHoldRangeDegree*pi2/360,
 				AgyroControlGain, AgyroRateGain, AgyroHeadingHoldGain, AenableControlMix, AenableHeadingHoldMix);
 		// The axes are mapped as aileron to local X, elevator to local Z and rudder to local Y.
 		// The aileron and rudder rates are negated to match the stick sign.
 		eCtl = gyroZ.updateGyroAxis(EsoftwareVersion, fdt,
-				(float)(eTmp1 * 1.0), mctx.localAngularVelocity.z,
+				eTmp1, mctx.localAngularVelocity.z,
 				EresolutionMinRotationsPerSec*pi2, EresolutionMaxRotationsPerSec*pi2,
 				EheadingHoldMaxRotationsPerSec*pi2, EheadingHoldRangeDegree*pi2/360,
 				EgyroControlGain, EgyroRateGain, EgyroHeadingHoldGain, EenableControlMix, EenableHeadingHoldMix);
 		rCtl = gyroY.updateGyroAxis(RsoftwareVersion, fdt, 
-				(float)(rTmp1 * 1.0), -mctx.localAngularVelocity.y,
+				rTmp1, -mctx.localAngularVelocity.y,
 				RresolutionMinRotationsPerSec*pi2, RresolutionMaxRotationsPerSec*pi2,
 				RheadingHoldMaxRotationsPerSec*pi2, RheadingHoldRangeDegree*pi2/360,
 				RgyroControlGain, RgyroRateGain, RgyroHeadingHoldGain, RenableControlMix, RenableHeadingHoldMix);
@@ -554,7 +554,7 @@ public class SimReceiver : SimPart {
 			z = 1 - z/ctlZone;
 			x = 1 - x/ctlZone;
 			// The axis with the larger stick deflection decides how much correction both axes get.
-			float zxCoef = (float) Math.Min(z, x);
+			float zxCoef = Math.Min(z, x);
 
 			// works for flipped config from boot as well
 			if(autoLevel == 1) {
@@ -648,7 +648,7 @@ public class SimReceiver : SimPart {
 			// Height hold runs only while the curve output is exactly 0, meaning the stick is in
 			// the dead band. Any stick movement above re-captures the target height instead.
 			if(Math.Abs(collective) == 0) {
-				pCtl2 = (float) vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			} else {
 				pCtl2 = 0;
@@ -657,7 +657,7 @@ public class SimReceiver : SimPart {
 				// When climbing slowly, a small positive command is raised to 2.5. For example,
 				// collective 1 with a vertical speed of 0 becomes 2.5 before the speed PID.
 				if(collective > 0 && spd < 0.1f && collective < 2.5) collective = 2.5f;
-				pCtl1 =  (float) 2*vSpeedPID.updatePID(collective - spd, spd);
+				pCtl1 =  2*vSpeedPID.updatePID(collective - spd, spd);
 			} else {
 				pCtl1 =  0;
 			}
@@ -676,17 +676,17 @@ public class SimReceiver : SimPart {
 		
 		// call gyro for axis
 		aCtl = gyroX.updateGyroAxis(AsoftwareVersion, fdt, 
-				(float)(aTmp1 * 1.0), -mctx.localAngularVelocity.x, 
+				aTmp1, -mctx.localAngularVelocity.x, 
 				AresolutionMinRotationsPerSec*pi2, AresolutionMaxRotationsPerSec*pi2, 
 				AheadingHoldMaxRotationsPerSec*pi2, AheadingHoldRangeDegree*pi2/360,
 				AgyroControlGain, AgyroRateGain, AgyroHeadingHoldGain, AenableControlMix, AenableHeadingHoldMix);
 		eCtl = gyroZ.updateGyroAxis(EsoftwareVersion, fdt,
-				(float)(eTmp1 * 1.0), mctx.localAngularVelocity.z,
+				eTmp1, mctx.localAngularVelocity.z,
 				EresolutionMinRotationsPerSec*pi2, EresolutionMaxRotationsPerSec*pi2,
 				EheadingHoldMaxRotationsPerSec*pi2, EheadingHoldRangeDegree*pi2/360,
 				EgyroControlGain, EgyroRateGain, EgyroHeadingHoldGain, EenableControlMix, EenableHeadingHoldMix);
 		rCtl = gyroY.updateGyroAxis(RsoftwareVersion, fdt, 
-				(float)(rTmp1 * 1.0), -mctx.localAngularVelocity.y,
+				rTmp1, -mctx.localAngularVelocity.y,
 				RresolutionMinRotationsPerSec*pi2, RresolutionMaxRotationsPerSec*pi2,
 				RheadingHoldMaxRotationsPerSec*pi2, RheadingHoldRangeDegree*pi2/360,
 				RgyroControlGain, RgyroRateGain, RgyroHeadingHoldGain, RenableControlMix, RenableHeadingHoldMix);

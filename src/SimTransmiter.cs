@@ -563,8 +563,8 @@ public class SimTransmiter : SimPart
 		{
 			// Interpolates linearly between evenly spaced points. With 5 points and input 0.25,
 			// position is 2.5, so the result lies halfway between curve[2] and curve[3].
-			float position = (input + 1f) / 2f * (float)(count - 1);
-			int index = (int)System.Math.Floor((double)position);
+			float position = (input + 1f) / 2f * (count - 1);
+			int index = (int)System.Math.Floor(position);
 			// Only input 1 reaches the last index, so reading index+1 never goes past the end.
 			if (index == count - 1)
 			{
@@ -572,7 +572,7 @@ public class SimTransmiter : SimPart
 			}
 			else
 			{
-				input = curve[index] + (curve[index + 1] - curve[index]) * (position - (float)index);
+				input = curve[index] + (curve[index + 1] - curve[index]) * (position - index);
 			}
 		}
 		return input;

@@ -98,10 +98,10 @@ public class WheelData {
                 wheelRadius = sm.bounds.extents.y;
             }
         }
-        if (((GameObject)col.transform.root.gameObject).GetComponent<Rigidbody>() == null) {
+        if (col.transform.root.gameObject.GetComponent<Rigidbody>() == null) {
             return -100;
         }
-        modelMass = ((GameObject)col.transform.root.gameObject).GetComponent<Rigidbody>().mass;
+        modelMass = col.transform.root.gameObject.GetComponent<Rigidbody>().mass;
         arm = GameObject.Find (name + "Arm");
         if (arm == null) {
             return -3;
@@ -155,7 +155,7 @@ public class WheelData {
         wheelDamp = uw.damping;
         // The wheel pushes the "Spring" object's Rigidbody, or the model's own body when there is
         // no "Spring" object.
-        uw.rigidBody = ((GameObject)col.transform.root.gameObject).GetComponent<Rigidbody>();
+        uw.rigidBody = col.transform.root.gameObject.GetComponent<Rigidbody>();
         if (springGO != null) {
             uw.rigidBody = springGO.GetComponent<Rigidbody>();
             springGO.GetComponent<Rigidbody>().inertiaTensor = new Vector3(0.1f, 0.1f, 0.1f);

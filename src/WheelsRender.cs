@@ -27,9 +27,8 @@ public class WheelsRender : MonoBehaviour {
     Vector3 startPos = new Vector3(999f,999f,999f);
     void Start() {
         ctx = Context.getContext();
-        mctx = (ModelContext)((GameObject)
-                transform.root.gameObject).GetComponent("ModelContext");
-        colname = ((GameObject)gameObject).name + "Col";
+        mctx = (ModelContext)transform.root.gameObject.GetComponent("ModelContext");
+        colname = gameObject.name + "Col";
 
         rotCoef = 1.0f;
         float fdata = 0;
