@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class PropCalc {
 
 	public PropCalc() {
@@ -37,7 +39,7 @@ public class PropCalc {
 	/// Null or empty curve returns the clamped 0..1 value; a single entry is returned as is.
 	/// </summary>
 	public static float getCoefLift(float inp, float[] curve) {
-		inp = inp *2 / 3.1415927f;
+		inp = inp *2 / Mathf.PI;
 
 			if(inp>1.0f) {
 				inp = 1.0f;
@@ -140,7 +142,7 @@ public class PropCalc {
 
 		float propDeg = actualpitchdeg;
 		// Lift and drag are resolved along the shaft using the inflow angle, not the blade angle.
-		float rantaa = propDeg * 3.1415927f/180.0f;
+		float rantaa = propDeg * Mathf.PI/180.0f;
 
 		float lift =  (float)System.Math.Cos(rantaa) *  wing.computeLiftCoef (relativeangle)  * maxpush;
 		float drag =  -(float)System.Math.Sin(rantaa) * ( wing.computeDragCoef(relativeangle) * maxpush);
@@ -189,11 +191,11 @@ public class PropCalc {
 		}
 
 
-		float rantaa = propDeg * 3.1415927f/180.0f;
+		float rantaa = propDeg * Mathf.PI/180.0f;
 		// Near-zero inflow angle makes the sin term vanish, so the blade angle is used instead.
 		if(System.Math.Abs(actualDeg) < 5 ) {
 			// use prop blade angle
-			rantaa = deg * 3.1415927f/180.0f;
+			rantaa = deg * Mathf.PI/180.0f;
 		}
 
 		float lift = (float)System.Math.Sin(rantaa) * wing.computeLiftCoef(relangle ) * maxpush;

@@ -29,7 +29,7 @@ public class SimGyro : SimPart {
 	private float softwareVersion = 1.0f;
 
 
-	private float pi2 = 2 * 3.1415927f;
+	private float pi2 = 2 * Mathf.PI;
 	private float gyroRateGain = 1.0f;
 	private float gyroHeadingHoldGain = 1.0f;
 	private float enableControlMix = 1.0f;

@@ -140,7 +140,7 @@ public class SimMixer : SimPart {
 	private float tTmp1;
 	private float rTmp1;
 
-	private float pi2 = 2 * (float) Math.PI;
+	private float pi2 = 2 * Mathf.PI;
 	
 
 	private AxisGyro gyroX = new AxisGyro("X-Axis");

@@ -81,7 +81,7 @@ public class SimReceiver : SimPart {
 	/// 2π, used to turn rotations per second into radians per second. For example, 5 rotations per
 	/// second gives about 31.4 rad/s.
 	/// </summary>
-	private float pi2 = (float) 6.28318548f;
+	private float pi2 = 2 * Mathf.PI;
 	private AxisGyro gyroX = new AxisGyro("X-Axis");
 	private AxisGyro gyroY = new AxisGyro("Y-Axis");
 	private AxisGyro gyroZ = new AxisGyro("Z-Axis");
