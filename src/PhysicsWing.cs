@@ -928,17 +928,14 @@ public class PhysicsWing : PhysicsPart
             alfaCoefZ = 1f;
         }
 
-        float f_liftPosXCoef = liftPosXCoef;
-        float f_liftPosZCoef = liftPosZCoef;
-
         // The centre of pressure moves against the in-plane flow by a fraction of the half-span
         // lX/lZ, shrinking to the centre as |alfa90| nears 90 unless the axis is locked.
         localLiftPos = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
         localLiftPos.Normalize();
         Vector3 nSpeedV = localLiftPos;
-        localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * f_liftPosXCoef + centerMove.x;
+        localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * liftPosXCoef + centerMove.x;
         localLiftPos.y = 0;
-        localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * f_liftPosZCoef + centerMove.z;
+        localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * liftPosZCoef + centerMove.z;
         if (debug == 2)
         {
             Debug.Log("centerMove.x=" + centerMove.x + " centerMove.z=" + centerMove.z + " lX=" + lX + " lZ=" + lZ + " alfaCoefX="+alfaCoefX);
