@@ -142,10 +142,10 @@ public class PropCalc {
 
 		float propDeg = actualpitchdeg;
 		// Lift and drag are resolved along the shaft using the inflow angle, not the blade angle.
-		float rantaa = propDeg * Mathf.PI/180.0f;
+		float angleRad = propDeg * Mathf.PI/180.0f;
 
-		float lift =  (float)System.Math.Cos(rantaa) *  wing.computeLiftCoef (relativeangle)  * maxpush;
-		float drag =  -(float)System.Math.Sin(rantaa) * ( wing.computeDragCoef(relativeangle) * maxpush);
+		float lift =  (float)System.Math.Cos(angleRad) *  wing.computeLiftCoef (relativeangle)  * maxpush;
+		float drag =  -(float)System.Math.Sin(angleRad) * ( wing.computeDragCoef(relativeangle) * maxpush);
 
 
 		float push = lift + drag;
@@ -191,15 +191,15 @@ public class PropCalc {
 		}
 
 
-		float rantaa = propDeg * Mathf.PI/180.0f;
+		float angleRad = propDeg * Mathf.PI/180.0f;
 		// Near-zero inflow angle makes the sin term vanish, so the blade angle is used instead.
 		if(System.Math.Abs(actualDeg) < 5 ) {
 			// use prop blade angle
-			rantaa = deg * Mathf.PI/180.0f;
+			angleRad = deg * Mathf.PI/180.0f;
 		}
 
-		float lift = (float)System.Math.Sin(rantaa) * wing.computeLiftCoef(relangle ) * maxpush;
-		float drag = (float)System.Math.Cos(rantaa) * ( wing.computeDragCoef(relangle) * maxpush);
+		float lift = (float)System.Math.Sin(angleRad) * wing.computeLiftCoef(relangle ) * maxpush;
+		float drag = (float)System.Math.Cos(angleRad) * ( wing.computeDragCoef(relangle) * maxpush);
 
 
 		float torque = lift + drag;
