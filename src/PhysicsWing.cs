@@ -480,7 +480,7 @@ public class PhysicsWing : PhysicsPart
 
         Vector3 speed = mctx.body.velocity;
         speed.y = 0f;
-        float RigidbodySpeedKphABS = speed.magnitude;
+        float groundSpeed = speed.magnitude;
         
         float engineThrot = mctx.curThrot;
         float addSpd = 0.3f;
@@ -496,7 +496,7 @@ public class PhysicsWing : PhysicsPart
        
         
         //ordinary grass/asphalt/mound/cliff friction
-        uw.forwardFrictionCoef = getVal(RigidbodySpeedKphABS, 0, 5f, 0.4f, 0.2f);
+        uw.forwardFrictionCoef = getVal(groundSpeed, 0, 5f, 0.4f, 0.2f);
         uw.forwardFrictionCoef = getVal(mctx.curThrot, 0, 0.4f, uw.forwardFrictionCoef, 0.2f);
 
         uw.forwardSlipCoef = 1f;
@@ -504,7 +504,7 @@ public class PhysicsWing : PhysicsPart
         uw.sidewaySlipCoef = 1f;
 
         //ending
-        if (RigidbodySpeedKphABS < 0.3f && engineThrot < 0.1f)
+        if (groundSpeed < 0.3f && engineThrot < 0.1f)
         {
          uw.axisBrake = 100 * wheelBraking;
         }
@@ -514,8 +514,8 @@ public class PhysicsWing : PhysicsPart
         }
         
         // The spring gets stiffer and the damping drops to zero as ground speed rises from 0 to 5.
-        uw.springRate = getVal(RigidbodySpeedKphABS, 0, 5f, wheelSpring*1f, wheelSpring*5f);
-        uw.damping = getVal(RigidbodySpeedKphABS, 0, 5f, wheelDamping*1f, wheelDamping*0f);
+        uw.springRate = getVal(groundSpeed, 0, 5f, wheelSpring*1f, wheelSpring*5f);
+        uw.damping = getVal(groundSpeed, 0, 5f, wheelDamping*1f, wheelDamping*0f);
     }
 
 
