@@ -590,12 +590,12 @@ public class SimTransmiter : SimPart
 			if(f==ParamsRecord.P_ERR && i==0) return fa;
 			if(f==ParamsRecord.P_ERR && i>0)
 			{
-				float[] iia = new float[i];
+				float[] values = new float[i];
 				for(int j=0;j<i;j++)
 				{
-					iia[j] = pr.getParamNum(s, j);
+					values[j] = pr.getParamNum(s, j);
 				}
-				return iia;
+				return values;
 			}
 		}
 		return fa;
