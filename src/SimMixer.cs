@@ -117,7 +117,7 @@ public class SimMixer : SimPart {
 
 	// selected height
 	private float selHeight = 1f;
-	private float spdSave = 0f;
+	private float holdHeight = 0f;
 	private float spdOld = 0f;
 
 	private float[] msVal = new float[] {-6, 0, 0, 6};
@@ -339,10 +339,10 @@ public class SimMixer : SimPart {
 				// latched, so the hold target stays fixed while the stick is centred.
 				if(spdOld != 0) {
 					spdOld = 0;
-					spdSave = mctx.transform.position.y;
+					holdHeight = mctx.transform.position.y;
 
 				}
-				vCtl = vLevelPID.updatePID(spdSave - mctx.transform.position.y, mctx.transform.position.y);
+				vCtl = vLevelPID.updatePID(holdHeight - mctx.transform.position.y, mctx.transform.position.y);
 			}
 
 			float vSpd = mctx.body.velocity.y;

@@ -86,7 +86,7 @@ public class SimReceiver : SimPart {
 	private AxisGyro gyroY = new AxisGyro("Y-Axis");
 	private AxisGyro gyroZ = new AxisGyro("Z-Axis");
 	private float spdSave = 0;
-	private float spdSave1 = 0;
+	private float holdHeight = 0;
 	private float spdOld = 0;
 	private float cval;
 	private float flVal;
@@ -121,7 +121,7 @@ public class SimReceiver : SimPart {
 	float pCtl1 = 0, pCtl2 = 0;
 	bool heightSet = false;
 
-	float f1 = 0;
+	float channelValue = 0;
 
 	public SimReceiver(string t,string n) : base(t,n) {}
 	public override void Start() {
@@ -404,14 +404,14 @@ public class SimReceiver : SimPart {
 			// again as soon as the stick leaves the ±0.01 band.
 			if(Math.Abs(pitch) < 0.01f && !heightSet) {
 				heightSet = true;
-				spdSave1 = mctx.gameObject.transform.position.y;
+				holdHeight = mctx.gameObject.transform.position.y;
 			}
 			if(Math.Abs(pitch) >= 0.01f) {
 				heightSet = false;
 			}
 			
 			if(heightSet) {
-				pCtl2 = -vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = -vHeightPID.updatePID(holdHeight - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			}
 			// The speed loop drives vertical speed toward -pitch only while the stick is off
@@ -642,13 +642,13 @@ public class SimReceiver : SimPart {
 			float spd = mctx.body.velocity.y;
 			
 			if(Math.Abs(collective) > 0) {
-				spdSave1 = mctx.gameObject.transform.position.y;
+				holdHeight = mctx.gameObject.transform.position.y;
 			}
 
 			// Height hold runs only while the curve output is exactly 0, meaning the stick is in
 			// the dead band. Any stick movement above re-captures the target height instead.
 			if(Math.Abs(collective) == 0) {
-				pCtl2 = vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = vHeightPID.updatePID(holdHeight - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			} else {
 				pCtl2 = 0;
@@ -737,40 +737,40 @@ public class SimReceiver : SimPart {
 		}
 		
 		//if no control to the part, use original value
-		f1 = 0;
+		channelValue = 0;
 		// Cars and boats, or a disabled controller, get the raw channel value.
 		if(controlMode == 0 || mctx.modelType == Context.M_CAR || mctx.modelType == Context.M_BOAT) {
-			f1 = controllingPart.getControlData(channel);
+			channelValue = controllingPart.getControlData(channel);
 		}
 		
 		// aux-pilot is on, receive and adjust control axis
 		if(controlMode == 1) {
-			f1 = controllingPart.getControlData(channel);
+			channelValue = controllingPart.getControlData(channel);
 			
 			// aileron channel
 			if(channel == 1) {
-				f1 = aCtl;
+				channelValue = aCtl;
 			}
 			
 			// elevator channel
 			if(channel == 2) {
-				f1 = eCtl;
+				channelValue = eCtl;
 			}
 			
 			// thorttle channel
 			if(channel == 3) {
-				f1 = tCtl;
+				channelValue = tCtl;
 			}
 			
 			// rudder channel
 			if(channel == 4) {
-				f1 = rCtl;
+				channelValue = rCtl;
 			}
 
 			if(channel == 6) {
-				f1 = pCtl;
+				channelValue = pCtl;
 			}
 		}
-		return f1;
+		return channelValue;
 	}
 }
