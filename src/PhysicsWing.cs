@@ -150,7 +150,7 @@ public class PhysicsWing : PhysicsPart
     private Vector3 localLiftPos;
 
     private Vector3 worldLiftPos;
-    float oneDeg = (float)(1.0 / 57.29577951308232);
+    float oneDeg = Mathf.Deg2Rad;
     
 
     private float mySpeedMs;
