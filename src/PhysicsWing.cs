@@ -150,7 +150,7 @@ public class PhysicsWing : PhysicsPart
     private Vector3 localLiftPos;
 
     private Vector3 worldLiftPos;
-    float oneDeg = (float)(1.0 / 57.29577951308232);
+    float oneDeg = Mathf.Deg2Rad;
     
 
     private float mySpeedMs;
@@ -480,7 +480,7 @@ public class PhysicsWing : PhysicsPart
 
         Vector3 speed = mctx.body.velocity;
         speed.y = 0f;
-        float RigidbodySpeedKphABS = speed.magnitude;
+        float groundSpeed = speed.magnitude;
         
         float engineThrot = mctx.curThrot;
         float addSpd = 0.3f;
@@ -496,7 +496,7 @@ public class PhysicsWing : PhysicsPart
        
         
         //ordinary grass/asphalt/mound/cliff friction
-        uw.forwardFrictionCoef = getVal(RigidbodySpeedKphABS, 0, 5f, 0.4f, 0.2f);
+        uw.forwardFrictionCoef = getVal(groundSpeed, 0, 5f, 0.4f, 0.2f);
         uw.forwardFrictionCoef = getVal(mctx.curThrot, 0, 0.4f, uw.forwardFrictionCoef, 0.2f);
 
         uw.forwardSlipCoef = 1f;
@@ -504,7 +504,7 @@ public class PhysicsWing : PhysicsPart
         uw.sidewaySlipCoef = 1f;
 
         //ending
-        if (RigidbodySpeedKphABS < 0.3f && engineThrot < 0.1f)
+        if (groundSpeed < 0.3f && engineThrot < 0.1f)
         {
          uw.axisBrake = 100 * wheelBraking;
         }
@@ -514,8 +514,8 @@ public class PhysicsWing : PhysicsPart
         }
         
         // The spring gets stiffer and the damping drops to zero as ground speed rises from 0 to 5.
-        uw.springRate = getVal(RigidbodySpeedKphABS, 0, 5f, wheelSpring*1f, wheelSpring*5f);
-        uw.damping = getVal(RigidbodySpeedKphABS, 0, 5f, wheelDamping*1f, wheelDamping*0f);
+        uw.springRate = getVal(groundSpeed, 0, 5f, wheelSpring*1f, wheelSpring*5f);
+        uw.damping = getVal(groundSpeed, 0, 5f, wheelDamping*1f, wheelDamping*0f);
     }
 
 
@@ -928,17 +928,14 @@ public class PhysicsWing : PhysicsPart
             alfaCoefZ = 1f;
         }
 
-        float f_liftPosXCoef = liftPosXCoef;
-        float f_liftPosZCoef = liftPosZCoef;
-
         // The centre of pressure moves against the in-plane flow by a fraction of the half-span
         // lX/lZ, shrinking to the centre as |alfa90| nears 90 unless the axis is locked.
         localLiftPos = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
         localLiftPos.Normalize();
         Vector3 nSpeedV = localLiftPos;
-        localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * f_liftPosXCoef + centerMove.x;
+        localLiftPos.x = -localLiftPos.x * lX * alfaCoefX * liftPosXCoef + centerMove.x;
         localLiftPos.y = 0;
-        localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * f_liftPosZCoef + centerMove.z;
+        localLiftPos.z = -localLiftPos.z * lZ * alfaCoefZ * liftPosZCoef + centerMove.z;
         if (debug == 2)
         {
             Debug.Log("centerMove.x=" + centerMove.x + " centerMove.z=" + centerMove.z + " lX=" + lX + " lZ=" + lZ + " alfaCoefX="+alfaCoefX);

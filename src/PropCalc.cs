@@ -1,3 +1,5 @@
+using UnityEngine;
+
 public class PropCalc {
 
 	public PropCalc() {
@@ -37,7 +39,7 @@ public class PropCalc {
 	/// Null or empty curve returns the clamped 0..1 value; a single entry is returned as is.
 	/// </summary>
 	public static float getCoefLift(float inp, float[] curve) {
-		inp = inp *2 / 3.1415927f;
+		inp = inp *2 / Mathf.PI;
 
 			if(inp>1.0f) {
 				inp = 1.0f;
@@ -140,10 +142,10 @@ public class PropCalc {
 
 		float propDeg = actualpitchdeg;
 		// Lift and drag are resolved along the shaft using the inflow angle, not the blade angle.
-		float rantaa = propDeg * 3.1415927f/180.0f;
+		float angleRad = propDeg * Mathf.PI/180.0f;
 
-		float lift =  (float)System.Math.Cos(rantaa) *  wing.computeLiftCoef (relativeangle)  * maxpush;
-		float drag =  -(float)System.Math.Sin(rantaa) * ( wing.computeDragCoef(relativeangle) * maxpush);
+		float lift =  (float)System.Math.Cos(angleRad) *  wing.computeLiftCoef (relativeangle)  * maxpush;
+		float drag =  -(float)System.Math.Sin(angleRad) * ( wing.computeDragCoef(relativeangle) * maxpush);
 
 
 		float push = lift + drag;
@@ -189,15 +191,15 @@ public class PropCalc {
 		}
 
 
-		float rantaa = propDeg * 3.1415927f/180.0f;
+		float angleRad = propDeg * Mathf.PI/180.0f;
 		// Near-zero inflow angle makes the sin term vanish, so the blade angle is used instead.
 		if(System.Math.Abs(actualDeg) < 5 ) {
 			// use prop blade angle
-			rantaa = deg * 3.1415927f/180.0f;
+			angleRad = deg * Mathf.PI/180.0f;
 		}
 
-		float lift = (float)System.Math.Sin(rantaa) * wing.computeLiftCoef(relangle ) * maxpush;
-		float drag = (float)System.Math.Cos(rantaa) * ( wing.computeDragCoef(relangle) * maxpush);
+		float lift = (float)System.Math.Sin(angleRad) * wing.computeLiftCoef(relangle ) * maxpush;
+		float drag = (float)System.Math.Cos(angleRad) * ( wing.computeDragCoef(relangle) * maxpush);
 
 
 		float torque = lift + drag;
@@ -225,7 +227,7 @@ public class PropCalc {
 		float distfromSurfacetoCenterFeet = diamInch/2;
 		// Divides by 4.4394 and multiplies by half the effective diameter in feet, giving
 		// foot-pounds.
-		maxpush = (float)( (maxpush / 4.4394f) *  (distfromSurfacetoCenterFeet / 12.0f)); 
+		maxpush = (maxpush / 4.4394f) *  (distfromSurfacetoCenterFeet / 12.0f); 
 
 
 
@@ -245,13 +247,13 @@ public class PropCalc {
 
 
 		// HP = torque (lb-ft) * rpm / 5252.
-		float hp = (float)(torque * rpm) / 5252.0f;
+		float hp = (torque * rpm) / 5252.0f;
 		return hp;
 	}
 
 
 	public static float getHPFromTorque(float t, float rpm) {
-		float hp = (float)(t * rpm) / 5252.0f;
+		float hp = (t * rpm) / 5252.0f;
 
 		return hp;		
 	}
@@ -263,7 +265,7 @@ public class PropCalc {
 	public static float getTorqueFromHP(float hp, float rpm) {
 		if(rpm < 0.1f)
 			return 0;
-		float torque = (float)(hp*5252/rpm);
+		float torque = hp*5252/rpm;
 		return torque;
 	}
 

@@ -81,12 +81,12 @@ public class SimReceiver : SimPart {
 	/// 2π, used to turn rotations per second into radians per second. For example, 5 rotations per
 	/// second gives about 31.4 rad/s.
 	/// </summary>
-	private float pi2 = (float) 6.28318548f;
+	private float pi2 = 2 * Mathf.PI;
 	private AxisGyro gyroX = new AxisGyro("X-Axis");
 	private AxisGyro gyroY = new AxisGyro("Y-Axis");
 	private AxisGyro gyroZ = new AxisGyro("Z-Axis");
 	private float spdSave = 0;
-	private float spdSave1 = 0;
+	private float holdHeight = 0;
 	private float spdOld = 0;
 	private float cval;
 	private float flVal;
@@ -121,7 +121,7 @@ public class SimReceiver : SimPart {
 	float pCtl1 = 0, pCtl2 = 0;
 	bool heightSet = false;
 
-	float f1 = 0;
+	float channelValue = 0;
 
 	public SimReceiver(string t,string n) : base(t,n) {}
 	public override void Start() {
@@ -217,7 +217,7 @@ public class SimReceiver : SimPart {
 		}
 		// The drift coefficient from the radio is stored at a quarter of its value. For example, 1
 		// becomes 0.25.
-		this.autoDriftCoef = autoDriftCoef * (float) 0.25;
+		this.autoDriftCoef = autoDriftCoef * 0.25f;
 
 		this.cyclicGyroCoef = cyclicGyroCoef;
 		this.autoHeightControl = autoHeightControl;
@@ -256,7 +256,7 @@ public class SimReceiver : SimPart {
 
 		// The hover flag is decided from the unscaled value; only the stored coefficient is
 		// quartered.
-		this.autoHoverCoef = autoHoverCoef * (float) 0.25;
+		this.autoHoverCoef = autoHoverCoef * 0.25f;
 
 		this.propDampingCoef = propDampingCoef;
 		this.cyclicGyroCoef = cyclicGyroCoef;
@@ -404,20 +404,20 @@ public class SimReceiver : SimPart {
 			// again as soon as the stick leaves the ±0.01 band.
 			if(Math.Abs(pitch) < 0.01f && !heightSet) {
 				heightSet = true;
-				spdSave1 = mctx.gameObject.transform.position.y;
+				holdHeight = mctx.gameObject.transform.position.y;
 			}
 			if(Math.Abs(pitch) >= 0.01f) {
 				heightSet = false;
 			}
 			
 			if(heightSet) {
-				pCtl2 = (float) -vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = -vHeightPID.updatePID(holdHeight - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			}
 			// The speed loop drives vertical speed toward -pitch only while the stick is off
 			// centre.
 			if(Math.Abs(pitch) > 0) {
-				pCtl1 =  (float) -vSpeedPID.updatePID(-pitch - spd, spd);
+				pCtl1 =  -vSpeedPID.updatePID(-pitch - spd, spd);
 			} else {
 				pCtl1 =  0;
 			}
@@ -435,19 +435,19 @@ public class SimReceiver : SimPart {
 		
 		// call gyro for axis
 		aCtl = gyroX.updateGyroAxis(AsoftwareVersion, fdt, 
-				(float)(aTmp1 * 1.0), -mctx.localAngularVelocity.x, 
+				aTmp1, -mctx.localAngularVelocity.x, 
 				AresolutionMinRotationsPerSec*pi2, AresolutionMaxRotationsPerSec*pi2, 
 				AheadingHoldMaxRotationsPerSec*pi2, AheadingHoldRangeDegree*pi2/360,
 				AgyroControlGain, AgyroRateGain, AgyroHeadingHoldGain, AenableControlMix, AenableHeadingHoldMix);
 		// The axes are mapped as aileron to local X, elevator to local Z and rudder to local Y.
 		// The aileron and rudder rates are negated to match the stick sign.
 		eCtl = gyroZ.updateGyroAxis(EsoftwareVersion, fdt,
-				(float)(eTmp1 * 1.0), mctx.localAngularVelocity.z,
+				eTmp1, mctx.localAngularVelocity.z,
 				EresolutionMinRotationsPerSec*pi2, EresolutionMaxRotationsPerSec*pi2,
 				EheadingHoldMaxRotationsPerSec*pi2, EheadingHoldRangeDegree*pi2/360,
 				EgyroControlGain, EgyroRateGain, EgyroHeadingHoldGain, EenableControlMix, EenableHeadingHoldMix);
 		rCtl = gyroY.updateGyroAxis(RsoftwareVersion, fdt, 
-				(float)(rTmp1 * 1.0), -mctx.localAngularVelocity.y,
+				rTmp1, -mctx.localAngularVelocity.y,
 				RresolutionMinRotationsPerSec*pi2, RresolutionMaxRotationsPerSec*pi2,
 				RheadingHoldMaxRotationsPerSec*pi2, RheadingHoldRangeDegree*pi2/360,
 				RgyroControlGain, RgyroRateGain, RgyroHeadingHoldGain, RenableControlMix, RenableHeadingHoldMix);
@@ -554,7 +554,7 @@ public class SimReceiver : SimPart {
 			z = 1 - z/ctlZone;
 			x = 1 - x/ctlZone;
 			// The axis with the larger stick deflection decides how much correction both axes get.
-			float zxCoef = (float) Math.Min(z, x);
+			float zxCoef = Math.Min(z, x);
 
 			// works for flipped config from boot as well
 			if(autoLevel == 1) {
@@ -642,13 +642,13 @@ public class SimReceiver : SimPart {
 			float spd = mctx.body.velocity.y;
 			
 			if(Math.Abs(collective) > 0) {
-				spdSave1 = mctx.gameObject.transform.position.y;
+				holdHeight = mctx.gameObject.transform.position.y;
 			}
 
 			// Height hold runs only while the curve output is exactly 0, meaning the stick is in
 			// the dead band. Any stick movement above re-captures the target height instead.
 			if(Math.Abs(collective) == 0) {
-				pCtl2 = (float) vHeightPID.updatePID(spdSave1 - mctx.gameObject.transform.position.y,
+				pCtl2 = vHeightPID.updatePID(holdHeight - mctx.gameObject.transform.position.y,
 						mctx.gameObject.transform.position.y);
 			} else {
 				pCtl2 = 0;
@@ -657,7 +657,7 @@ public class SimReceiver : SimPart {
 				// When climbing slowly, a small positive command is raised to 2.5. For example,
 				// collective 1 with a vertical speed of 0 becomes 2.5 before the speed PID.
 				if(collective > 0 && spd < 0.1f && collective < 2.5) collective = 2.5f;
-				pCtl1 =  (float) 2*vSpeedPID.updatePID(collective - spd, spd);
+				pCtl1 =  2*vSpeedPID.updatePID(collective - spd, spd);
 			} else {
 				pCtl1 =  0;
 			}
@@ -676,17 +676,17 @@ public class SimReceiver : SimPart {
 		
 		// call gyro for axis
 		aCtl = gyroX.updateGyroAxis(AsoftwareVersion, fdt, 
-				(float)(aTmp1 * 1.0), -mctx.localAngularVelocity.x, 
+				aTmp1, -mctx.localAngularVelocity.x, 
 				AresolutionMinRotationsPerSec*pi2, AresolutionMaxRotationsPerSec*pi2, 
 				AheadingHoldMaxRotationsPerSec*pi2, AheadingHoldRangeDegree*pi2/360,
 				AgyroControlGain, AgyroRateGain, AgyroHeadingHoldGain, AenableControlMix, AenableHeadingHoldMix);
 		eCtl = gyroZ.updateGyroAxis(EsoftwareVersion, fdt,
-				(float)(eTmp1 * 1.0), mctx.localAngularVelocity.z,
+				eTmp1, mctx.localAngularVelocity.z,
 				EresolutionMinRotationsPerSec*pi2, EresolutionMaxRotationsPerSec*pi2,
 				EheadingHoldMaxRotationsPerSec*pi2, EheadingHoldRangeDegree*pi2/360,
 				EgyroControlGain, EgyroRateGain, EgyroHeadingHoldGain, EenableControlMix, EenableHeadingHoldMix);
 		rCtl = gyroY.updateGyroAxis(RsoftwareVersion, fdt, 
-				(float)(rTmp1 * 1.0), -mctx.localAngularVelocity.y,
+				rTmp1, -mctx.localAngularVelocity.y,
 				RresolutionMinRotationsPerSec*pi2, RresolutionMaxRotationsPerSec*pi2,
 				RheadingHoldMaxRotationsPerSec*pi2, RheadingHoldRangeDegree*pi2/360,
 				RgyroControlGain, RgyroRateGain, RgyroHeadingHoldGain, RenableControlMix, RenableHeadingHoldMix);
@@ -737,40 +737,40 @@ public class SimReceiver : SimPart {
 		}
 		
 		//if no control to the part, use original value
-		f1 = 0;
+		channelValue = 0;
 		// Cars and boats, or a disabled controller, get the raw channel value.
 		if(controlMode == 0 || mctx.modelType == Context.M_CAR || mctx.modelType == Context.M_BOAT) {
-			f1 = controllingPart.getControlData(channel);
+			channelValue = controllingPart.getControlData(channel);
 		}
 		
 		// aux-pilot is on, receive and adjust control axis
 		if(controlMode == 1) {
-			f1 = controllingPart.getControlData(channel);
+			channelValue = controllingPart.getControlData(channel);
 			
 			// aileron channel
 			if(channel == 1) {
-				f1 = aCtl;
+				channelValue = aCtl;
 			}
 			
 			// elevator channel
 			if(channel == 2) {
-				f1 = eCtl;
+				channelValue = eCtl;
 			}
 			
 			// thorttle channel
 			if(channel == 3) {
-				f1 = tCtl;
+				channelValue = tCtl;
 			}
 			
 			// rudder channel
 			if(channel == 4) {
-				f1 = rCtl;
+				channelValue = rCtl;
 			}
 
 			if(channel == 6) {
-				f1 = pCtl;
+				channelValue = pCtl;
 			}
 		}
-		return f1;
+		return channelValue;
 	}
 }
