@@ -1319,7 +1319,7 @@ public class Context : MonoBehaviour
 				if (gi.gobj1 == null) 
 					gi.gobj1 = gi.gobj;
 			
-				gi.skyMat = (Material)readResourceMaterial (name + "SkyMat");
+				gi.skyMat = readResourceMaterial (name + "SkyMat");
 				if (gi.skyMat == null)
 						if (debugFlag)
 								Debug.Log ("loadResource for " + name + " image missing");
@@ -3817,7 +3817,7 @@ public class Context : MonoBehaviour
 		
 		if (ctx.getLandGameItem (ctx.curLandscape).state == 7) {
 				
-				((GameItem)ctx.getLandGameItem (ctx.curLandscape)).loadGameObject ();	
+				ctx.getLandGameItem (ctx.curLandscape).loadGameObject ();	
 		}
 		ctx.lType = (int)ctx.getLandGameItem (ctx.curLandscape).getParamNum ("conentType", 0);
 		ctx.gType = (int)ctx.getLandGameItem (ctx.curLandscape).getParamNum ("gameType", 0);
@@ -3832,7 +3832,7 @@ public class Context : MonoBehaviour
 		GameObject landObject = null;
 		GameObject ga;
 
-		GameObject oldTileManager = (GameObject)Resources.Load (ctx.getLandGameItem (ctx.curLandscape).path + "/TileManager") as GameObject;
+		GameObject oldTileManager = (GameObject)Resources.Load (ctx.getLandGameItem (ctx.curLandscape).path + "/TileManager");
 		if (oldTileManager != null) {
 			ga = (GameObject)Instantiate (oldTileManager, new Vector3 (0, 0, 0), Quaternion.identity);
 		}

@@ -191,7 +191,7 @@ public class SoundControl{
 					sres[heliIdleSound].setPitchAndGain(1f,0f);
 				}
 			} else{
-				cof2d=0.9f*(float)myrpm2+(float)cof1d;
+				cof2d=0.9f*myrpm2+cof1d;
 				if(cof2d>1)cof2d=1f;
 				// Values under 0.1 jump to 0.2 rather than to 0.1.
 				if(cof2d<0.1f)cof2d=0.2f;
