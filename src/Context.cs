@@ -3157,7 +3157,7 @@ public class Context : MonoBehaviour
 				}
 	}
 
-	public static bool showItem111(GameItem [] gItems, int i, int type, int modelType) {
+	public static bool showItemForCurrentModel(GameItem [] gItems, int i, int type, int modelType) {
 		
 		if (gItems [i].showState != 1)
 			return false;
@@ -3540,12 +3540,12 @@ public class Context : MonoBehaviour
 		
 		if (firsline != null) {
 				if (firsline.Substring (0, 1) == "$") {
-						String[] parms11 = firsline.Split (new Char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
-						if (parms11.Length > 1) {
-								String templName = parms11 [0].Substring (1);
+						String[] parms = firsline.Split (new Char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
+						if (parms.Length > 1) {
+								String templName = parms [0].Substring (1);
 								templName = templName.Trim ();
 
-								String fname = parms11 [1].Trim ();
+								String fname = parms [1].Trim ();
 								if (fname != null) {
                                       ga.secondParamName = fname;
 										ss = readResourceText ("models/Templates/" + templName + "/" + fname);
@@ -3967,40 +3967,40 @@ public class Context : MonoBehaviour
 
 	public void setWaterLevel (float f)
 	{
-		waterLevel1 = f;
+		waterLevel = f;
 	}
 
 	public float getWaterLevel ()
 	{
-		return waterLevel1;
+		return waterLevel;
 	}
 
 	private int waterId;
-	private float waterLevel1;
+	private float waterLevel;
 
 	private void removeDefaultFloor()
 	{
-		GameObject g01 = GameObject.Find ("GrassFloor");
-		GameObject g001 = GameObject.Find ("FloorCube");
-		GameObject g002 = GameObject.Find ("FloorCube1");
+		GameObject grassFloor = GameObject.Find ("GrassFloor");
+		GameObject floorCube = GameObject.Find ("FloorCube");
+		GameObject floorCube1 = GameObject.Find ("FloorCube1");
 		
-		if (g01 != null)
-			g01.active = false;
+		if (grassFloor != null)
+			grassFloor.active = false;
 		
-		if (g001 != null)
-			g001.active = false;
+		if (floorCube != null)
+			floorCube.active = false;
 		
-		if (g002 != null)
-			g002.active = false;
+		if (floorCube1 != null)
+			floorCube1.active = false;
 		
-		if (g01 != null)
-			DestroyObject(g01);
+		if (grassFloor != null)
+			DestroyObject(grassFloor);
 		
-		if (g001 != null)
-			DestroyObject(g001);
+		if (floorCube != null)
+			DestroyObject(floorCube);
 		
-		if (g002 != null)
-			DestroyObject(g002);
+		if (floorCube1 != null)
+			DestroyObject(floorCube1);
 	}
 
 	public void setGUIStyle ()
