@@ -147,11 +147,11 @@ public class SoundControl{
 		float myRpm=System.Math.Abs(mctx.rpm);
 		// Blade pitch lowers the tone: 5 degrees gives 0.08, and from about 9.4 degrees on it is
 		// held at 0.15.
-		float cof1d=modelAngle*0.016f;
-		if(cof1d>0.15f)cof1d=0.15f;
-		if(cof1d<-0.15f)cof1d=-0.15f;
+		float bladePitchShift=modelAngle*0.016f;
+		if(bladePitchShift>0.15f)bladePitchShift=0.15f;
+		if(bladePitchShift<-0.15f)bladePitchShift=-0.15f;
 		
-		float myrpm2=myRpm-cof1d;
+		float myrpm2=myRpm-bladePitchShift;
 		float cof2d=0;
 		float speedMax=0;		
 		
@@ -163,11 +163,11 @@ public class SoundControl{
 		
 		speedMax=v1.y/speedMax;		
 		// Yaw rate shifts pitch by at most 0.1 either way, e.g. 4 rad/s gives 0.06.
-		float cof1e=speedMax*0.015f;
-		if(cof1e>0.1f)cof1e=0.1f;
-		if(cof1e<-0.1f)cof1e=-0.1f;
+		float yawPitchShift=speedMax*0.015f;
+		if(yawPitchShift>0.1f)yawPitchShift=0.1f;
+		if(yawPitchShift<-0.1f)yawPitchShift=-0.1f;
 		
-		myrpm2-=cof1e;
+		myrpm2-=yawPitchShift;
 		// Keeps the pitch sent to the AudioSource positive.
 		if(myrpm2<0.01f)myrpm2=0.01f;
 		
@@ -191,7 +191,7 @@ public class SoundControl{
 					sres[heliIdleSound].setPitchAndGain(1f,0f);
 				}
 			} else{
-				cof2d=0.9f*myrpm2+cof1d;
+				cof2d=0.9f*myrpm2+bladePitchShift;
 				if(cof2d>1)cof2d=1f;
 				// Values under 0.1 jump to 0.2 rather than to 0.1.
 				if(cof2d<0.1f)cof2d=0.2f;
@@ -207,9 +207,9 @@ public class SoundControl{
 				if(myrpm2>0.3f && System.Math.Abs(mctx.relativePropPitchDegree)>bladeStallDeg){
 					if(System.Math.Abs(v1.x)>=0.002*bladeFlexCoef || System.Math.Abs(v1.z)>=0.002*bladeFlexCoef){
 						
-						float gain24=(System.Math.Abs(mctx.relativePropPitchDegree)-bladeStallDeg)/bladeStallDeg;
-						if(gain24>1f)gain24=1f;						
-						sres[heliFlapSound].setPitchAndGain(1f,gain24);
+						float flapGain=(System.Math.Abs(mctx.relativePropPitchDegree)-bladeStallDeg)/bladeStallDeg;
+						if(flapGain>1f)flapGain=1f;						
+						sres[heliFlapSound].setPitchAndGain(1f,flapGain);
 					}
 				}
 				// Past 1.2 times the stall angle the blade loop is replaced by a flat-pitch sound
@@ -217,9 +217,9 @@ public class SoundControl{
 				if(myrpm2>0.1f && System.Math.Abs(mctx.relativePropPitchDegree)>bladeStallDeg*1.2f){
 					if(System.Math.Abs(v1.x)>0.002*bladeFlexCoef || System.Math.Abs(v1.z)>0.002*bladeFlexCoef){
 						
-						float gain24=System.Math.Abs(mctx.relativePropPitchDegree)-bladeStallDeg;
-						if(gain24>1f)gain24=1f;
-						sres[heliBladeSound].setPitchAndGain(1f,gain24*0.4f);
+						float stallGain=System.Math.Abs(mctx.relativePropPitchDegree)-bladeStallDeg;
+						if(stallGain>1f)stallGain=1f;
+						sres[heliBladeSound].setPitchAndGain(1f,stallGain*0.4f);
 					}
 				}
 			}
