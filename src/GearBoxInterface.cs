@@ -6,8 +6,8 @@ using UnityEngine;
 
 public interface GearBoxInterface {
     float getNumberOfDriveshafts();
-    float getDrifeshaftRPM(float shaftIdNumber, float rMI, float appliedTorque, float fdt);
-    float getDrifeshaftRPM (float shaftIdNumber);
+    float getDriveshaftRPM(float shaftIdNumber, float rMI, float appliedTorque, float fdt);
+    float getDriveshaftRPM (float shaftIdNumber);
     float getTorque(float shaftIdNumber);
     float getThrotPos() ;
 }

@@ -630,7 +630,7 @@ public class PhysicsProp : PhysicsPart {
          loadTorque = propTorque*propWindmillAdjustment;
       }
       propMI = computeMI(0.5f,propMass,propDiamInch);
-      propRPM  = controllingPartGearBox.getDrifeshaftRPM(inputMotorDriveshaftNumber,propMI,loadTorque,fdt);
+      propRPM  = controllingPartGearBox.getDriveshaftRPM(inputMotorDriveshaftNumber,propMI,loadTorque,fdt);
       propMountTorque = controllingPartGearBox.getTorque(inputMotorDriveshaftNumber);
       // An infinite RPM from the gearbox is reset to 0, so it cannot reach the force and rendering
       // math.

@@ -338,7 +338,7 @@ public class SimMotor : SimPart, GearBoxInterface
     /// Stores this shaft's load and inertia, reflected through its gear ratio, for the next
     /// FixedUpdate to sum. It returns the shaft speed.
     /// </summary>
-    public float getDrifeshaftRPM(float shaftIdNumber, float rMI, float appliedTorque, float fdt)
+    public float getDriveshaftRPM(float shaftIdNumber, float rMI, float appliedTorque, float fdt)
     {
         int sid = (int)(shaftIdNumber - 1);
         if (sid < 0)
@@ -404,7 +404,7 @@ public class SimMotor : SimPart, GearBoxInterface
         return shaftRPM[sid];
     }
 
-    public float getDrifeshaftRPM(float shaftIdNumber)
+    public float getDriveshaftRPM(float shaftIdNumber)
     {
         int sid = (int)(shaftIdNumber - 1);
         if (sid < 0)
