@@ -97,8 +97,8 @@ public class BoatGameLevelMenu : MonoBehaviour
         // All layout is in a 600x400 virtual space scaled to the real screen. getX and getY clamp
         // fractions to 0..1 of that space.
         GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity
-            , new Vector3((float)((float)Screen.width / natWidth)
-                , (float)((float)Screen.height / natHeight), 1.0f));
+            , new Vector3((float)Screen.width / natWidth
+                , (float)Screen.height / natHeight, 1.0f));
         ctx.updateResolution();
 
         if (menuState == Context.G_DEFAULT)

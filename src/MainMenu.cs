@@ -1377,11 +1377,11 @@ public class MainMenu : MonoBehaviour
 	private float getX(float f){
 		if(f<0)f=0;
 		if(f>1)f=1;
-		return (float)Context.getDesignWidth()*f;
+		return Context.getDesignWidth()*f;
 	}
 	private float getY(float f){
 		if(f<0)f=0;
 		if(f>1)f=1;
-		return (float)Context.getDesignHeight()*f;
+		return Context.getDesignHeight()*f;
 	}
 }
