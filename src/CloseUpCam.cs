@@ -26,9 +26,8 @@ public class CloseUpCam : MonoBehaviour {
 		GetComponent<Camera>().farClipPlane=1000f;
 		if(ctx.mobj!=null && ctx.camMode!=4f){
 			float dist;
-			Vector3 v13 = ctx.mobj.transform.position;
 		
-			dist = v13.magnitude;
+			dist = ctx.mobj.transform.position.magnitude;
 			
 			if(dist<40){
 				dist=40;

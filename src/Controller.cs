@@ -176,8 +176,7 @@ public class Controller: MonoBehaviour
 	public float getAxisOld(int ind)
 	{
 		// getAxis has already applied expo, except to the throttle (index 3).
-		float v = getAxis(ind);
-		return(v);
+		return(getAxis(ind));
 	}
 
 	public float getAxis(int ind)

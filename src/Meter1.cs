@@ -170,8 +170,7 @@ class Meter1
 		}
 		
 		
-		int[] ds = maxDif(cpos1,cpos2);
-		int ids=ds[0];
+		int ids=maxDif(cpos1,cpos2)[0];
 		
 		sampInd[ind] = ids;
 		

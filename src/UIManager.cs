@@ -98,8 +98,7 @@ public class UIManager : MonoBehaviour {
 
 
 	public void loadReview1(){
-		GameObject go=(GameObject)Resources.Load ("UIPrefabs/UIReviewPanel1");
-		review1 = Instantiate (go);
+		review1 = Instantiate ((GameObject)Resources.Load ("UIPrefabs/UIReviewPanel1"));
 		review1.SetActive (true);
 	}
 
