@@ -239,7 +239,7 @@ public class LevelMenu : MonoBehaviour
 		ctx.setGUIStyle ();
 		if (menuState == Context.G_DEFAULT) {
 			OnGUI_Default ();
-		} else if (ctx.mType != 3 && menuState == Context.G_BALPOP2) { // Off road allow now
+		} else if (ctx.mType != Context.M_BOAT && menuState == Context.G_BALPOP2) { // Off road allow now
 			OnGUI_Default ();
 		} else if (menuState == Context.G_BALPOP1) {
 			OnGUI_Balpop1 ();
