@@ -750,8 +750,8 @@ public class LevelMenu : MonoBehaviour
 
 	void OnGUI_Default ()
 	{
-		string modelStr = "Menu";
-		string landStr = "Model";
+		string landStr = "Menu";
+		string modelStr = "Model";
 		// While an autopilot screen is open the banner is hidden and nothing else of the overlay
 		// is drawn.
 		if (menuState1 == M_APSETTINGS1) {
@@ -771,15 +771,15 @@ public class LevelMenu : MonoBehaviour
 				OnGUI_Skill ();
 				return;
 			} else {
-				landStr = "Model" + ctx.modelItems [ctx.curModel].level;
-				modelStr = "Track" + ctx.landItems [ctx.curLandscape].level;
-				if (GUI.Button (new Rect (getX (0.0f), getY (0.010f), getX (0.1f), getY (0.050f)), modelStr)) {
+				modelStr = "Model" + ctx.modelItems [ctx.curModel].level;
+				landStr = "Track" + ctx.landItems [ctx.curLandscape].level;
+				if (GUI.Button (new Rect (getX (0.0f), getY (0.010f), getX (0.1f), getY (0.050f)), landStr)) {
 					PurchaseMenu.gInd = ctx.curLandscape;
 					PurchaseMenu.gItems = ctx.landItems;
 					PurchaseMenu.type = 1; // Land
 					Application.LoadLevel (Context.LEVEL_PURCHASE);
 				}
-				if (GUI.Button (new Rect (getX (0.0f), getY (0.100f), getX (0.1f), getY (0.050f)), landStr)) {
+				if (GUI.Button (new Rect (getX (0.0f), getY (0.100f), getX (0.1f), getY (0.050f)), modelStr)) {
 					PurchaseMenu.gInd = ctx.curModel;
 					PurchaseMenu.gItems = ctx.modelItems;
 					PurchaseMenu.type = 0; // Model

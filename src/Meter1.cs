@@ -210,8 +210,8 @@ class Meter1
 
 		// Only samples from the last checkMovementInterval seconds are examined: 1 s at 0.1 s is
 		// the last 10.
-		int wind = ind - (int) (checkMovementInterval/dTime);
-		if (wind < 0)
+		int windowStart = ind - (int) (checkMovementInterval/dTime);
+		if (windowStart < 0)
 		{
 			checkCode = NOT_FOUND;
 			return;
@@ -223,7 +223,7 @@ class Meter1
 		int ind2 =0;
 		int ind1 = 0;
 
-		for (int i = wind; i < ind; i++)
+		for (int i = windowStart; i < ind; i++)
 		{
 			if (sampDif[i] > dm2)
 			{
