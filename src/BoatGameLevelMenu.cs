@@ -7,7 +7,7 @@ public class BoatGameLevelMenu : MonoBehaviour
     private Quaternion rot;
     private Vector3 pos;
 
-    private float flag = 1;
+    private float showStickHelp = 1;
     private ScreenShot pic = new ScreenShot();
 
 
@@ -115,7 +115,7 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
         // The balloon mode hides the control guides by clearing the flag before the shared default
         // layout draws.
-        flag = 0;
+        showStickHelp = 0;
         // Before Start is pressed the throttle stays locked. Pressing Start relocks it to a
         // different setting and resets the timer.
         if (start == 0)             // lock for pause and throttle initial setting
@@ -193,7 +193,7 @@ public class BoatGameLevelMenu : MonoBehaviour
         }
 
         // Using guides.
-        if (flag == 0)
+        if (showStickHelp == 0)
             return;
 
         string cm = string.Empty;
@@ -243,7 +243,7 @@ public class BoatGameLevelMenu : MonoBehaviour
         && ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1 
             )
         {
-            flag = 0;
+            showStickHelp = 0;
         }
 
         if (
@@ -251,36 +251,36 @@ public class BoatGameLevelMenu : MonoBehaviour
         && ctx.ctl.getAxis(3) != 0 
             )
         {
-            flag = 0;
+            showStickHelp = 0;
         }
 
         if (ctx.ctl.mogaConnected == 2)
         {
             if (ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1)
             {
-                flag = 0;
+                showStickHelp = 0;
             }
 
             if (ctx.ctl.getAxis(1) != 0 || 
                 ctx.ctl.getAxis(2) != 0 ||
                 ctx.ctl.getAxis(4) != 0 )
             {
-                flag = 0;
+                showStickHelp = 0;
             }
             if (GUI.Button(
             new Rect(getX(0.20f), getY(0.1f), getX(0.6f), getY(0.2f)),
             "MOGA Controller Detected" + "\n\n" +
             "Tip: Trim or control the throttle onscreen."))
-                flag = 0;
+                showStickHelp = 0;
         }
 
         if (GUI.Button(
             new Rect(getX(0.01f),getY(0.39f), getX(0.4f), getY(0.6f)), cm))
-            flag = 0;
+            showStickHelp = 0;
 
         if (GUI.Button(
             new Rect(getX(0.59f),getY(0.39f), getX(0.4f), getY(0.6f)), tm))
-            flag = 0;
+            showStickHelp = 0;
 
 
     }

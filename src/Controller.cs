@@ -12,7 +12,7 @@ public class Controller: MonoBehaviour
 	public float mogaConnected = 0;
 	public float directDrive = 0;	// 1=direct to external array
 
-	private int j = 0;
+	private int frameCount = 0;
 	public float expo = -0.25f;
 
 	private float thrStartVal = -1;		//use 0 for new JS: if >0 meanse joystick starts from middle position
@@ -156,10 +156,10 @@ public class Controller: MonoBehaviour
 	//------------------------------
 	void Update()	// called second
 	{
-		j++;
+		frameCount++;
 		// Only frames before the 60th are checked, so a gamepad connected later stays undetected
 		// until the next Start.
-		if(mogaConnected==0 && j<60 && MogaInput.GetControllerState()== AndroidMogaConnectionState.STATE_CONNECTED)
+		if(mogaConnected==0 && frameCount<60 && MogaInput.GetControllerState()== AndroidMogaConnectionState.STATE_CONNECTED)
 		{
 			// A detected gamepad makes the throttle stick start at 0 instead of -1; the sticks
 			// must be reinitialised to pick this up.

@@ -14,7 +14,7 @@ public class LevelMenu : MonoBehaviour
 	/// to 0, and nothing here sets it back to 1, so the help stays hidden for the rest of the
 	/// scene.
 	/// </summary>
-	float flag = 1;
+	float showStickHelp = 1;
 	Quaternion rot;
 	Vector3 pos;
 	ScreenShot pic = new ScreenShot();
@@ -647,7 +647,7 @@ public class LevelMenu : MonoBehaviour
 
 	void OnGUI_Balpop1 ()
 	{
-		flag = 0;
+		showStickHelp = 0;
 		if (start == 0) {
 			// The throttle is locked during the countdown and released to a fixed lock at start.
 			// Any of three events starts the run: the button, the countdown passing 3 seconds, or
@@ -699,7 +699,7 @@ public class LevelMenu : MonoBehaviour
 		if (wc == null) {
 			return;
 		}
-		flag = 0;
+		showStickHelp = 0;
 		if (start == 0) {
 			ctx.ctl.LockThrottle (-1, 1);
 			time1 = 0;
@@ -1120,9 +1120,9 @@ public class LevelMenu : MonoBehaviour
 		}
 		// Controller types 1 and 2 never show the touch help.
 		if (ctx.controllerType == 1 || ctx.controllerType == 2) {
-			flag = 0;
+			showStickHelp = 0;
 		}
-		if (flag == 0) {
+		if (showStickHelp == 0) {
 			return;
 		}
 		string lstr = string.Empty;
@@ -1167,30 +1167,30 @@ public class LevelMenu : MonoBehaviour
 		// is hidden.
 		if (SystemInfo.operatingSystem.IndexOf ("Windows") >= 0) {
 			if (ctx.ctl.getAxis (3) != 0 && ctx.ctl.getAxis (3) != -1) {
-				flag = 0;
+				showStickHelp = 0;
 			}
 		}
 		if (SystemInfo.operatingSystem.IndexOf ("Mac OS X") >= 0) {
 			if (ctx.ctl.getAxis (3) != 0) {
-				flag = 0;
+				showStickHelp = 0;
 			}
 		}
 		if (ctx.ctl.mogaConnected == 2) { // not connected
 			if (ctx.ctl.getAxis (3) != 0 && ctx.ctl.getAxis (3) != -1) { // User controls throttle with joystick
-				flag = 0;
+				showStickHelp = 0;
 			} else if (ctx.ctl.getAxis (1) != 0 || ctx.ctl.getAxis (2) != 0 || ctx.ctl.getAxis (4) != 0) {
-				flag = 0;
+				showStickHelp = 0;
 			}
 			if (GUI.Button (new Rect (getX (0.200f), getY (0.100f), getX (0.600f), getY (0.200f)), "MOGA Controller Detected" + "\n\nTip: Trim or control the throttle onscreen.")) {
-				flag = 0;
+				showStickHelp = 0;
 			}
 		}
 		// Help areas are buttons, so the first tap on either side hides both.
 		if (GUI.Button (new Rect (getX (0.010f+0.0f), getY (0.39f)+0.5f * bShift, getX (0.4f), getY (0.6f)), lstr)) {
-			flag = 0;
+			showStickHelp = 0;
 		}
 		if (GUI.Button (new Rect (getX (0.590f+0.0f), getY (0.39f)+0.5f * bShift, getX (0.4f), getY (0.6f)), rstr)) {
-			flag = 0;
+			showStickHelp = 0;
 		}
 	}
 

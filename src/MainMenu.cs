@@ -21,7 +21,7 @@ public class MainMenu : MonoBehaviour
 	/// (&gt;0), [1] total use time at which to prompt, [2] delay added on "remind me later".
 	/// </summary>
 	private string reviewKey = "Review1";
-	private string text11 = string.Empty;
+	private string membersText = string.Empty;
 	private float strength=100f;
 	private bool exitFlag = false;
 	private UIManager uiManager;
@@ -719,7 +719,7 @@ public class MainMenu : MonoBehaviour
 
 
 		Rect rText = new Rect (getX(0.4f), getY (0.5f), getX(0.2f), getY (0.1f));
-		text11 = GUI.TextField(rText,text11);
+		membersText = GUI.TextField(rText,membersText);
 		
 	}
 	
