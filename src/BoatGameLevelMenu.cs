@@ -172,24 +172,24 @@ public class BoatGameLevelMenu : MonoBehaviour
         if (ctx.curWind > 0.1f && ctx.showWindsock)
         {
             //Display the wind speed.
-            float tx = ctx.windVect.magnitude;
+            float spd = ctx.windVect.magnitude;
             // Converts m/s to mph and truncates to one decimal. Example: 10 m/s × 3600 × 0.621371
             // / 1000 ≈ 22.37, shown as 22.3.
-            tx  *= 3600 * 0.621371f/1000;
-            tx  = (int)(tx*10);
-            tx /= 10;
-            GUI.Label(new Rect(getX(0.36f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + tx +"\nmph");
+            spd  *= 3600 * 0.621371f/1000;
+            spd  = (int)(spd*10);
+            spd /= 10;
+            GUI.Label(new Rect(getX(0.36f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + spd +"\nmph");
         }
 
         // Speed is shown only above 23 fps with the close camera on.
         if (ctx.modelObject != null && ctx.fps > 23 && ctx.showCloseCam)
         {
             //Display the speed.
-            float tx = ctx.modelObject.GetComponent<Rigidbody>().velocity.magnitude;
-            tx  *= 3600 * 0.621371f/1000;
-            tx = (int)(tx * 10);
-            tx /= 10;
-            GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + tx + "\nmph");
+            float spd = ctx.modelObject.GetComponent<Rigidbody>().velocity.magnitude;
+            spd  *= 3600 * 0.621371f/1000;
+            spd = (int)(spd * 10);
+            spd /= 10;
+            GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + spd + "\nmph");
         }
 
         // Using guides.

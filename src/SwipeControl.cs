@@ -133,7 +133,7 @@ public class SwipeControl  : MonoBehaviour
 
     public void Update ()
     {
-		bool isOK;
+		bool keepPosition;
 		ctx = Context.getContext();
 		if ( ctx == null){
 			return;
@@ -150,16 +150,16 @@ public class SwipeControl  : MonoBehaviour
 		ctx.getGX().setSwipeControl(this);
 
         int count = Input.touchCount;
-		isOK = false;
+		keepPosition = false;
 		// If the tracked finger is no longer among the touches, including when there are no
 		// touches at all, the joystick is reset.
 		for (int i=0; i < count; i++ ){
 			Touch touch = Input.GetTouch(i);
 			if ( lastFingerId == touch.fingerId ){
-				isOK = true;
+				keepPosition = true;
 			}
 		}
-		if ( ! isOK ){
+		if ( ! keepPosition ){
 			this.ResetJoystick();
 		}
 		
