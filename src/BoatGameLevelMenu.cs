@@ -7,7 +7,7 @@ public class BoatGameLevelMenu : MonoBehaviour
     private Quaternion rot;
     private Vector3 pos;
 
-    private float flag = 1;
+    private float showStickHelp = 1;
     private ScreenShot pic = new ScreenShot();
 
 
@@ -97,8 +97,8 @@ public class BoatGameLevelMenu : MonoBehaviour
         // All layout is in a 600x400 virtual space scaled to the real screen. getX and getY clamp
         // fractions to 0..1 of that space.
         GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity
-            , new Vector3((float)((float)Screen.width / natWidth)
-                , (float)((float)Screen.height / natHeight), 1.0f));
+            , new Vector3((float)Screen.width / natWidth
+                , (float)Screen.height / natHeight, 1.0f));
         ctx.updateResolution();
 
         if (menuState == Context.G_DEFAULT)
@@ -115,7 +115,7 @@ public class BoatGameLevelMenu : MonoBehaviour
     {
         // The balloon mode hides the control guides by clearing the flag before the shared default
         // layout draws.
-        flag = 0;
+        showStickHelp = 0;
         // Before Start is pressed the throttle stays locked. Pressing Start relocks it to a
         // different setting and resets the timer.
         if (start == 0)             // lock for pause and throttle initial setting
@@ -172,28 +172,28 @@ public class BoatGameLevelMenu : MonoBehaviour
         if (ctx.curWind > 0.1f && ctx.showWindsock)
         {
             //Display the wind speed.
-            float tx = ctx.windVect.magnitude;
+            float spd = ctx.windVect.magnitude;
             // Converts m/s to mph and truncates to one decimal. Example: 10 m/s × 3600 × 0.621371
             // / 1000 ≈ 22.37, shown as 22.3.
-            tx  *= 3600 * 0.621371f/1000;
-            tx  = (int)(tx*10);
-            tx /= 10;
-            GUI.Label(new Rect(getX(0.36f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + tx +"\nmph");
+            spd  *= 3600 * 0.621371f/1000;
+            spd  = (int)(spd*10);
+            spd /= 10;
+            GUI.Label(new Rect(getX(0.36f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + spd +"\nmph");
         }
 
         // Speed is shown only above 23 fps with the close camera on.
         if (ctx.modelObject != null && ctx.fps > 23 && ctx.showCloseCam)
         {
             //Display the speed.
-            float tx = ctx.modelObject.GetComponent<Rigidbody>().velocity.magnitude;
-            tx  *= 3600 * 0.621371f/1000;
-            tx = (int)(tx * 10);
-            tx /= 10;
-            GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + tx + "\nmph");
+            float spd = ctx.modelObject.GetComponent<Rigidbody>().velocity.magnitude;
+            spd  *= 3600 * 0.621371f/1000;
+            spd = (int)(spd * 10);
+            spd /= 10;
+            GUI.Label(new Rect(getX(0.58f), getY(0.9f), getX(0.1f), getY(0.1f)), "" + spd + "\nmph");
         }
 
         // Using guides.
-        if (flag == 0)
+        if (showStickHelp == 0)
             return;
 
         string cm = string.Empty;
@@ -243,7 +243,7 @@ public class BoatGameLevelMenu : MonoBehaviour
         && ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1 
             )
         {
-            flag = 0;
+            showStickHelp = 0;
         }
 
         if (
@@ -251,36 +251,36 @@ public class BoatGameLevelMenu : MonoBehaviour
         && ctx.ctl.getAxis(3) != 0 
             )
         {
-            flag = 0;
+            showStickHelp = 0;
         }
 
         if (ctx.ctl.mogaConnected == 2)
         {
             if (ctx.ctl.getAxis(3) != 0 && ctx.ctl.getAxis(3) != -1)
             {
-                flag = 0;
+                showStickHelp = 0;
             }
 
             if (ctx.ctl.getAxis(1) != 0 || 
                 ctx.ctl.getAxis(2) != 0 ||
                 ctx.ctl.getAxis(4) != 0 )
             {
-                flag = 0;
+                showStickHelp = 0;
             }
             if (GUI.Button(
             new Rect(getX(0.20f), getY(0.1f), getX(0.6f), getY(0.2f)),
             "MOGA Controller Detected" + "\n\n" +
             "Tip: Trim or control the throttle onscreen."))
-                flag = 0;
+                showStickHelp = 0;
         }
 
         if (GUI.Button(
             new Rect(getX(0.01f),getY(0.39f), getX(0.4f), getY(0.6f)), cm))
-            flag = 0;
+            showStickHelp = 0;
 
         if (GUI.Button(
             new Rect(getX(0.59f),getY(0.39f), getX(0.4f), getY(0.6f)), tm))
-            flag = 0;
+            showStickHelp = 0;
 
 
     }

@@ -170,8 +170,7 @@ class Meter1
 		}
 		
 		
-		int[] ds = maxDif(cpos1,cpos2);
-		int ids=ds[0];
+		int ids=maxDif(cpos1,cpos2)[0];
 		
 		sampInd[ind] = ids;
 		
@@ -211,8 +210,8 @@ class Meter1
 
 		// Only samples from the last checkMovementInterval seconds are examined: 1 s at 0.1 s is
 		// the last 10.
-		int wind = ind - (int) (checkMovementInterval/dTime);
-		if (wind < 0)
+		int windowStart = ind - (int) (checkMovementInterval/dTime);
+		if (windowStart < 0)
 		{
 			checkCode = NOT_FOUND;
 			return;
@@ -224,7 +223,7 @@ class Meter1
 		int ind2 =0;
 		int ind1 = 0;
 
-		for (int i = wind; i < ind; i++)
+		for (int i = windowStart; i < ind; i++)
 		{
 			if (sampDif[i] > dm2)
 			{
