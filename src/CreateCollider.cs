@@ -123,7 +123,7 @@ public class CreateCollider
 		
 		// A new BoxCollider sizes itself to the mesh bounds; zero or negative extents are raised
 		// to 0.001 so flat meshes still get a usable box.
-		BoxCollider col = (BoxCollider)t.gameObject.AddComponent<BoxCollider>();
+		BoxCollider col = t.gameObject.AddComponent<BoxCollider>();
 		Vector3 scale = col.size;
 		scale*=1.00f;
 		if(scale.x <= 0)scale.x = 0.001f;
@@ -141,7 +141,7 @@ public class CreateCollider
 		// get center of mass
 		Vector3 cm = new Vector3();
 		if(ms.vertexCount < 3) return -1;
-		int count = (int)ms.vertices.Length;
+		int count = ms.vertices.Length;
 		float[] dist = new float[count];
 		int[] index = new int[count];
 		// find the farther point // sort bubble
@@ -229,7 +229,7 @@ public class CreateCollider
 		ms.vertices=newVc;
 		ms.RecalculateBounds();
 
-		BoxCollider col = (BoxCollider)t.gameObject.AddComponent<BoxCollider>();
+		BoxCollider col = t.gameObject.AddComponent<BoxCollider>();
 		Vector3 scale = col.size;
 		scale*=1.00f;
 		if(scale.x <= 0)scale.x = 0.001f;
@@ -261,10 +261,10 @@ public class CreateCollider
 		// Roughly cubic meshes with more than 50 vertices are treated as spheres before any axis
 		// fitting.
 		if(Mathf.Abs(v.x - v.y) < distance && Mathf.Abs(v.x - v.z) < distance && Mathf.Abs(v.y - v.z) < distance && ms.vertexCount > 50){
-			SphereCollider col = (SphereCollider)t.gameObject.AddComponent<SphereCollider>();
+			SphereCollider col = t.gameObject.AddComponent<SphereCollider>();
 			return 0;
 		}
-		int count = (int)ms.vertices.Length;
+		int count = ms.vertices.Length;
 		float dist = 0;
 		float dist1 = 0;
 		int index1 = 0;
@@ -381,12 +381,12 @@ public class CreateCollider
 			
 		// After fitting, a nearly cubic result gets a sphere shrunk to 80% of its default radius.
 		if(Mathf.Abs(v.x - v.y) < distance && Mathf.Abs(v.x - v.z) < distance && Mathf.Abs(v.y - v.z) < distance){
-			SphereCollider col = (SphereCollider)t.gameObject.AddComponent<SphereCollider>();
+			SphereCollider col = t.gameObject.AddComponent<SphereCollider>();
 			col.radius = col.radius * 0.8f;
 			setFrame(t, ms, matrix, inv, quat);
 			return 0;
 		}
-		BoxCollider col1 = (BoxCollider)t.gameObject.AddComponent<BoxCollider>();
+		BoxCollider col1 = t.gameObject.AddComponent<BoxCollider>();
 		Vector3 scale = col1.size;
 		scale*=1.00f;
 		if(scale.x <= 0)scale.x = 0.001f;

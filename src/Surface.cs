@@ -164,7 +164,7 @@ public class Surface : MonoBehaviour {
 
 		// This is 1 for edge-on flow and falls to 0 at 90 degrees, moving the lift point toward
 		// the centre as the surface stalls.
-		float liftPosXC=1-(float)System.Math.Abs(alfa90)/90; // lift position x coef
+		float liftPosXC=1-System.Math.Abs(alfa90)/90; // lift position x coef
 		float liftPosZC=liftPosXC;
 		if(liftPosXLocked==1){
 			liftPosXC=1;
@@ -180,7 +180,7 @@ public class Surface : MonoBehaviour {
 		// The lift point is offset against the horizontal flow direction by a fraction of the
 		// half-width lX, which is negative after centring.
 		localLiftPos.x=(-localLiftPos.x*lX*liftPosXC*lpx)+centerMove.x; 
-		localLiftPos.y=(float)0.0f; 
+		localLiftPos.y=0.0f; 
 		localLiftPos.z=(-localLiftPos.z*lZ*liftPosZC*lpz)+centerMove.z;
 		
 		
@@ -189,7 +189,7 @@ public class Surface : MonoBehaviour {
 		float dragCoef=getDragCoefV4(attackAngle);
 		//get speed in ms
 		mySpeedMs=localSpeedVect.magnitude;
-		lift=(float)liftCoef;
+		lift=liftCoef;
 		//calc it by real
 		liftCoef=this.liftCoef*0.3f*mctx.liftCoef;
 		float dragC=this.dragCoef*0.3f*mctx.dragCoef;

@@ -214,7 +214,7 @@ public class Surface1 : MonoBehaviour {
 		
 		localDragVect=localSpeedVect;
 		
-		float liftPosXC=1-(float)System.Math.Abs(alfa90)/90; // lift position x coef
+		float liftPosXC=1-System.Math.Abs(alfa90)/90; // lift position x coef
 		float liftPosZC=liftPosXC;
 		if(liftPosXLocked==1){
 			liftPosXC=1;
@@ -228,7 +228,7 @@ public class Surface1 : MonoBehaviour {
 		localLiftPos= new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z); 
 		localLiftPos.Normalize();
 		localLiftPos.x=(-localLiftPos.x*lX*liftPosXC*lpx)+centerMove.x; 
-		localLiftPos.y=(float)0.0f; 
+		localLiftPos.y=0.0f; 
 		localLiftPos.z=(-localLiftPos.z*lZ*liftPosZC*lpz)+centerMove.z;
 		
 		
@@ -236,7 +236,7 @@ public class Surface1 : MonoBehaviour {
 		float liftCoef=getLiftCoefV4(attackAngle);
 		//get speed in ms
 		mySpeedMs=localSpeedVect.magnitude;
-		lift=(float)liftCoef;
+		lift=liftCoef;
 		//calc it by real
 		liftCoef=this.liftCoef*0.3f*mctx.liftCoef;
 		lift=this.wingSize*mySpeedMs*mySpeedMs*liftCoef*lift;
@@ -318,7 +318,7 @@ public class Surface1 : MonoBehaviour {
 		
 		localDragVect=localSpeedVect;
 		
-		float liftPosXC=1-(float)System.Math.Abs(alfa90)/90; // lift position x coef
+		float liftPosXC=1-System.Math.Abs(alfa90)/90; // lift position x coef
 		float liftPosZC=liftPosXC;
 		if(liftPosXLocked==1){
 			liftPosXC=1;
@@ -332,7 +332,7 @@ public class Surface1 : MonoBehaviour {
 		localLiftPos= new Vector3(localSpeedVectNorml.x,0,localSpeedVectNorml.z); 
 		localLiftPos.Normalize();
 		localLiftPos.x=(-localLiftPos.x*lX*liftPosXC*lpx)+centerMove.x; 
-		localLiftPos.y=(float)0.0f; 
+		localLiftPos.y=0.0f; 
 		localLiftPos.z=(-localLiftPos.z*lZ*liftPosZC*lpz)+centerMove.z;
 		
 		
@@ -341,7 +341,7 @@ public class Surface1 : MonoBehaviour {
 		float dragCoef=getDragCoefV4(attackAngle);
 		//get speed in ms
 		mySpeedMs=localSpeedVect.magnitude;
-		lift=(float)liftCoef;
+		lift=liftCoef;
 		//calc it by real
 		liftCoef=this.liftCoef*0.3f*mctx.liftCoef;
 		float dragC=this.dragCoef*0.3f*mctx.dragCoef;

@@ -326,7 +326,7 @@ public class TileObject
 			if(list2 != null){
 				for(int i=0;i<list2.Length;i++){
 					string[] list3 = null;
-					list3 = readTileNames(path, (string)list2[i]);
+					list3 = readTileNames(path, list2[i]);
 					list1 = addArray(list1, list3);
 				}
 			}

@@ -81,7 +81,7 @@ public class WaterBlast : MonoBehaviour {
 				// 0.1 or more above it. For example, 0.05 above halves the strength.
 				fps=mctx.getPropLevel()-mctx.getWaterLevel();
 				if(fps>0){
-					float g=(float)0.1;
+					float g=0.1f;
 					if(fps>g){
 						fps=g;
 					}

@@ -206,7 +206,7 @@ public class WaterSurface : MonoBehaviour {
         
         // arf is 1 at 0 or 180 degrees and 0 at 90; e.g. alfa90=45 gives 0.5, moving the lift
         // point halfway toward the centre.
-        float arf = 1 - (float)Math.Abs(alfa90)/90.0f;
+        float arf = 1 - Math.Abs(alfa90)/90.0f;
         float lpXt = arf;
         float zrf = arf;
         if (liftPosXLocked == 1) { //for planeV1
@@ -305,7 +305,7 @@ public class WaterSurface : MonoBehaviour {
         
         localDragVect = localSpeedVect;
         
-        float arf = 1 - (float)Math.Abs(alfa90)/90.0f;
+        float arf = 1 - Math.Abs(alfa90)/90.0f;
         float lpXt = arf;
 
         float zrf = arf;

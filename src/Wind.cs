@@ -245,13 +245,13 @@ public class Wind {
 		Quaternion q = new Quaternion();
         float oneDeg = 0.017453292f;
 		Vector3 s = new Vector3(1, 1, 1);
-		q = Quaternion.Euler(((float)vrot.x)/oneDeg, 0,
+		q = Quaternion.Euler(vrot.x/oneDeg, 0,
 				0);
 		q *= Quaternion.Euler(0,
-				((float)vrot.y)/oneDeg, 0);
+				vrot.y/oneDeg, 0);
 		q *= Quaternion.Euler(0,
 				0,
-				((float)vrot.z)/oneDeg);
+				vrot.z/oneDeg);
 		Matrix4x4 mm = Matrix4x4.TRS(p, q, s);
         return mm;
     }

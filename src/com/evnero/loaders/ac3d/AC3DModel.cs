@@ -350,7 +350,7 @@ namespace com.evnero.loaders.ac3d
                 avert[iVert] = m.MultiplyPoint(avert[iVert]);
             }
 
-                    mf1.sharedMesh.vertices = (Vector3[]) avert;
+                    mf1.sharedMesh.vertices = avert;
 
 
             int kids = t1.GetChildCount();
