@@ -25,7 +25,7 @@ public class Surface : MonoBehaviour {
 
 	Vector3 localLiftPos; // flaps local position
 	Vector3 worldLiftPos; // flaps world position
-	float oneDeg=3.1415927f/180f;
+	float oneDeg=Mathf.PI/180f;
 	
 	private ModelContext mctx;
 	private int i=0;

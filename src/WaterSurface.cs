@@ -42,7 +42,7 @@ public class WaterSurface : MonoBehaviour {
     float liftPosXCoef = 0.25f;
     float liftPosZCoef = 0.25f;
     
-    float oneDeg = 0.017453292f; //in radians
+    float oneDeg = Mathf.Deg2Rad; //in radians
 
     Vector3 pt;
     int vnum = 100;

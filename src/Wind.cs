@@ -39,7 +39,7 @@ public class Wind {
     Matrix4x4     windRot = Matrix4x4.identity;
     Matrix4x4     windRot1 = Matrix4x4.identity;
     Matrix4x4     windRot2 = Matrix4x4.identity;
-    public  float oneDeg = 0.017453292f;
+    public  float oneDeg = Mathf.Deg2Rad;
     public  float windDir;
     public  WindScript ws;
 
@@ -90,7 +90,7 @@ public class Wind {
             windRot = Matrix4x4.identity;
             // windDir is in degrees. rotXYZ takes radians, so it is multiplied by oneDeg here.
             windRot = rotXYZ(windRot, 
-                    new Vector3(0, 0.017453292f*windDir, 0));
+                    new Vector3(0, oneDeg*windDir, 0));
             Vector3 pp = new Vector3(pos.x, pos.y, pos.z);
             // The point goes into the wind's frame by the inverse turn, so that the sum turned
             // back by windRot below blows along the same field.
@@ -243,7 +243,7 @@ public class Wind {
 		m = Matrix4x4.identity;
 		Vector3 p = new Vector3();
 		Quaternion q = new Quaternion();
-        float oneDeg = 0.017453292f;
+        float oneDeg = Mathf.Deg2Rad;
 		Vector3 s = new Vector3(1, 1, 1);
 		q = Quaternion.Euler(vrot.x/oneDeg, 0,
 				0);
