@@ -18,13 +18,13 @@ public class WindCurve {
     /// Holds BASE_CURVE or COMPOUND_CURVE and is set only through setParams; any other value makes
     /// getValue and getValue01 return 0.
     /// </summary>
-    internal float type_Renamed = 0f;
+    internal float typeValue = 0f;
     public const float BASE_CURVE = 0f;
     public const float COMPOUND_CURVE = 1f;
-    internal float amplitude_Renamed = 0f;
-    internal float duration_Renamed = 1f;
-    internal float startLevel_Renamed = 0f;
-    internal float endLevel_Renamed = 0f;
+    internal float amplitudeValue = 0f;
+    internal float durationValue = 1f;
+    internal float startLevelValue = 0f;
+    internal float endLevelValue = 0f;
     /// <summary>
     /// Node positions for the base curve, ascending over 0..1, with dat1 holding the value at each
     /// node; both arrays must be the same length. The defaults are three nodes of value zero, so a
@@ -38,32 +38,32 @@ public class WindCurve {
     /// </summary>
     internal WindCurve[] wb;
     internal float compoundDuration;
-    internal string name_Renamed = "none";
+    internal string nameValue = "none";
     /// <summary>
     /// Zero means sample times wrap modulo duration; any other value clamps them to startLevel
     /// before 0 and to endLevel after duration.
     /// </summary>
-    internal float noRepeat_Renamed = 0f;
+    internal float noRepeatValue = 0f;
     /// <summary>
     /// Time offset added to every sample in getValue; update advances it by dt * speed.
     /// </summary>
-    internal float distance_Renamed = 0f;
-    internal float speed_Renamed = 0f;
+    internal float distanceValue = 0f;
+    internal float speedValue = 0f;
 
     public static string windPath = "wind";
     public virtual float speed {
-        get { return speed_Renamed; }
-        set { speed_Renamed = value; }
+        get { return speedValue; }
+        set { speedValue = value; }
     }
 
     public virtual float noRepeat {
-        get { return noRepeat_Renamed; }
-        set { noRepeat_Renamed = value; }
+        get { return noRepeatValue; }
+        set { noRepeatValue = value; }
     }
 
     public virtual float distance {
-        get { return distance_Renamed; }
-        set { distance_Renamed = value; }
+        get { return distanceValue; }
+        set { distanceValue = value; }
     }
 
     /// <summary>
@@ -80,8 +80,8 @@ public class WindCurve {
     }
 
     public virtual string name {
-        get { return name_Renamed; }
-        set { name_Renamed = value; }
+        get { return nameValue; }
+        set { nameValue = value; }
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ public class WindCurve {
     }
 
     public virtual float type {
-        get { return type_Renamed; }
+        get { return typeValue; }
     } // type: 0: base 1: compound
 
     /// <summary>
@@ -119,35 +119,35 @@ public class WindCurve {
     /// base curve, so only compound curves gain from it.
     /// </summary>
     public virtual float setParams(float type, float speed, float amplitude, float duration, float startLevel, float endLevel) {
-        this.type_Renamed = type;
-        this.amplitude_Renamed = amplitude;
+        this.typeValue = type;
+        this.amplitudeValue = amplitude;
         this.speed = speed;
         if (duration == -1f) // -1f == auto duration
         {
-            this.duration_Renamed = compoundDuration;
+            this.durationValue = compoundDuration;
         }
         else {
-            this.duration_Renamed = duration;
+            this.durationValue = duration;
         }
-        this.startLevel_Renamed = startLevel;
-        this.endLevel_Renamed = endLevel;
+        this.startLevelValue = startLevel;
+        this.endLevelValue = endLevel;
         return 0f;
     }
 
     public virtual float duration {
-        get { return duration_Renamed; }
+        get { return durationValue; }
     }
 
     public virtual float amplitude {
-        get { return amplitude_Renamed; }
+        get { return amplitudeValue; }
     }
 
     public virtual float startLevel {
-        get { return startLevel_Renamed; }
+        get { return startLevelValue; }
     }
 
     public virtual float endLevel {
-        get { return endLevel_Renamed; }
+        get { return endLevelValue; }
     }
 
     /// <summary>

@@ -11,14 +11,14 @@ namespace com.evnero.loaders.ac3d
 	{
 
 		// header: holds the AC3D header info
-		public AC3DHeader header_Renamed;
+		public AC3DHeader headerValue;
 		// the root object of the model, the first unnamed object is the only child of this object
-		public AC3DObject worldObject_Renamed;
+		public AC3DObject worldObjectValue;
 		// the materials used by the model. When loaded from a file they will be in order of the files index
-		public ArrayList materials_Renamed = new ArrayList();
-		private bool noUV_ = false;
+		public ArrayList materialsValue = new ArrayList();
+		private bool noUVValue = false;
 		// the path to the textures for this model
-		private string texturePath_Renamed = string.Empty;
+		private string texturePathValue = string.Empty;
 		public Hashtable ht = new Hashtable();
         internal int scaleXYZ = 1;
         public string modelName = "model";
@@ -26,7 +26,7 @@ namespace com.evnero.loaders.ac3d
 		// constructor that sets the texturepath
 		public AC3DModel(string texturePath)
 		{
-			texturePath_Renamed = texturePath;
+			texturePathValue = texturePath;
 		}
 
 
@@ -48,11 +48,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return worldObject_Renamed;
+				return worldObjectValue;
             }
 			set
 			{
-				worldObject_Renamed = value;
+				worldObjectValue = value;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace com.evnero.loaders.ac3d
 		// a quick add method for adding a material
 		public virtual void addMaterial(AC3DMaterial newMaterial)
 		{
-			materials_Renamed.Add(newMaterial);
+			materialsValue.Add(newMaterial);
 		}
 
 
@@ -72,11 +72,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return header_Renamed;
+				return headerValue;
 			}
 			set
 			{
-				header_Renamed = value;
+				headerValue = value;
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace com.evnero.loaders.ac3d
 			get
 			{
 				AC3DMaterial[] returnMaterials = new AC3DMaterial[0];
-				returnMaterials = (AC3DMaterial[]) materials_Renamed.ToArray(typeof(AC3DMaterial));
+				returnMaterials = (AC3DMaterial[]) materialsValue.ToArray(typeof(AC3DMaterial));
 				return returnMaterials;
 			}
 		}
@@ -98,7 +98,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return texturePath_Renamed;
+				return texturePathValue;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace com.evnero.loaders.ac3d
 
 		public void noUV(bool b)
 		{
-			noUV_ = b;
+			noUVValue = b;
 		}
 
 
@@ -488,7 +488,7 @@ namespace com.evnero.loaders.ac3d
                 return;
 
             bool noUVFlag = false;
-            if (noUV_)
+            if (noUVValue)
                 noUVFlag = true;
             // Marker objects and models loaded with noUV key on the vertex index alone, so
             // vertices are never split by their texture coordinates. Whichever texture coordinate
