@@ -764,12 +764,12 @@ namespace com.evnero.loaders.ac3d
 
                 int mtlInd = ((AC3DSurface)ac3dsn.surfaces[0]).material;
 
-                AC3DMaterial goat;
+                AC3DMaterial acMaterial;
 
-                goat = (AC3DMaterial)matHT[mtlInd];
+                acMaterial = (AC3DMaterial)matHT[mtlInd];
 
                 System.Collections.ICollection tt = matHT.Keys;
-                if (goat == null)
+                if (acMaterial == null)
                 {
                     CVLog.log("material not found for ind=" + mtlInd);
 
@@ -788,7 +788,7 @@ namespace com.evnero.loaders.ac3d
                         // ones switch the Standard shader into premultiplied-alpha mode: blend
                         // One/OneMinusSrcAlpha, no depth write and queue 3000. Alpha is 1 -
                         // translucency, so for example translucency 0.3 gives alpha 0.7.
-                        if (goat.translucency == 0)
+                        if (acMaterial.translucency == 0)
                         {
                             if (shaderType == SHAD_STD_MET)
                                 tm = new Material(Shader.Find("Custom/Standard2Sided"));
@@ -825,12 +825,12 @@ namespace com.evnero.loaders.ac3d
                             if (shaderType == SHAD_STD_SPEC_ACMAT)
                             {
                                 tm = new Material(Shader.Find("Custom/Standard2SidedSpec"));
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_EmissionColor", goat.emissive);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_EmissionColor", acMaterial.emissive);
                                 // The AC3D shininess is divided by 128, so 64 maps to glossiness
                                 // 0.5.
-                                tm.SetFloat("_Glossiness", goat.shininess/128f);
+                                tm.SetFloat("_Glossiness", acMaterial.shininess/128f);
                             }
 
 
@@ -838,13 +838,13 @@ namespace com.evnero.loaders.ac3d
                             {
 
                                 tm = new Material(Shader.Find("Custom/ReflectiveSpecular"));
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f);
 
                                 tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f));
-                                tm.SetColor("_Ambient", goat.ambience);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_Emission", goat.emissive);
-                                tm.SetFloat("_Shininess", goat.shininess/128f);
+                                tm.SetColor("_Ambient", acMaterial.ambience);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_Emission", acMaterial.emissive);
+                                tm.SetFloat("_Shininess", acMaterial.shininess/128f);
                                 tm.SetColor("_ReflectColor", new Color(0f, 0f, 0f));
 
                             }
@@ -870,7 +870,7 @@ namespace com.evnero.loaders.ac3d
                                 // Basic material for good plastic like  appearance, non-metal
                                 // must have plenty else will shining too bright.
 
-                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - goat.translucency));
+                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - acMaterial.translucency));
                                 tm.SetColor("_EmissionColor", new Color(0f, 0f, 0f, 1f));
                                 tm.SetFloat("_Metallic", 0.1f);  //controls how much envinronment reflections will appear in color
                                 tm.SetFloat("_Glossiness", 0.5f);
@@ -891,7 +891,7 @@ namespace com.evnero.loaders.ac3d
                                 tm.EnableKeyword("_ALPHAPREMULTIPLY_ON");
                                 tm.renderQueue = 3000;
 
-                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - goat.translucency));
+                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - acMaterial.translucency));
                                 tm.SetColor("_SpecColor", new Color(.1f, .1f, .1f, 1f));
                                 tm.SetColor("_EmissionColor", new Color(0f, 0f, 0f, 1f));
                                 tm.SetFloat("_Glossiness", 0.5f);
@@ -911,12 +911,12 @@ namespace com.evnero.loaders.ac3d
                                 tm.DisableKeyword("_ALPHABLEND_ON");
                                 tm.EnableKeyword("_ALPHAPREMULTIPLY_ON");
                                 tm.renderQueue = 3000;
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f - goat.translucency);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f - acMaterial.translucency);
 
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_EmissionColor", goat.emissive);
-                                tm.SetFloat("_Glossiness", goat.shininess/128f);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_EmissionColor", acMaterial.emissive);
+                                tm.SetFloat("_Glossiness", acMaterial.shininess/128f);
                             }
 
 
@@ -924,13 +924,13 @@ namespace com.evnero.loaders.ac3d
                             {
                                
                                 tm = new Material(Shader.Find("Custom/TransparentVertexLit"));
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f - goat.translucency);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f - acMaterial.translucency);
 
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_Ambient", goat.ambience);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_Emission", goat.emissive);
-                                tm.SetFloat("_Shininess", goat.shininess / 128f);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_Ambient", acMaterial.ambience);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_Emission", acMaterial.emissive);
+                                tm.SetFloat("_Shininess", acMaterial.shininess / 128f);
                                 tm.SetColor("_ReflectColor", new Color(0f, 0f, 0f));
 
                             }
@@ -1003,11 +1003,11 @@ namespace com.evnero.loaders.ac3d
 			{
 				// Only the first material for each index is stored, and duplicate indexes are
 				// ignored.
-				AC3DMaterial goat = (AC3DMaterial)matHT[currentMaterial.index];
-				if(goat==null)
+				AC3DMaterial acMaterial = (AC3DMaterial)matHT[currentMaterial.index];
+				if(acMaterial==null)
 				{
-					goat = currentMaterial;
-					matHT[currentMaterial.index] = goat;
+					acMaterial = currentMaterial;
+					matHT[currentMaterial.index] = acMaterial;
                     CVLog.log("Add Material "+currentMaterial.index+" amat.translucency="+currentMaterial.translucency);
 				}
 			}
