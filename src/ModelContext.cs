@@ -57,8 +57,8 @@ public class ModelContext: MonoBehaviour {
   private float waterLevel = 0;
   private float propLevel = 0;
 
-  private int i;
-  private int k;
+  private int updateCount;
+  private int collisionStayCount;
 //car
   private float carComplete = 0;
   private WheelData LFWheel;
@@ -229,9 +229,9 @@ public class ModelContext: MonoBehaviour {
 
       try {
 
-          var componentsInChildren2 = transform.GetComponentsInChildren<Renderer>();
+          var renderers = transform.GetComponentsInChildren<Renderer>();
 
-          foreach (var renderer in componentsInChildren2) {
+          foreach (var renderer in renderers) {
               var materials = renderer.materials;
               if (materials != null) {
                   for (var j = 0; j < materials.Length; j++) {
@@ -270,8 +270,8 @@ public class ModelContext: MonoBehaviour {
 
     // The counter runs on every frame, but only the first frame with a live controller acts on it,
     // repeating the hideGO call from Awake.
-    i++;
-    if (i == 1) {
+    updateCount++;
+    if (updateCount == 1) {
         hideGO(false, GameObject.Find("fmodel"));
     }
 
@@ -334,7 +334,7 @@ public class ModelContext: MonoBehaviour {
         if (collision.contacts.Length == 0) return;
         if (ctx.crashFlag != 0.0f) return;
 
-        k++;
+        collisionStayCount++;
 
         for (int i = 0; i < collision.contacts.Length; i++) {
 
@@ -577,12 +577,12 @@ public class ModelContext: MonoBehaviour {
         }
 
         // Maps the -1..1 axis to 0..1; reverse drive is never requested.
-        float ppp = (pedal + 1f) * 0.5f;
+        float throttle = (pedal + 1f) * 0.5f;
 
-		LFWheel.setTargetSpeed(ppp, maxSpeed, deltaSpeed, maxTork*frontCoef*fl, groundSpeed);
-		RFWheel.setTargetSpeed(ppp, maxSpeed, deltaSpeed, maxTork*frontCoef*fr, groundSpeed);
-		LBWheel.setTargetSpeed(ppp, maxSpeed, deltaSpeed, maxTork*backCoef*fl, groundSpeed);
-		RBWheel.setTargetSpeed(ppp, maxSpeed, deltaSpeed, maxTork*backCoef*fr, groundSpeed);
+		LFWheel.setTargetSpeed(throttle, maxSpeed, deltaSpeed, maxTork*frontCoef*fl, groundSpeed);
+		RFWheel.setTargetSpeed(throttle, maxSpeed, deltaSpeed, maxTork*frontCoef*fr, groundSpeed);
+		LBWheel.setTargetSpeed(throttle, maxSpeed, deltaSpeed, maxTork*backCoef*fl, groundSpeed);
+		RBWheel.setTargetSpeed(throttle, maxSpeed, deltaSpeed, maxTork*backCoef*fr, groundSpeed);
 
     } //end setTorque
 

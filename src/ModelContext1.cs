@@ -16,24 +16,24 @@ public class ModelContext1 : MonoBehaviour {
   private void splashFix() {
 
       try { 
-            var componentsInChildren5 = transform.GetComponentsInChildren<ParticleRenderer>();
+            var particleRenderers = transform.GetComponentsInChildren<ParticleRenderer>();
 
-            foreach (var particleRenderer in componentsInChildren5) {
-                var sharedMaterial2 = particleRenderer.sharedMaterial;
+            foreach (var particleRenderer in particleRenderers) {
+                var sharedMaterial = particleRenderer.sharedMaterial;
 
-                  if (sharedMaterial2 != null && sharedMaterial2.shader != null)
+                  if (sharedMaterial != null && sharedMaterial.shader != null)
                   {
-                      if (sharedMaterial2.shader.name == "Particles/Alpha Blended")
+                      if (sharedMaterial.shader.name == "Particles/Alpha Blended")
                       {
-                          sharedMaterial2.shader = Shader.Find("Particles/Alpha Blended");
+                          sharedMaterial.shader = Shader.Find("Particles/Alpha Blended");
                           Debug.Log("game object=" + particleRenderer.gameObject.name + " mat=" +
-                              sharedMaterial2.name + " shader=" + sharedMaterial2.shader.name + " fixed");
+                              sharedMaterial.name + " shader=" + sharedMaterial.shader.name + " fixed");
                       }
-                      if (sharedMaterial2.shader.name == "Particles/Additive")
+                      if (sharedMaterial.shader.name == "Particles/Additive")
                       {
-                          sharedMaterial2.shader = Shader.Find("Particles/Additive");
+                          sharedMaterial.shader = Shader.Find("Particles/Additive");
                           Debug.Log("game object=" + particleRenderer.gameObject.name + " mat=" +
-                              sharedMaterial2.name + " shader=" + sharedMaterial2.shader.name + " fixed");
+                              sharedMaterial.name + " shader=" + sharedMaterial.shader.name + " fixed");
                       }
                   }
             }

@@ -488,12 +488,12 @@ public class TileObject
 					{
 						degree = 90.0f;
 					}
-					GameObject aaa  = tile.transform.Find("Tile")?.gameObject;
-					if(aaa!=null)
-						aaa.transform.Rotate(0,degree,0);
-					aaa  = tile.transform.Find("TileObjects")?.gameObject;
-					if(aaa!=null)
-						aaa.transform.Rotate(0,degree,0);
+					GameObject tilePart  = tile.transform.Find("Tile")?.gameObject;
+					if(tilePart!=null)
+						tilePart.transform.Rotate(0,degree,0);
+					tilePart  = tile.transform.Find("TileObjects")?.gameObject;
+					if(tilePart!=null)
+						tilePart.transform.Rotate(0,degree,0);
 				}else{
 
 				}
@@ -1029,7 +1029,7 @@ public class TileObject
 			return null;
 
 		string line;
-		float isC = 0;
+		float inComment = 0;
 		while((line = reader.ReadLine()) != null){ 
 			line = line.Trim();
 			if(line.Length>0){
@@ -1037,10 +1037,10 @@ public class TileObject
 					continue;
 				}
 				if(line.StartsWith("/*")){
-					isC = 1;
+					inComment = 1;
 				}else if(line.StartsWith("*/")){
-					isC = 0;
-				}else if(isC == 0){
+					inComment = 0;
+				}else if(inComment == 0){
 					if(line.StartsWith("LGate=")){
 						line = line.Substring(6);
 						line = line.Trim();

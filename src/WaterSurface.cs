@@ -204,24 +204,24 @@ public class WaterSurface : MonoBehaviour {
         }
         localDragVect = localSpeedVect;
         
-        // arf is 1 at 0 or 180 degrees and 0 at 90; e.g. alfa90=45 gives 0.5, moving the lift
+        // liftPosC is 1 at 0 or 180 degrees and 0 at 90; e.g. alfa90=45 gives 0.5, moving the lift
         // point halfway toward the centre.
-        float arf = 1 - Math.Abs(alfa90)/90.0f;
-        float lpXt = arf;
-        float zrf = arf;
+        float liftPosC = 1 - Math.Abs(alfa90)/90.0f;
+        float liftPosXC = liftPosC;
+        float liftPosZC = liftPosC;
         if (liftPosXLocked == 1) { //for planeV1
-          lpXt = 1.0f;
+          liftPosXC = 1.0f;
         }
         if (liftPosZLocked == 1) {
-          zrf = 1.0f;
+          liftPosZC = 1.0f;
         }
         float lpx = liftPosXCoef;
         float lpz = liftPosZCoef;
         localLiftPos   = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
         localLiftPos.Normalize();
-        localLiftPos.x = -localLiftPos.x * lX * lpXt * lpx + centerMove.x;
+        localLiftPos.x = -localLiftPos.x * lX * liftPosXC * lpx + centerMove.x;
         localLiftPos.y = 0;
-        localLiftPos.z = -localLiftPos.z * lZ * zrf * lpz + centerMove.z;
+        localLiftPos.z = -localLiftPos.z * lZ * liftPosZC * lpz + centerMove.z;
         float angMul = getLiftCoefV4(attackAngle);
         mySpeedMs = localSpeedVect.magnitude;
          float waterOrAirCoef = 1;
@@ -305,23 +305,23 @@ public class WaterSurface : MonoBehaviour {
         
         localDragVect = localSpeedVect;
         
-        float arf = 1 - Math.Abs(alfa90)/90.0f;
-        float lpXt = arf;
+        float liftPosC = 1 - Math.Abs(alfa90)/90.0f;
+        float liftPosXC = liftPosC;
 
-        float zrf = arf;
+        float liftPosZC = liftPosC;
         if (liftPosXLocked == 1) { //for planeV1
-          lpXt = 1.0f;
+          liftPosXC = 1.0f;
         }
         if (liftPosZLocked == 1) {
-          zrf = 1.0f;
+          liftPosZC = 1.0f;
         }
         float lpx = liftPosXCoef;
         float lpz = liftPosZCoef;
         localLiftPos   = new Vector3(localSpeedVectNorml.x, 0, localSpeedVectNorml.z);
         localLiftPos.Normalize();
-        localLiftPos.x = -localLiftPos.x * lX * lpXt * lpx  + centerMove.x;
+        localLiftPos.x = -localLiftPos.x * lX * liftPosXC * lpx  + centerMove.x;
         localLiftPos.y = 0;
-        localLiftPos.z = -localLiftPos.z * lZ * zrf * lpz  + centerMove.z;
+        localLiftPos.z = -localLiftPos.z * lZ * liftPosZC * lpz  + centerMove.z;
 
         float angMul = getLiftCoefV4(attackAngle);
         float angMulDrag = getDragCoefV4(attackAngle);
