@@ -49,9 +49,7 @@ public class GateControl : MonoBehaviour
 			return; 
 
 		}
-		Vector3 gatePos = ctx.mobj.transform.position; 
-
-		Vector3 local = g_tile.tile.transform.worldToLocalMatrix.MultiplyPoint(gatePos);
+		Vector3 local = g_tile.tile.transform.worldToLocalMatrix.MultiplyPoint(ctx.mobj.transform.position);
 
 		// d is the signed distance along the tile's entry direction in tile-local space.
 		float d = 0;

@@ -1077,8 +1077,7 @@ public class TileObject
 		}
 		if(list.Count==0)
 			return null;
-		string[] list1 = list.ToArray();
-		return list1;
+		return list.ToArray();
 	}
 
 }

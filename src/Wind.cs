@@ -252,8 +252,7 @@ public class Wind {
 		q *= Quaternion.Euler(0,
 				0,
 				vrot.z/oneDeg);
-		Matrix4x4 mm = Matrix4x4.TRS(p, q, s);
-        return mm;
+		return Matrix4x4.TRS(p, q, s);
     }
 
         /// <summary>

@@ -965,8 +965,7 @@ public class WindCurve {
         }
         if (arr.Count == 0)
             return null;
-        string[] sa = arr.ToArray();
-        return sa;
+        return arr.ToArray();
     }
 
     /// <summary>

@@ -86,9 +86,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				AC3DMaterial[] returnMaterials = new AC3DMaterial[0];
-				returnMaterials = (AC3DMaterial[]) materialsValue.ToArray(typeof(AC3DMaterial));
-				return returnMaterials;
+				return (AC3DMaterial[]) materialsValue.ToArray(typeof(AC3DMaterial));
 			}
 		}
 
@@ -293,9 +291,7 @@ namespace com.evnero.loaders.ac3d
 					// The vertices of children that nestObjects placed under this pivot are
 					// converted here. transformObjects then recurses, so nested pivots are
 					// converted after their parent's frame has already been taken out.
-					Matrix4x4 tM2 = tRotMat.inverse;
-
-					transformGO(tM2, t.gameObject);
+					transformGO(tRotMat.inverse, t.gameObject);
 					transformObjects(t.gameObject);
 				}
 			}
@@ -607,13 +603,9 @@ namespace com.evnero.loaders.ac3d
 				
                 // Now with the vertex info we can store the triangles
 
-                int triVert0 = thissurface.surfVerts[0];
-                int triVert1 = thissurface.surfVerts[1];
-                int triVert2 = thissurface.surfVerts[2];
-
-                pObj.triangles[3 * ii] = triVert0;
-                pObj.triangles[3 * ii + 1] = triVert1;
-                pObj.triangles[3 * ii + 2] = triVert2;
+                pObj.triangles[3 * ii] = thissurface.surfVerts[0];
+                pObj.triangles[3 * ii + 1] = thissurface.surfVerts[1];
+                pObj.triangles[3 * ii + 2] = thissurface.surfVerts[2];
                 
 			}
 

@@ -704,8 +704,7 @@ namespace com.evnero.loaders.ac3d {
         /// </summary>
         public virtual AC3DSurface copy {
             get {
-                AC3DSurface sc = new AC3DSurface (type, twoSided, shaded, material, surfVerts, textCoords) ;
-                return sc ;
+                return new AC3DSurface (type, twoSided, shaded, material, surfVerts, textCoords) ;
             }
         }
     }
