@@ -185,7 +185,7 @@ namespace com.evnero.loaders.ac3d
                 {
 
                     childrenList = new ArrayList();
-                    int kids22 = tData.GetChildCount();
+                    int pivotKids = tData.GetChildCount();
 
                     GameObject goEmpt = null;
 
@@ -201,7 +201,7 @@ namespace com.evnero.loaders.ac3d
 
                     // A pivot with no children gets an "-empty" placeholder, so the "_rot" node
                     // still has something to carry.
-                    if (kids22 == 0)
+                    if (pivotKids == 0)
                     {
                         goEmpt = new GameObject();
                         goEmpt.name = tData.name.Substring(0, nnInd) + "-empty";
@@ -213,9 +213,9 @@ namespace com.evnero.loaders.ac3d
                     }
 
 
-                    kids22 = tData.GetChildCount();
+                    pivotKids = tData.GetChildCount();
 
-                    for (int jii = 0; jii < kids22; jii++)
+                    for (int jii = 0; jii < pivotKids; jii++)
                     {
                         childrenList.Add(tData.GetChild(jii));
 
