@@ -11,14 +11,14 @@ namespace com.evnero.loaders.ac3d
 	{
 
 		// header: holds the AC3D header info
-		public AC3DHeader header_Renamed;
+		public AC3DHeader headerValue;
 		// the root object of the model, the first unnamed object is the only child of this object
-		public AC3DObject worldObject_Renamed;
+		public AC3DObject worldObjectValue;
 		// the materials used by the model. When loaded from a file they will be in order of the files index
-		public ArrayList materials_Renamed = new ArrayList();
-		private bool noUV_ = false;
+		public ArrayList materialsValue = new ArrayList();
+		private bool noUVValue = false;
 		// the path to the textures for this model
-		private string texturePath_Renamed = string.Empty;
+		private string texturePathValue = string.Empty;
 		public Hashtable ht = new Hashtable();
         internal int scaleXYZ = 1;
         public string modelName = "model";
@@ -26,7 +26,7 @@ namespace com.evnero.loaders.ac3d
 		// constructor that sets the texturepath
 		public AC3DModel(string texturePath)
 		{
-			texturePath_Renamed = texturePath;
+			texturePathValue = texturePath;
 		}
 
 
@@ -48,11 +48,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return worldObject_Renamed;
+				return worldObjectValue;
             }
 			set
 			{
-				worldObject_Renamed = value;
+				worldObjectValue = value;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace com.evnero.loaders.ac3d
 		// a quick add method for adding a material
 		public virtual void addMaterial(AC3DMaterial newMaterial)
 		{
-			materials_Renamed.Add(newMaterial);
+			materialsValue.Add(newMaterial);
 		}
 
 
@@ -72,11 +72,11 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return header_Renamed;
+				return headerValue;
 			}
 			set
 			{
-				header_Renamed = value;
+				headerValue = value;
 			}
 		}
 
@@ -86,9 +86,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				AC3DMaterial[] returnMaterials = new AC3DMaterial[0];
-				returnMaterials = (AC3DMaterial[]) materials_Renamed.ToArray(typeof(AC3DMaterial));
-				return returnMaterials;
+				return (AC3DMaterial[]) materialsValue.ToArray(typeof(AC3DMaterial));
 			}
 		}
 
@@ -98,7 +96,7 @@ namespace com.evnero.loaders.ac3d
 		{
 			get
 			{
-				return texturePath_Renamed;
+				return texturePathValue;
 			}
 		}
 
@@ -107,7 +105,7 @@ namespace com.evnero.loaders.ac3d
 
 		public void noUV(bool b)
 		{
-			noUV_ = b;
+			noUVValue = b;
 		}
 
 
@@ -187,7 +185,7 @@ namespace com.evnero.loaders.ac3d
                 {
 
                     childrenList = new ArrayList();
-                    int kids22 = tData.GetChildCount();
+                    int pivotKids = tData.GetChildCount();
 
                     GameObject goEmpt = null;
 
@@ -203,7 +201,7 @@ namespace com.evnero.loaders.ac3d
 
                     // A pivot with no children gets an "-empty" placeholder, so the "_rot" node
                     // still has something to carry.
-                    if (kids22 == 0)
+                    if (pivotKids == 0)
                     {
                         goEmpt = new GameObject();
                         goEmpt.name = tData.name.Substring(0, nnInd) + "-empty";
@@ -215,9 +213,9 @@ namespace com.evnero.loaders.ac3d
                     }
 
 
-                    kids22 = tData.GetChildCount();
+                    pivotKids = tData.GetChildCount();
 
-                    for (int jii = 0; jii < kids22; jii++)
+                    for (int jii = 0; jii < pivotKids; jii++)
                     {
                         childrenList.Add(tData.GetChild(jii));
 
@@ -293,9 +291,7 @@ namespace com.evnero.loaders.ac3d
 					// The vertices of children that nestObjects placed under this pivot are
 					// converted here. transformObjects then recurses, so nested pivots are
 					// converted after their parent's frame has already been taken out.
-					Matrix4x4 tM2 = tRotMat.inverse;
-
-					transformGO(tM2, t.gameObject);
+					transformGO(tRotMat.inverse, t.gameObject);
 					transformObjects(t.gameObject);
 				}
 			}
@@ -350,7 +346,7 @@ namespace com.evnero.loaders.ac3d
                 avert[iVert] = m.MultiplyPoint(avert[iVert]);
             }
 
-                    mf1.sharedMesh.vertices = (Vector3[]) avert;
+                    mf1.sharedMesh.vertices = avert;
 
 
             int kids = t1.GetChildCount();
@@ -488,7 +484,7 @@ namespace com.evnero.loaders.ac3d
                 return;
 
             bool noUVFlag = false;
-            if (noUV_)
+            if (noUVValue)
                 noUVFlag = true;
             // Marker objects and models loaded with noUV key on the vertex index alone, so
             // vertices are never split by their texture coordinates. Whichever texture coordinate
@@ -607,13 +603,9 @@ namespace com.evnero.loaders.ac3d
 				
                 // Now with the vertex info we can store the triangles
 
-                int triVert0 = thissurface.surfVerts[0];
-                int triVert1 = thissurface.surfVerts[1];
-                int triVert2 = thissurface.surfVerts[2];
-
-                pObj.triangles[3 * ii] = triVert0;
-                pObj.triangles[3 * ii + 1] = triVert1;
-                pObj.triangles[3 * ii + 2] = triVert2;
+                pObj.triangles[3 * ii] = thissurface.surfVerts[0];
+                pObj.triangles[3 * ii + 1] = thissurface.surfVerts[1];
+                pObj.triangles[3 * ii + 2] = thissurface.surfVerts[2];
                 
 			}
 
@@ -764,12 +756,12 @@ namespace com.evnero.loaders.ac3d
 
                 int mtlInd = ((AC3DSurface)ac3dsn.surfaces[0]).material;
 
-                AC3DMaterial goat;
+                AC3DMaterial acMaterial;
 
-                goat = (AC3DMaterial)matHT[mtlInd];
+                acMaterial = (AC3DMaterial)matHT[mtlInd];
 
                 System.Collections.ICollection tt = matHT.Keys;
-                if (goat == null)
+                if (acMaterial == null)
                 {
                     CVLog.log("material not found for ind=" + mtlInd);
 
@@ -788,7 +780,7 @@ namespace com.evnero.loaders.ac3d
                         // ones switch the Standard shader into premultiplied-alpha mode: blend
                         // One/OneMinusSrcAlpha, no depth write and queue 3000. Alpha is 1 -
                         // translucency, so for example translucency 0.3 gives alpha 0.7.
-                        if (goat.translucency == 0)
+                        if (acMaterial.translucency == 0)
                         {
                             if (shaderType == SHAD_STD_MET)
                                 tm = new Material(Shader.Find("Custom/Standard2Sided"));
@@ -825,12 +817,12 @@ namespace com.evnero.loaders.ac3d
                             if (shaderType == SHAD_STD_SPEC_ACMAT)
                             {
                                 tm = new Material(Shader.Find("Custom/Standard2SidedSpec"));
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_EmissionColor", goat.emissive);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_EmissionColor", acMaterial.emissive);
                                 // The AC3D shininess is divided by 128, so 64 maps to glossiness
                                 // 0.5.
-                                tm.SetFloat("_Glossiness", goat.shininess/128f);
+                                tm.SetFloat("_Glossiness", acMaterial.shininess/128f);
                             }
 
 
@@ -838,13 +830,13 @@ namespace com.evnero.loaders.ac3d
                             {
 
                                 tm = new Material(Shader.Find("Custom/ReflectiveSpecular"));
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f);
 
                                 tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f));
-                                tm.SetColor("_Ambient", goat.ambience);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_Emission", goat.emissive);
-                                tm.SetFloat("_Shininess", goat.shininess/128f);
+                                tm.SetColor("_Ambient", acMaterial.ambience);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_Emission", acMaterial.emissive);
+                                tm.SetFloat("_Shininess", acMaterial.shininess/128f);
                                 tm.SetColor("_ReflectColor", new Color(0f, 0f, 0f));
 
                             }
@@ -870,7 +862,7 @@ namespace com.evnero.loaders.ac3d
                                 // Basic material for good plastic like  appearance, non-metal
                                 // must have plenty else will shining too bright.
 
-                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - goat.translucency));
+                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - acMaterial.translucency));
                                 tm.SetColor("_EmissionColor", new Color(0f, 0f, 0f, 1f));
                                 tm.SetFloat("_Metallic", 0.1f);  //controls how much envinronment reflections will appear in color
                                 tm.SetFloat("_Glossiness", 0.5f);
@@ -891,7 +883,7 @@ namespace com.evnero.loaders.ac3d
                                 tm.EnableKeyword("_ALPHAPREMULTIPLY_ON");
                                 tm.renderQueue = 3000;
 
-                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - goat.translucency));
+                                tm.SetColor("_Color", new Color(1f, 1f, 1f, 1f - acMaterial.translucency));
                                 tm.SetColor("_SpecColor", new Color(.1f, .1f, .1f, 1f));
                                 tm.SetColor("_EmissionColor", new Color(0f, 0f, 0f, 1f));
                                 tm.SetFloat("_Glossiness", 0.5f);
@@ -911,12 +903,12 @@ namespace com.evnero.loaders.ac3d
                                 tm.DisableKeyword("_ALPHABLEND_ON");
                                 tm.EnableKeyword("_ALPHAPREMULTIPLY_ON");
                                 tm.renderQueue = 3000;
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f - goat.translucency);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f - acMaterial.translucency);
 
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_EmissionColor", goat.emissive);
-                                tm.SetFloat("_Glossiness", goat.shininess/128f);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_EmissionColor", acMaterial.emissive);
+                                tm.SetFloat("_Glossiness", acMaterial.shininess/128f);
                             }
 
 
@@ -924,13 +916,13 @@ namespace com.evnero.loaders.ac3d
                             {
                                
                                 tm = new Material(Shader.Find("Custom/TransparentVertexLit"));
-                                goat.colour = new Color(goat.colour.r, goat.colour.g, goat.colour.b, 1f - goat.translucency);
+                                acMaterial.colour = new Color(acMaterial.colour.r, acMaterial.colour.g, acMaterial.colour.b, 1f - acMaterial.translucency);
 
-                                tm.SetColor("_Color", goat.colour);
-                                tm.SetColor("_Ambient", goat.ambience);
-                                tm.SetColor("_SpecColor", goat.specular);
-                                tm.SetColor("_Emission", goat.emissive);
-                                tm.SetFloat("_Shininess", goat.shininess / 128f);
+                                tm.SetColor("_Color", acMaterial.colour);
+                                tm.SetColor("_Ambient", acMaterial.ambience);
+                                tm.SetColor("_SpecColor", acMaterial.specular);
+                                tm.SetColor("_Emission", acMaterial.emissive);
+                                tm.SetFloat("_Shininess", acMaterial.shininess / 128f);
                                 tm.SetColor("_ReflectColor", new Color(0f, 0f, 0f));
 
                             }
@@ -1003,11 +995,11 @@ namespace com.evnero.loaders.ac3d
 			{
 				// Only the first material for each index is stored, and duplicate indexes are
 				// ignored.
-				AC3DMaterial goat = (AC3DMaterial)matHT[currentMaterial.index];
-				if(goat==null)
+				AC3DMaterial acMaterial = (AC3DMaterial)matHT[currentMaterial.index];
+				if(acMaterial==null)
 				{
-					goat = currentMaterial;
-					matHT[currentMaterial.index] = goat;
+					acMaterial = currentMaterial;
+					matHT[currentMaterial.index] = acMaterial;
                     CVLog.log("Add Material "+currentMaterial.index+" amat.translucency="+currentMaterial.translucency);
 				}
 			}
