@@ -195,43 +195,43 @@ public class Airfoil
 	/// <summary>
 	/// Copies the pair into the positive lift table only when both arrays are non-null.
 	/// </summary>
-	public void setCustomLift180Pos(float[] f1,float[] f2)
+	public void setCustomLift180Pos(float[] index,float[] data)
 	{
-		if (f1 != null) {
-			if (f2 != null) {
-				// checkNumbers nulls f1 and f2 when the pair fails its rules; the table is then kept.
-				checkNumbers (ref f1, ref f2);
-				if (f1 == null) {
+		if (index != null) {
+			if (data != null) {
+				// checkNumbers nulls index and data when the pair fails its rules; the table is then kept.
+				checkNumbers (ref index, ref data);
+				if (index == null) {
 					return;
 				}
-				if (f2 == null) {
+				if (data == null) {
 					return;
 				}
-				customLiftIndex180Pos=new float[f1.Length];
-				customLiftData180Pos=new float[f1.Length];
-				for (int i = 0; i < f1.Length; i++) {
-					customLiftIndex180Pos [i] = f1 [i];
-					customLiftData180Pos [i] = f2 [i];
+				customLiftIndex180Pos=new float[index.Length];
+				customLiftData180Pos=new float[index.Length];
+				for (int i = 0; i < index.Length; i++) {
+					customLiftIndex180Pos [i] = index [i];
+					customLiftData180Pos [i] = data [i];
 				}
 			}
 		}
 	}
-	public void setCustomDrag180Pos(float[] f1,float[] f2)
+	public void setCustomDrag180Pos(float[] index,float[] data)
 	{
-		if (f1 != null) {
-			if (f2 != null) {
-				checkNumbers (ref f1, ref f2);
-				if (f1 == null) {
+		if (index != null) {
+			if (data != null) {
+				checkNumbers (ref index, ref data);
+				if (index == null) {
 					return;
 				}
-				if (f2 == null) {
+				if (data == null) {
 					return;
 				}
-				customDragIndex180Pos=new float[f1.Length];
-				customDragData180Pos=new float[f1.Length];
-				for (int i = 0; i < f1.Length; i++) {
-					customDragIndex180Pos [i] = f1 [i];
-					customDragData180Pos [i] = f2 [i];
+				customDragIndex180Pos=new float[index.Length];
+				customDragData180Pos=new float[index.Length];
+				for (int i = 0; i < index.Length; i++) {
+					customDragIndex180Pos [i] = index [i];
+					customDragData180Pos [i] = data [i];
 				}
 			}
 		}
@@ -240,26 +240,26 @@ public class Airfoil
 	/// Negates the file's angles and coefficients in place, which changes the caller's arrays. The
 	/// file gives these angles from 0 down to -180; once negated they ascend from 0 to 180.
 	/// </summary>
-	public void setCustomLift180Neg(float[] f1,float[] f2)
+	public void setCustomLift180Neg(float[] index,float[] data)
 	{
-		if (f1 != null) {
-			if (f2 != null) {
-				for (int i = 0; i < f1.Length; i++) {
-					f1 [i] = -f1 [i];
-					f2 [i] = -f2 [i];
+		if (index != null) {
+			if (data != null) {
+				for (int i = 0; i < index.Length; i++) {
+					index [i] = -index [i];
+					data [i] = -data [i];
 				}
-				checkNumbers (ref f1, ref f2);
-				if (f1 == null) {
+				checkNumbers (ref index, ref data);
+				if (index == null) {
 					return;
 				}
-				if (f2 == null) {
+				if (data == null) {
 					return;
 				}
-				customLiftIndex180Neg=new float[f1.Length];
-				customLiftData180Neg=new float[f1.Length];
-				for (int i = 0; i < f1.Length; i++) {
-					customLiftIndex180Neg [i] = f1 [i];
-					customLiftData180Neg [i] = f2 [i];
+				customLiftIndex180Neg=new float[index.Length];
+				customLiftData180Neg=new float[index.Length];
+				for (int i = 0; i < index.Length; i++) {
+					customLiftIndex180Neg [i] = index [i];
+					customLiftData180Neg [i] = data [i];
 				}
 				}
 		}
@@ -267,25 +267,25 @@ public class Airfoil
 	/// <summary>
 	/// Negates only the angles; drag keeps its sign.
 	/// </summary>
-	public void setCustomDrag180Neg(float[] f1,float[] f2)
+	public void setCustomDrag180Neg(float[] index,float[] data)
 	{
-		if (f1 != null) {
-			if (f2 != null) {
-				for (int i = 0; i < f1.Length; i++) {
-					f1 [i] = -f1 [i];
+		if (index != null) {
+			if (data != null) {
+				for (int i = 0; i < index.Length; i++) {
+					index [i] = -index [i];
 				}
-				checkNumbers (ref f1, ref f2);
-				if (f1 == null) {
+				checkNumbers (ref index, ref data);
+				if (index == null) {
 					return;
 				}
-				if (f2 == null) {
+				if (data == null) {
 					return;
 				}
-				customDragIndex180Neg=new float[f1.Length];
-				customDragData180Neg=new float[f1.Length];
-				for (int i = 0; i < f1.Length; i++) {
-					customDragIndex180Neg [i] = f1 [i];
-					customDragData180Neg [i] = f2 [i];
+				customDragIndex180Neg=new float[index.Length];
+				customDragData180Neg=new float[index.Length];
+				for (int i = 0; i < index.Length; i++) {
+					customDragIndex180Neg [i] = index [i];
+					customDragData180Neg [i] = data [i];
 				}
 			}
 		}
