@@ -502,7 +502,7 @@ namespace com.evnero.loaders.ac3d
          
 			// loop over surfaces
 			Hashtable ht = new Hashtable();
-            Bag2 tb;
+            SurfaceVertex tb;
     		string key;
     
 			for (int ii = 0; ii < numSurfaces; ii++)
@@ -512,7 +512,7 @@ namespace com.evnero.loaders.ac3d
 				
 				surfPos = 0;
 				vert = thissurface.surfVerts[surfPos];
-                tb = new Bag2();
+                tb = new SurfaceVertex();
                 tb.surfInd = ii;
                 tb.vertInd = vert;
                 tb.svInd = surfPos;
@@ -527,7 +527,7 @@ namespace com.evnero.loaders.ac3d
 
                 surfPos = 1;
                 vert = thissurface.surfVerts[surfPos];
-                tb = new Bag2();
+                tb = new SurfaceVertex();
                 tb.surfInd = ii;
                 tb.vertInd = vert;
                 tb.svInd = surfPos;
@@ -539,7 +539,7 @@ namespace com.evnero.loaders.ac3d
 
                 surfPos = 2;
                 vert = thissurface.surfVerts[surfPos];
-                tb = new Bag2();
+                tb = new SurfaceVertex();
                 tb.surfInd = ii;
                 tb.vertInd = vert;
                 tb.svInd = surfPos;
@@ -557,7 +557,7 @@ namespace com.evnero.loaders.ac3d
             int countInd = 0;
             foreach (DictionaryEntry de in ht)
             {
-                tb = (Bag2)de.Value;
+                tb = (SurfaceVertex)de.Value;
                 pObj.vertices[countInd] = pObj.adjustedVertices[tb.vertInd];
                 // This overwrites vertInd in the stored entry with its new compacted position. The
                 // second pass reads that value back, so this loop must finish before any surface
@@ -584,21 +584,21 @@ namespace com.evnero.loaders.ac3d
                 // one built in the first pass.
                 key = thissurface.surfVerts[surfPos] + " " + thissurface.textCoords[surfPos][0] + " " + thissurface.textCoords[surfPos][1];
                 if (noUVFlag) key = thissurface.surfVerts[surfPos] +" ";
-                tb = (Bag2)ht[key];
+                tb = (SurfaceVertex)ht[key];
 				thissurface.surfVerts[surfPos] = tb.vertInd;
 				
                 surfPos = 1;
 
                 key = thissurface.surfVerts[surfPos] + " " + thissurface.textCoords[surfPos][0] + " " + thissurface.textCoords[surfPos][1];
                 if (noUVFlag) key = thissurface.surfVerts[surfPos] + " ";
-                tb = (Bag2)ht[key];
+                tb = (SurfaceVertex)ht[key];
 				thissurface.surfVerts[surfPos] = tb.vertInd;
 				
 
                 surfPos = 2;
                 key = thissurface.surfVerts[surfPos] +" " + thissurface.textCoords[surfPos][0] + " " + thissurface.textCoords[surfPos][1];
                 if (noUVFlag) key = thissurface.surfVerts[surfPos] + " ";
-                tb = (Bag2)ht[key];
+                tb = (SurfaceVertex)ht[key];
 				thissurface.surfVerts[surfPos] = tb.vertInd;
 				
                 // Now with the vertex info we can store the triangles

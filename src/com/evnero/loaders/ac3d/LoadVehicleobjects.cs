@@ -22,7 +22,7 @@ namespace com.evnero.loaders.ac3d {
         public int ind2  ;
     }
 
-    public class Bag2 {
+    public class SurfaceVertex {
         public int surfInd = 0;
         public int vertInd ;
         public int svInd ;
