@@ -4,13 +4,13 @@ using System;
 public class ControlerData
 {
 	public float ctlConnected = 0;	// 1==connected
-	private static int ind = 4;
-	public int[] ctlChanInd = new int[ind];	// channel to which assign
-	public float[] ctlChanDir = new float[ind];	// direction of channel
-	public float[] ctlChanPosCoef = new float[ind];	// coef of positive value
-	public float[] ctlChanNegCoef = new float[ind];	// coef of negative value
-	public float[] ctlChanCenter = new float[ind];	// Xbox neutral
-	public string[] ctlChanName = new string[ind];	// Xbox comm X1 ... X10
+	private static int ctlChanNum = 4;
+	public int[] ctlChanInd = new int[ctlChanNum];	// channel to which assign
+	public float[] ctlChanDir = new float[ctlChanNum];	// direction of channel
+	public float[] ctlChanPosCoef = new float[ctlChanNum];	// coef of positive value
+	public float[] ctlChanNegCoef = new float[ctlChanNum];	// coef of negative value
+	public float[] ctlChanCenter = new float[ctlChanNum];	// Xbox neutral
+	public string[] ctlChanName = new string[ctlChanNum];	// Xbox comm X1 ... X10
 
 	public ControlerData()
 	{
@@ -40,7 +40,7 @@ public class ControlerData
 	{
 		string s = String.Empty;
 
-		for(int i=0; i<ind; i++)
+		for(int i=0; i<ctlChanNum; i++)
 			s += " "+ctlChanInd[i]+" "+ctlChanDir[i]+" "+ctlChanPosCoef[i]+" "+ctlChanNegCoef[i]+" "+ctlChanCenter[i]+" "+ctlChanName[i];
 	}
 
@@ -48,7 +48,7 @@ public class ControlerData
 	{
 		string s = String.Empty;
 		// Names are not written; fromString rebuilds them from the channel indices.
-		for(int i=0; i<ind; i++)
+		for(int i=0; i<ctlChanNum; i++)
 			s += " "+ctlChanInd[i]+" "+ctlChanDir[i]+" "+ctlChanPosCoef[i]+" "+ctlChanNegCoef[i]+" "+ctlChanCenter[i];
 		debug();
 		return(s);
@@ -63,9 +63,9 @@ public class ControlerData
 			String[] split = s.Split(new Char [] {' '});
 			// Only a string of exactly four groups of five numbers is applied; any other count
 			// leaves every field unchanged.
-			if(split.Length == (5*ind))
+			if(split.Length == (5*ctlChanNum))
 			{
-				for(int i=0; i<ind; i++)
+				for(int i=0; i<ctlChanNum; i++)
 				{
 					ctlChanInd[i] = int.Parse( split[i*5+0] );
 					ctlChanDir[i] = float.Parse( split[i*5+1] );
@@ -75,7 +75,7 @@ public class ControlerData
 				}
 				// Names are rebuilt from the parsed indices, so channel index 2 reads input axis
 				// "X3".
-				for(int i=0; i<ind; i++)
+				for(int i=0; i<ctlChanNum; i++)
 					ctlChanName[i] = "X"+(ctlChanInd[i]+1);
 			}
 			debug();
